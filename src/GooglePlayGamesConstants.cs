@@ -1,0 +1,4 @@
+#if UNITY_EDITOR || UNITY_ANDROID
+public class GooglePlayGamesConstants {
+}
+#endif

@@ -1,0 +1,8 @@
+public enum NewYear2016OfferShowReason
+{
+    /// <summary>
+    /// DailyBonus is 0, so an unset reason reads as DailyBonus.
+    /// </summary>
+    DailyBonus,
+    LevelLoad
+}
