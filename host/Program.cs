@@ -1,8 +1,256 @@
-// The start: plays the engine's part (see README.md).
+// The start: plays the engine's part (see README.md). It builds the boot object with AppController,
+// holds the scene table, runs the frames and reads typed commands, one a line:
+//   show | click <path> | tap <path> | escape | wait <seconds> | quit
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
 public static class Program
 {
+    private const float Step = 0.05f;
+
+    /// <summary>
+    /// Scene name -> the root component classes the scene holds. A class not (yet) in the game is
+    /// left out, so the table follows the build.
+    /// </summary>
+    private static readonly string[][] SceneTable =
+    {
+        new[] { "menu", "MenuGUIController" },
+        new[] { "map", "MapGUIController", "PanelsController", "OffersShowController" },
+        new[] { "game", "PanelsController", "OffersShowController", "FieldController", "TaskController", "FieldGenerator", "TilePoolController", "FieldParticlesController", "FieldGUIController", "FieldWindowsHelper", "HintController", "FieldTutorialsContoller", "TaskParticlesController", "TaskStarEmmiter", "BonusesController", "Hoop", "Dolphin" },
+        new[] { "seafriends", "SavedFishesController" },
+        new[] { "special_season", "SpecialSeasonMapController", "PanelsController" }
+    };
+
     public static int Main(string[] args)
     {
+        EngineHost.PrefsPath = Environment.GetEnvironmentVariable("GAME_PREFS") ?? "player.prefs";
+        Boot();
+        Console.Out.Write(View(false));
+        string line;
+        while ((line = Console.In.ReadLine()) != null && line.Trim() != "quit")
+        {
+            if (line.Trim().Length > 0)
+            {
+                Console.Out.Write(Execute(line.Trim()));
+            }
+        }
         return 0;
+    }
+
+    /// <summary>
+    /// Registers the scenes, makes the boot object and runs until the first scene is up.
+    /// </summary>
+    public static void Boot()
+    {
+        Assembly game = typeof(AppController).Assembly;
+        foreach (string[] scene in SceneTable)
+        {
+            List<Type> roots = new List<Type>();
+            for (int i = 1; i < scene.Length; i++)
+            {
+                Type type = game.GetType(scene[i]);
+                if (type != null)
+                {
+                    roots.Add(type);
+                }
+            }
+            EngineHost.RegisterScene(scene[0], roots.ToArray());
+        }
+        EngineHost.CreateFromClass(typeof(AppController));
+        EngineHost.RunFor(1f, Step);
+    }
+
+    /// <summary>
+    /// Runs one command and returns what is printed for it.
+    /// </summary>
+    public static string Execute(string line)
+    {
+        string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string argument = parts.Length > 1 ? parts[1].Trim() : "";
+        try
+        {
+            switch (parts[0])
+            {
+                case "show":
+                    return View(true);
+                case "click":
+                case "tap":
+                    GameObject target = argument.StartsWith("field/", StringComparison.Ordinal) ? FieldCell(argument) : EngineHost.Find(argument);
+                    if (target == null || !target.activeInHierarchy)
+                    {
+                        return "no active object at '" + argument + "'\n";
+                    }
+                    EngineHost.Click(target);
+                    EngineHost.RunFor(0.5f, Step);
+                    break;
+                case "escape":
+                    EngineHost.PressKey(KeyCode.Escape);
+                    EngineHost.RunFor(0.5f, Step);
+                    break;
+                case "wait":
+                    EngineHost.RunFor(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture), Step);
+                    break;
+                default:
+                    return "commands: show, click <path>, tap <path>, escape, wait <seconds>, quit\n";
+            }
+        }
+        catch (Exception e)
+        {
+            return "error: " + e.Message + "\n";
+        }
+        return View(false);
+    }
+
+    /// <summary>
+    /// The renderer's stand-in. Short: the scene, the open windows and the buttons that can be
+    /// clicked. Full: the tree of active objects with their texts and sprites, and the field.
+    /// </summary>
+    public static string View(bool full)
+    {
+        StringBuilder text = new StringBuilder();
+        text.Append("scene: ").Append(SceneManager.GetActiveScene().name).Append('\n');
+        string topWindow;
+        text.Append("windows: ").Append(string.Join(", ", OpenWindows(out topWindow))).Append('\n');
+        List<string> buttons = new List<string>();
+        foreach (GameObject root in EngineHost.Roots)
+        {
+            if (root.activeInHierarchy)
+            {
+                Walk(root, root.name, 0, full ? text : null, buttons);
+            }
+        }
+        // With a window open, only its buttons are listed (the window covers the rest).
+        if (topWindow != null)
+        {
+            buttons.RemoveAll(path => path != topWindow && !path.StartsWith(topWindow + "/", StringComparison.Ordinal));
+        }
+        text.Append("buttons: ").Append(string.Join("  ", buttons)).Append('\n');
+        if (full)
+        {
+            AppendField(text);
+        }
+        return text.ToString();
+    }
+
+    private static void Walk(GameObject go, string path, int depth, StringBuilder tree, List<string> buttons)
+    {
+        if (go.GetComponent<tk2dUIItem>() != null)
+        {
+            buttons.Add(path);
+        }
+        if (tree != null)
+        {
+            tree.Append(' ', depth * 2).Append(go.name).Append(Describe(go)).Append('\n');
+        }
+        foreach (Transform child in go.transform)
+        {
+            if (child.gameObject.activeSelf)
+            {
+                Walk(child.gameObject, path + "/" + child.name, depth + 1, tree, buttons);
+            }
+        }
+    }
+
+    private static string Describe(GameObject go)
+    {
+        StringBuilder text = new StringBuilder();
+        TextMeshController label = go.GetComponent<TextMeshController>();
+        TextMesh mesh = go.GetComponent<TextMesh>();
+        if (label != null || (mesh != null && mesh.text.Length > 0))
+        {
+            text.Append(" \"").Append(label != null ? label.Text : mesh.text).Append('"');
+        }
+        tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
+        if (sprite != null && sprite.spriteName.Length > 0)
+        {
+            text.Append(" [").Append(sprite.spriteName).Append(']');
+        }
+        if (go.GetComponent<tk2dUIItem>() != null)
+        {
+            text.Append(" (button)");
+        }
+        return text.ToString();
+    }
+
+    /// <summary>
+    /// The open windows, oldest first; top: the path of the newest window's object.
+    /// </summary>
+    private static List<string> OpenWindows(out string top)
+    {
+        top = null;
+        List<string> names = new List<string>();
+        AppController app = AppController.GetInstance();
+        if (app == null)
+        {
+            return names;
+        }
+        FieldInfo field = typeof(WindowsController).GetField("_activeWindows", BindingFlags.Instance | BindingFlags.NonPublic);
+        if (field != null && field.GetValue(app.WindowsController) is IEnumerable windows)
+        {
+            foreach (WindowsController.ActiveWindowData window in windows)
+            {
+                if (window.Window == null)
+                {
+                    continue;
+                }
+                names.Add(window.Type + " (" + window.Window.gameObject.name + ")");
+                top = window.Window.gameObject.name;
+                for (Transform parent = window.Window.transform.parent; parent != null; parent = parent.parent)
+                {
+                    top = parent.name + "/" + top;
+                }
+            }
+        }
+        return names;
+    }
+
+    /// <summary>
+    /// The pieces of the playing field (field[I, J]: I the column, J the row, 0 on top), or null.
+    /// </summary>
+    private static BaseItem[,] FieldGrid()
+    {
+        FieldController field = UnityEngine.Object.FindObjectOfType<FieldController>();
+        FieldInfo cells = typeof(FieldController).GetField("_mainField", BindingFlags.Instance | BindingFlags.NonPublic);
+        return field == null || cells == null ? null : cells.GetValue(field) as BaseItem[,];
+    }
+
+    /// <summary>
+    /// "field/I/J": the piece in that cell (the pieces' object names repeat, so a path can't
+    /// tell them apart).
+    /// </summary>
+    private static GameObject FieldCell(string path)
+    {
+        string[] parts = path.Split('/');
+        BaseItem[,] grid = FieldGrid();
+        BaseItem item = grid == null || parts.Length != 3 ? null : grid[int.Parse(parts[1]), int.Parse(parts[2])];
+        return item == null ? null : item.gameObject;
+    }
+
+    /// <summary>
+    /// The field row by row from the top: each piece's kind, "." when empty.
+    /// </summary>
+    private static void AppendField(StringBuilder text)
+    {
+        BaseItem[,] grid = FieldGrid();
+        if (grid == null)
+        {
+            return;
+        }
+        text.Append("field (tap field/I/J; I the column, J the row):\n");
+        for (int j = 0; j < grid.GetLength(1); j++)
+        {
+            text.Append(j).Append(':');
+            for (int i = 0; i < grid.GetLength(0); i++)
+            {
+                BaseItem item = grid[i, j];
+                text.Append(' ').Append((item == null ? "." : item.Type.ToString()).PadRight(10));
+            }
+            text.Append('\n');
+        }
     }
 }

@@ -243,7 +243,7 @@ public class AnalyticsSender : MonoBehaviour
 
         // Any special mode overrides the bonus and default labels. Bonus levels are reported with
         // a 1-based season, for example "super 3" for season 2.
-        if(app.SpecialMode == SpecialMode.None)
+        if(app.SpecialMode == SpecialSeasonMode.None)
         {
             if(app.currentLevelVersion == LevelType.Bonus)
             {

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using JsonObject;
 using UnityEngine;
 
 /// <summary>
@@ -9,8 +10,11 @@ using UnityEngine;
 /// </summary>
 
 public class AppleAppStorePaymentCheck : AbstractPaymentCheck {
-    private const string SERVER = "http://purchase-api.example:3030/mobile/ipurchases/";
-    private const string TEST_SERVER = "http://purchase-api-test.example:3030/mobile/ipurchases/";
+    /// <summary>
+    /// The receipt server's URL comes from the Configuration data.
+    /// </summary>
+    private const string SERVER_KEY = "app_store_check_url";
+    private string _server;
     private const float TIMEOUT = 30f;
     private const bool _debug = false;
 
@@ -19,12 +23,13 @@ public class AppleAppStorePaymentCheck : AbstractPaymentCheck {
 
 
     public override void Init() {
+        _server = new JSON(Resources.Load<TextAsset>("Configuration").text).ToString(SERVER_KEY);
     }
     
     public override void CheckPayment(IPaymentCheckItem item) {
         if (IsItemValid(item)) {
             WWWForm form = PrepareItemForm(item);
-            StartCoroutine(CheckRequest(SERVER, item, form));
+            StartCoroutine(CheckRequest(_server, item, form));
         } else {
             AppleAppStorePaymentCheckResult result = 
                        new AppleAppStorePaymentCheckResult(PaymentCheckResultCode.ItemNotValid, item);

@@ -117,7 +117,7 @@ public class BaseLevelWindow : WindowWithClose, ITestWindow
 
     protected void ScaleWindow()
     {
-        float scale = WindowsScaler.GetScale();
+        float scale = WindowsScaler.GetScale(Constants.VIRTUAL_HEIGHT);
         float ww = Screen.height/(float) Screen.width;
         if (scale != 1)
         {

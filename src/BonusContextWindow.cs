@@ -108,7 +108,7 @@ public class BonusContextWindow : WindowWithClose
         {
             foreach (RewardNodeItem node in reward)
             {
-                if (node.Type == RewardNodeType.Coins)
+                if (node.Type == RewardType.Coins)
                     return node.Quantity.ToString();
             }
         }
@@ -222,7 +222,7 @@ public class BonusContextWindow : WindowWithClose
         RewardNodeItem[] reward = UserDataHolder.GetBonusLevelReward(appController.currentLevel);
         foreach (RewardNodeItem node in reward)
         {
-            if (node.Type == RewardNodeType.Coins)
+            if (node.Type == RewardType.Coins)
             {
                 e.coin_operations = node.Quantity;
                 break;

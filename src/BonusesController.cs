@@ -91,7 +91,7 @@ public class BonusesController: MonoBehaviour
 		// Level gating applies only to ordinary levels of season 0 with no special mode; bonus
 		// levels, special modes and later seasons unlock everything.
 		if (appController.currentLevelVersion != LevelType.Bonus &&
-			appController.SpecialMode == SpecialModes.NONE && 
+			appController.SpecialMode == SpecialSeasonMode.None && 
 			appController.currentSeason == 0) {
 
 			// Example: on level 6 Hoop is usable while Dolphin (from 8) and Tornado (from 12) stay

@@ -1,3 +1,5 @@
+using DailyBonus;
+
 /// <summary>
 /// Static senders for the three system events of the bonus check: the local gift token, internet
 /// reachability and the remote bonus status.

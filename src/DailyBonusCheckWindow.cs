@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using DailyBonus;
 using UnityEngine;
 
 /// <summary>

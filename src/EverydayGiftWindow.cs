@@ -80,7 +80,7 @@ public class EverydayGiftWindow : BaseWindow
     {
         // The gift is consumed before the analytics event is sent and the window closes, so
         // closing always claims the day.
-        UserDataHolder.ConsumeEveryDayGift(_giftDay);
+        UserDataHolder.ConsumeDailyBonus(DailyBonusRewards.GetRewardAtDay(_giftDay));
         SendTakeGiftData(_giftDay);
         OnWindowClose();
     }

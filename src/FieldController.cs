@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Facebook.MiniJSON;
-using WindowsSystem;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -785,7 +785,7 @@ public class Fish : SelectableItem
         return true;
     }
 
-   public void AnimateEchinus(float maxTimer, float scale)
+   public void AnimateEchinus(float maxTimer, float scale = 0.2f)
     {
         _isEchinusAnimated = true;
         _echinusTimerMax = maxTimer;

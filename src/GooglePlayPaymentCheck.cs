@@ -1,4 +1,5 @@
 using System.Collections;
+using JsonObject;
 using UnityEngine;
 
 /// <summary>
@@ -7,17 +8,23 @@ using UnityEngine;
 /// </summary>
 
 public class GooglePlayPaymentCheck : AbstractPaymentCheck {
-    private const string SERVER = "https://purchase-check.example/mobile/purchases/?packageName={0}&productId={1}&token={2}&price={3}&orderId={4}";
+    /// <summary>
+    /// The request URL comes from the Configuration data, with {0} package name, {1} product id, {2}
+    /// token, {3} price and {4} order id.
+    /// </summary>
+    private const string SERVER_KEY = "google_play_check_url";
+    private string _server;
     private const float TIMEOUT = 30f;
     public static bool TestFail = false;
     private bool _debug = false;
 
     public override void Init() {
+        _server = new JSON(Resources.Load<TextAsset>("Configuration").text).ToString(SERVER_KEY);
     }
 
     public override void CheckPayment(IPaymentCheckItem item) {
         if (IsItemValid(item) && !TestFail) {
-            string request = string.Format(SERVER, item.GetPackageName(), item.GetProductId(), item.GetToken(), item.GetPrice(), item.GetOrderId());
+            string request = string.Format(_server, item.GetPackageName(), item.GetProductId(), item.GetToken(), item.GetPrice(), item.GetOrderId());
             StartCoroutine(CheckRequest(request, item));
         } else {
             if (_debug) Debug.Log("[GooglePlayPaymentCheck]: item not valid");

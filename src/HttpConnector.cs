@@ -22,6 +22,9 @@ public class HttpConnector : MonoBehaviour
     {
         get
         {
+            if (!string.IsNullOrEmpty(_serverConfig.ServerUrl))
+                return _serverConfig.ServerUrl;
+
             switch (_serverConfig.ServerType)
             {
                 case ServerType.Release:
@@ -43,6 +46,10 @@ public class HttpConnector : MonoBehaviour
     public void Init()
     {
         _serverConfig = Resources.Load<ServerConfig>("ServerConfig");
+        // The environment may point the game at another server than the ServerConfig data.
+        string serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        if (!string.IsNullOrEmpty(serverUrl))
+            _serverConfig.ServerUrl = serverUrl;
     }
 
     public void Send(string jsonMessage, Action<string> callback)

@@ -36,6 +36,11 @@ public class InfoWindow : BaseWindow
 		CloseButton.OnClickUIItem -= OnCloseButtonPressed;
 	}
 
+	protected override void OnBackPressed()
+	{
+		OnCloseButtonPressed(CloseButton);
+	}
+
 	private void OnCloseButtonPressed(tk2dUIItem obj)
 	{
 		// OnWindowClosed is raised after OnWindowClose has run.

@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[RequireComponent(typeof(tk2dUIItem))]
 public class LanguageButton : MonoBehaviour
 {
 	public tk2dSprite LangName;

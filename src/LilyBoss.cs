@@ -13,6 +13,9 @@ public class LilyBoss : BaseBoss {
 
     private int _prevState;
 
+    public LilyBoss() : base(0) {
+    }
+
     public LilyBoss(int maxLives) : base(maxLives) {
         
     }

@@ -9,6 +9,9 @@ public class Octopus : BaseBoss {
     public AnimationCurve DamagedCurve;
     public AnimationCurve DropCurve;
 
+    public Octopus() : base(0) {
+    }
+
     public Octopus(int maxLives) : base(maxLives) {
         MaxLives = maxLives;
         CurLives = maxLives;

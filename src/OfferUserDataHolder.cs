@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using JsonObject;
 using UnityEngine;
-using Utils.Debug;
 using System;
 
 public class OfferUserDataHolder

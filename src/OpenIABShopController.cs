@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using OnePF;
 using JsonObject;
 using System.Linq;
+using PlatformData;
 using UnityEngine;
 
 public class OpenIABShopController : BaseShopController

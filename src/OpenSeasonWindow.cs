@@ -87,6 +87,7 @@ public class OpenSeasonWindow : WindowWithClose
         {
             if (UserDataHolder.CheckCoins(750))
             {
+                UserDataHolder.PaySeasonPrice();
                 UnlockSeasonAndCloseWindow();
                 SendPurchaseData(_season);
             }

@@ -1,9 +1,10 @@
 /// <summary>
 /// Each member takes its number from the matching ShopTypes member, so a cast between the two enums
-/// keeps the same package. No member has value 0, so default(PurchaseType) names no package.
+/// keeps the same package. Undefined (0) matches no ShopTypes member, so default(PurchaseType) names no package.
 /// </summary>
 public enum PurchaseType
 {
+	Undefined = 0,
 	#region ShopTypes
 	/// <summary>
 	/// Bind every new member to a ShopTypes member, not to a literal, so renumbering ShopTypes

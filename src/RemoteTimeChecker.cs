@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Net;
 using System.Net.Sockets;
+using JsonObject;
 using UnityEngine;
 
 /// <summary>
@@ -10,7 +11,12 @@ using UnityEngine;
 /// </summary>
 public class RemoteTimeChecker
 {
-	private const string NTP_SERVER = "pool.ntp.org";
+	/// <summary>
+	/// The NTP server's address and port are settings of the Configuration data.
+	/// </summary>
+	private const string CONFIGURATION_PATH = "Configuration";
+	private const string NTP_SERVER_KEY = "ntp_server";
+	private const string NTP_PORT_KEY = "ntp_port";
 
 	private float TIMEOUT = 15f;
 
@@ -34,27 +40,30 @@ public class RemoteTimeChecker
 		// Reset so that a completion left over from an earlier run is not mistaken for this run's
 		// connect.
 		_completedOperation = SocketAsyncOperation.None;
+		_isTimeout = false;
 		byte[] ntpData = new byte[48];
 		ntpData[0] = 0x23; //0x23 = 35 --> LeapIndicator = 0 (no warning), VersionNum = 4, Mode = 3 (Client Mode)
 
 		Socket socket = null;
 		try
 		{
-			// Prefers an IPv4 address on NTP port 123 and falls back to the first address. An
+			// Prefers an IPv4 address on the configured port and falls back to the first address. An
 			// empty address list throws inside this try and is reported as Failed.
-			IPAddress[] ips = Dns.GetHostEntry(NTP_SERVER).AddressList;
+			JSON configuration = new JSON(Resources.Load<TextAsset>(CONFIGURATION_PATH).text);
+			int port = configuration.ToInt(NTP_PORT_KEY);
+			IPAddress[] ips = Dns.GetHostAddresses(configuration.ToString(NTP_SERVER_KEY));
 			IPEndPoint endPoint = null;
 			foreach (var ip in ips)
 			{
 				if (ip.AddressFamily == AddressFamily.InterNetwork)
 				{
-					endPoint = new IPEndPoint(ip, 123);
+					endPoint = new IPEndPoint(ip, port);
 					break;
 				}
 			}
 
 			if (endPoint == null)
-				endPoint = new IPEndPoint(ips[0], 123);
+				endPoint = new IPEndPoint(ips[0], port);
 
 			socket = new Socket(endPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 			SocketAsyncEventArgs args = new SocketAsyncEventArgs();
@@ -62,7 +71,9 @@ public class RemoteTimeChecker
 			args.Completed += OperationCompleted;
 			// Connecting a UDP socket sends nothing. It only fixes the default remote endpoint for
 			// the SendAsync and ReceiveAsync calls that follow.
-			socket.ConnectAsync(args);
+			// An operation that finishes at once raises no Completed event: record it here.
+			if (!socket.ConnectAsync(args))
+				OperationCompleted(socket, args);
 		}
 		catch (Exception e)
 		{
@@ -96,7 +107,8 @@ public class RemoteTimeChecker
 			SocketAsyncEventArgs sendArgs = new SocketAsyncEventArgs();
 			sendArgs.Completed += OperationCompleted;
 			sendArgs.SetBuffer(ntpData, 0, ntpData.Length);
-			socket.SendAsync(sendArgs);
+			if (!socket.SendAsync(sendArgs))
+				OperationCompleted(socket, sendArgs);
 		}
 		catch (Exception e)
 		{
@@ -120,7 +132,8 @@ public class RemoteTimeChecker
 			receiveArgs.Completed += OperationCompleted;
 			// Reuses the request buffer, so the 48-byte reply overwrites the request in place.
 			receiveArgs.SetBuffer(ntpData, 0, ntpData.Length);
-			socket.ReceiveAsync(receiveArgs);
+			if (!socket.ReceiveAsync(receiveArgs))
+				OperationCompleted(socket, receiveArgs);
 		}
 		catch (Exception e)
 		{
@@ -157,11 +170,15 @@ public class RemoteTimeChecker
 
 	/// <summary>
 	/// May run on a socket worker thread. It only records which kind of operation finished, and
-	/// WaitSocketOperation polls that value.
+	/// WaitSocketOperation polls that value. A failed operation (e.g. a refused receive) is not
+	/// recorded, so the wait runs into the timeout.
 	/// </summary>
 	void OperationCompleted(object sender, SocketAsyncEventArgs e) 
 	{
-		_completedOperation = e.LastOperation;
+		if (e.SocketError == SocketError.Success)
+		{
+			_completedOperation = e.LastOperation;
+		}
 	}
 
 	/// <summary>
@@ -177,8 +194,9 @@ public class RemoteTimeChecker
 			if (_completedOperation == operation)
 				break;
 
+			// Counts the 0.3 s waited between checks.
 			if (timer < TIMEOUT)
-				timer += Time.deltaTime;
+				timer += 0.3f;
 			else
 			{
 				_isTimeout = true;

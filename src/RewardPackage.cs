@@ -17,7 +17,8 @@ public enum RewardType
 	Dolphin,
 	Draw,
 	Hoop,
-    ScratchTicket
+    ScratchTicket,
+    Unlim
 }
 
 /// <summary>

@@ -216,6 +216,9 @@ public class SocialWorker : MonoBehaviour
                 loginResponse.UserId = _socialData.UserId;
                 loginResponse.Type = _socialData.Type;
                 loginResponse.AccessToken = _socialData.AccessToken;
+                // The stored sign-in stands for a successful one, so a successful refresh is
+                // reported to OnSyncFinished as such.
+                loginResponse.Code = 10;
                 loginResponse.currentStep = LoginResponseStep.RefreshData;
                 RefreshData(loginResponse, (dataRefreshed) =>
                 {

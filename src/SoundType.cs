@@ -50,5 +50,7 @@ public enum SoundType
   seashell_animation_1, 
   seashell_animation_2, 
   seashell_animation_3, 
-  all_seashells_complete_animation
+  all_seashells_complete_animation,
+  SuperCombine,
+  SuperLongCombine
 }

@@ -9,6 +9,7 @@ using DG.Tweening;
 /// remaining counts that destroyed pieces reduce. The level is won when every remaining count
 /// reaches zero.
 /// </summary>
+[RequireComponent(typeof(TaskPanelController))]
 public class TaskController : MonoBehaviour
 {
     public int Points
@@ -274,7 +275,7 @@ public class TaskController : MonoBehaviour
             }
             // Plain fish fly a particle to the goal panel, and the counter updates when the
             // particle lands. Super pieces update the counter at once, without a particle.
-            if (item.GetSuperType() == SuperType.None)
+            if (item.GetSuperType() == FigureType.Simple)
             {
                 // The particle carries the fish's colour type, so the callback below ignores its
                 // argument and always refreshes the any-colour counter.
@@ -294,7 +295,7 @@ public class TaskController : MonoBehaviour
                 _taskValues.Tasks[type] -= 1;
             }
         
-            if (item.GetSuperType() == SuperType.None)
+            if (item.GetSuperType() == FigureType.Simple)
             {
                 ParticlesController.EmmitParticle(item.Coords, type, _taskPanelController.GetTargetPos(type), DicreaseDispalyedNumber);
             }
@@ -852,7 +853,7 @@ public class TaskController : MonoBehaviour
         // before the win windows use it.
         _endBattleResult = UserDataHolder.EndBattle(data);
 
-		if(AppController.GetInstance().SpecialMode == GameMode.Normal)
+		if(AppController.GetInstance().SpecialMode == SpecialSeasonMode.None)
 		{
 	        bool isChampion = false;
 	        if ((_friendScore != null) && (type == LevelType.Normal))
@@ -882,7 +883,7 @@ public class TaskController : MonoBehaviour
 	        _endBattleResult.IsChampion = isChampion;
 		}
 
-        if(AppController.GetInstance().SpecialMode != GameMode.Normal)
+        if(AppController.GetInstance().SpecialMode != SpecialSeasonMode.None)
 		{
 			_endBattleResult.IsSpecialSeason = true;
 		}
@@ -1111,7 +1112,7 @@ public class TaskController : MonoBehaviour
     {
         WindowType windowType = WindowType.EndMoves;
         // Special game modes use their own end-moves window.
-        if (AppController.GetInstance().SpecialMode != GameMode.Normal)
+        if (AppController.GetInstance().SpecialMode != SpecialSeasonMode.None)
         {
             windowType = WindowType.EndMovesWindowSpecial;
         }

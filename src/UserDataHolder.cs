@@ -563,7 +563,7 @@ public class UserDataHolder
 		return _userData.Seasons[season].Levels[level].GetTotalAttempts();
 	}
 
-	public static bool IsLevelPassed(int season, int level, LevelType type)
+	public static bool IsLevelPassed(int season, int level, LevelType type = LevelType.Normal)
 	{
 		switch (type)
 		{
@@ -1004,7 +1004,7 @@ public class UserDataHolder
 	{
 		// The won life is returned before the mode-specific handling, so it applies in every mode.
 		BackLiveAtWin(data);
-		return AppController.GetInstance().SpecialMode == SpecialMode.Simple ? EndBattleNormal(data) : SpecialSeasonUserDataHolder.EndBattle(data);
+		return AppController.GetInstance().SpecialMode == SpecialSeasonMode.None ? EndBattleNormal(data) : SpecialSeasonUserDataHolder.EndBattle(data);
 	}
 
 	private static void BackLiveAtWin(LevelEndData data)
@@ -1248,7 +1248,7 @@ public class UserDataHolder
 			{
 				AppController.GetAnalyticsSender().IncreaseNormalModeTriesCount();
 			}
-			if (AppController.GetInstance().SpecialMode != SpecialMode.Simple)
+			if (AppController.GetInstance().SpecialMode != SpecialSeasonMode.None)
 			{
 				SpecialSeasonUserDataHolder.StartBattle();
 			}
@@ -1588,6 +1588,16 @@ public class UserDataHolder
 		WriteUserData();
 	}
 
+	/// <summary>
+	/// Takes the price of a season (SEASON_PRICE coins); the caller opens the season.
+	/// </summary>
+	public static void PaySeasonPrice()
+	{
+		_userData.Coins -= Constants.SEASON_PRICE;
+		WriteUserData();
+		FireOnCoinsChangedEvent();
+	}
+
 	public static void ReportPurchaseForAction(float price, PurchaseType type)
 	{
 		// After the first action purchase, later purchases stamp SpecialActionTime instead.
@@ -1766,7 +1776,7 @@ public class UserDataHolder
 		}
 		DateTime current = DateTime.Parse(_userData.DailyBonusRemoteTime);
 		TimeSpan span    = time - current;
-		if (span.TotalSeconds > 24 * 60)
+		if (span.TotalMinutes > 24 * 60)
 		{
 			return true;
 		}

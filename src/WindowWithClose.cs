@@ -35,6 +35,11 @@ public class WindowWithClose : BaseWindow
         CloseWithEvent();
     }
 
+    protected override void OnBackPressed()
+    {
+        tk2dOnCloseButtonPressed(_closeButton);
+    }
+
     protected void FireOnWindowDestroyEvent()
     {
         if(OnWindowDestroy != null)

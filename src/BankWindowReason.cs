@@ -1,0 +1,8 @@
+/// <summary>
+/// Why the bank was opened.
+/// </summary>
+public enum BankWindowReason
+{
+    OpenStore,
+    Season
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// In-level boosters.
+/// </summary>
+public enum BonusTypes
+{
+    Hoop,
+    Dolphin,
+    Tornado
+}

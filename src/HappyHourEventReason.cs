@@ -1,0 +1,8 @@
+/// <summary>
+/// Happy hour analytics events.
+/// </summary>
+public enum HappyHourEventReason
+{
+    ShowWindow,
+    ActivateUnlim
+}

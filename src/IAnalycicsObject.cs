@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that analytics workers can send: it gives its JSON text.
+/// </summary>
+public interface IAnalycicsObject
+{
+    string ToJsonString();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A window that the window-test harness can put into test mode before it is shown.
+/// </summary>
+public interface ITestWindow
+{
+    void PrepareTest(params object[] data);
+}

@@ -1,0 +1,5 @@
+public enum LifebuoyType
+{
+    Red,
+    Blue
+}

@@ -1,0 +1,5 @@
+public enum LooseReason
+{
+    EndMoves,
+    EndTime
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Outcome of a network time check.
+/// </summary>
+public enum RemoteTimeCheckResult
+{
+    Success,
+    Failed,
+    Timeout,
+    InternetDisabled
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Which button opened the friend selection, for analytics.
+/// </summary>
+public enum SelectFriendSource
+{
+    Unknown,
+    StartLevelWindowBig,
+    StartLevelWindowSmall,
+    WinLevelWindowBig,
+    WinLevelWindowSmall
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which game server ServerConfig points at.
+/// </summary>
+public enum ServerType
+{
+    Release,
+    Test,
+    Dev
+}

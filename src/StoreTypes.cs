@@ -1,0 +1,11 @@
+namespace PlatformData
+{
+    /// <summary>
+    /// Stores named in Payment/OpenIabConfiguration.
+    /// </summary>
+    public enum StoreTypes
+    {
+        Android,
+        IOS
+    }
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Registration method reported to Facebook app events.
+/// </summary>
+public enum ThirdPartyLoginType
+{
+    None,
+    FB,
+    OK,
+    VK,
+    GooglePlayGameService
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class UnlimitedLivesServerMessageParams
+{
+    public string ppid;
+    public string type;
+}

@@ -1,0 +1,613 @@
+// Stand-in for the Unity engine's scene and prefab files: an object is made from its component's class, its serialized references filled with placeholders or the scene's controllers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace UnityEngine
+{
+    internal static class Builder
+    {
+        private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        /// <summary>Placeholders' own references are filled this many levels below the object made from the class...</summary>
+        private const int FillDepth = 3;
+        /// <summary>...while one object made from a class has fewer placeholders than this.</summary>
+        private const int PlaceholderBudget = 2000;
+        private static int _placeholders;
+        private static int _prefabs;
+        private static readonly Assembly EngineAssembly = typeof(Object).Assembly;
+        private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+        private static readonly HashSet<Type> _building = new HashSet<Type>();
+        private static readonly List<Component> _chain = new List<Component>();
+        private static readonly Dictionary<Type, Type> _concrete = new Dictionary<Type, Type>();
+        /// <summary>Reference fields a data file sets to null on purpose (an empty inspector slot): left empty.</summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> _dataNulls = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
+        private static readonly JsonSerializerOptions DataOptions = CreateOptions();
+
+        private static JsonSerializerOptions CreateOptions()
+        {
+            JsonSerializerOptions options = new JsonSerializerOptions
+            {
+                IncludeFields = true,
+                PropertyNameCaseInsensitive = true,
+                AllowTrailingCommas = true,
+                ReadCommentHandling = JsonCommentHandling.Skip
+            };
+            options.Converters.Add(new JsonStringEnumConverter());
+            return options;
+        }
+
+        /// <summary>The component class of that name in the loaded assemblies, or null.</summary>
+        internal static Type FindComponentType(string name)
+        {
+            lock (_types)
+            {
+                if (_types.TryGetValue(name, out Type cached))
+                {
+                    return cached;
+                }
+                Type found = null;
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = Array.FindAll(e.Types, t => t != null);
+                    }
+                    foreach (Type t in types)
+                    {
+                        if (t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                        {
+                            found = t;
+                            break;
+                        }
+                    }
+                    if (found != null)
+                    {
+                        break;
+                    }
+                }
+                if (found != null)
+                {
+                    _types[name] = found;
+                }
+                return found;
+            }
+        }
+
+        private static Component Make(Type componentType)
+        {
+            GameObject go = new GameObject(componentType.Name, false);
+            Component c = go.AddComponent(componentType);
+            ApplyData(c);
+            return c;
+        }
+
+        /// <summary>A prefab (an asset outside the scene: no messages until it is instantiated).</summary>
+        internal static GameObject BuildPrefab(Type componentType)
+        {
+            Component c = Make(componentType);
+            _building.Add(componentType);
+            _prefabs++;
+            List<Component> chain = new List<Component>(_chain);
+            _chain.Clear();
+            try
+            {
+                FillAll(c, 0, null);
+            }
+            finally
+            {
+                _building.Remove(componentType);
+                _prefabs--;
+                _chain.AddRange(chain);
+            }
+            return c.gameObject;
+        }
+
+        /// <summary>
+        /// A reference field named "&lt;X&gt;Prefab" points at a prefab: of the class X for a GameObject field, of the field's
+        /// own class for a component field (null when there is no such class, or it is being made already).
+        /// </summary>
+        private static Type PrefabTypeFor(FieldInfo f)
+        {
+            string name = f.Name.TrimStart('_');
+            if (!name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) || name.Length <= 6)
+            {
+                return null;
+            }
+            Type type = null;
+            if (f.FieldType == typeof(GameObject))
+            {
+                string className = name.Substring(0, name.Length - 6);
+                type = FindComponentType(char.ToUpperInvariant(className[0]) + className.Substring(1));
+            }
+            else if (CanMake(f.FieldType))
+            {
+                type = f.FieldType;
+            }
+            return type == null || _building.Contains(type) ? null : type;
+        }
+
+        internal static GameObject CreateInScene(Type componentType)
+        {
+            Component c = Make(componentType);
+            FillAll(c, 0, null);
+            Place(c.gameObject);
+            return c.gameObject;
+        }
+
+        /// <summary>Makes all the roots first, so that each can be given the scene's one controller of a type, then wakes them in order.</summary>
+        internal static void BuildScene(Type[] rootTypes)
+        {
+            List<Component> roots = new List<Component>();
+            foreach (Type t in rootTypes)
+            {
+                roots.Add(Make(t));
+            }
+            foreach (Component c in roots)
+            {
+                FillAll(c, 0, roots);
+            }
+            foreach (Component c in roots)
+            {
+                Place(c.gameObject);
+            }
+        }
+
+        private static void Place(GameObject go)
+        {
+            World.AddRoot(go);
+            World.ActivationChanged(go, go.activeInHierarchy);
+        }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsInitOnly || f.IsLiteral || f.IsStatic || f.IsNotSerialized)
+            {
+                return false;
+            }
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+            {
+                return false;
+            }
+            if (f.IsPublic)
+            {
+                return true;
+            }
+            foreach (CustomAttributeData a in f.CustomAttributes)
+            {
+                if (a.AttributeType.Name == "SerializeField")
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The serialized fields of the game's own classes (the engine's own types are left out).</summary>
+        internal static List<FieldInfo> SerializedFields(Type type)
+        {
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type t = type; t != null && t.Assembly != EngineAssembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(Declared))
+                {
+                    if (IsSerialized(f))
+                    {
+                        fields.Add(f);
+                    }
+                }
+            }
+            return fields;
+        }
+
+        private static GameObject Placeholder(GameObject parent, string name)
+        {
+            _placeholders++;
+            GameObject child = new GameObject(name, false);
+            child._placeholder = true;
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        private static Component PlaceholderComponent(GameObject parent, string name, Type type, int level, List<Component> candidates)
+        {
+            if (type == typeof(Transform))
+            {
+                return Placeholder(parent, name).transform;
+            }
+            GameObject child = Placeholder(parent, name);
+            Component c = child.AddComponent(type);
+            ApplyData(c);
+            if (level < FillDepth && _placeholders < PlaceholderBudget)
+            {
+                Fill(c, level + 1, candidates);
+            }
+            return c;
+        }
+
+        private static bool CanMake(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters;
+        }
+
+        /// <summary>The component class to put on a placeholder for a field of that type: the type itself, or for an abstract type its one concrete subclass (null when there is none or several).</summary>
+        private static Type Concrete(Type type)
+        {
+            if (CanMake(type))
+            {
+                return type;
+            }
+            if (!typeof(Component).IsAssignableFrom(type) || !type.IsAbstract)
+            {
+                return null;
+            }
+            lock (_concrete)
+            {
+                if (_concrete.TryGetValue(type, out Type cached))
+                {
+                    return cached;
+                }
+                Type found = null;
+                int count = 0;
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    if (assembly.IsDynamic || !ReferencesEngine(assembly))
+                    {
+                        continue;
+                    }
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = Array.FindAll(e.Types, t => t != null);
+                    }
+                    foreach (Type t in types)
+                    {
+                        if (type.IsAssignableFrom(t) && CanMake(t))
+                        {
+                            found = t;
+                            count++;
+                        }
+                    }
+                }
+                Type result = count == 1 ? found : null;
+                _concrete[type] = result;
+                return result;
+            }
+        }
+
+        private static bool ReferencesEngine(Assembly assembly)
+        {
+            if (assembly == EngineAssembly)
+            {
+                return true;
+            }
+            foreach (AssemblyName name in assembly.GetReferencedAssemblies())
+            {
+                if (name.Name == EngineAssembly.GetName().Name)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The one object of that game type in the scene (or among the roots being made), or null. Not for prefabs:
+        /// an asset does not point into a scene.
+        /// </summary>
+        private static Component FindSingle(Type type, List<Component> candidates)
+        {
+            if (type.Assembly == EngineAssembly || _prefabs > 0)
+            {
+                return null;
+            }
+            Component single = null;
+            int count = 0;
+            foreach (Object o in World.FindObjects(type, false))
+            {
+                single = (Component)o;
+                count++;
+            }
+            if (candidates != null)
+            {
+                foreach (Component root in candidates)
+                {
+                    foreach (Component c in root.gameObject.GetComponentsInChildren<Component>(true))
+                    {
+                        if (type.IsInstanceOfType(c))
+                        {
+                            single = c;
+                            count++;
+                        }
+                    }
+                }
+            }
+            return count == 1 ? single : null;
+        }
+
+        /// <summary>Fills the component made from the class and the ones added with it ([RequireComponent]).</summary>
+        private static void FillAll(Component component, int level, List<Component> candidates)
+        {
+            foreach (Component c in component.gameObject._components.ToArray())
+            {
+                if (c != component && c.GetType().Assembly != EngineAssembly)
+                {
+                    ApplyData(c);
+                }
+                Fill(c, level, candidates);
+            }
+        }
+
+        /// <summary>Gives each null serialized field a value: the scene's controller or a placeholder child for references, empty strings and collections, new plain serializable objects.</summary>
+        internal static void Fill(Component component, int level, List<Component> candidates)
+        {
+            if (_chain.Count == 0)
+            {
+                _placeholders = 0;
+            }
+            _chain.Add(component);
+            try
+            {
+                FillFields(component, level, candidates);
+            }
+            finally
+            {
+                _chain.RemoveAt(_chain.Count - 1);
+            }
+        }
+
+        /// <summary>The nearest object being filled (the owner chain) of that type: a part's reference back to its whole.</summary>
+        private static Component FromChain(Type type)
+        {
+            for (int i = _chain.Count - 1; i >= 0; i--)
+            {
+                if (type.IsInstanceOfType(_chain[i]))
+                {
+                    return _chain[i];
+                }
+            }
+            return null;
+        }
+
+        private static void FillFields(Component component, int level, List<Component> candidates)
+        {
+            GameObject go = component.gameObject;
+            foreach (FieldInfo f in SerializedFields(component.GetType()))
+            {
+                object value = f.GetValue(component);
+                if (value != null || (_dataNulls.TryGetValue(component, out HashSet<string> nulls) && nulls.Contains(f.Name)))
+                {
+                    continue;
+                }
+                Type ft = f.FieldType;
+                Type prefabType = PrefabTypeFor(f);
+                if (prefabType != null)
+                {
+                    GameObject prefab = BuildPrefab(prefabType);
+                    f.SetValue(component, ft == typeof(GameObject) ? prefab : (object)prefab.GetComponent(ft));
+                }
+                else if (ft == typeof(GameObject))
+                {
+                    f.SetValue(component, Placeholder(go, f.Name));
+                }
+                else if (Concrete(ft) != null)
+                {
+                    Component single = FindSingle(ft, candidates) ?? (ft.Assembly != EngineAssembly ? FromChain(ft) : null);
+                    f.SetValue(component, single ?? PlaceholderComponent(go, f.Name, Concrete(ft), level, candidates));
+                }
+                else
+                {
+                    object plain = NewPlain(ft, 0);
+                    if (plain != null)
+                    {
+                        f.SetValue(component, plain);
+                    }
+                }
+            }
+        }
+
+        /// <summary>The value the engine gives a serialized plain field: "" for strings, empty arrays and lists, new [Serializable] objects.</summary>
+        private static object NewPlain(Type ft, int depth)
+        {
+            if (ft == typeof(string))
+            {
+                return "";
+            }
+            if (ft.IsArray)
+            {
+                return Array.CreateInstance(ft.GetElementType(), 0);
+            }
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(ft);
+            }
+            if (ft.Assembly == EngineAssembly && ft.IsClass && !ft.IsAbstract && !typeof(Component).IsAssignableFrom(ft)
+                && ft != typeof(GameObject) && ft.GetConstructor(Type.EmptyTypes) != null)
+            {
+                // an engine asset or value the inspector always holds: AnimationCurve, AudioClip, Font, Material...
+                return Activator.CreateInstance(ft);
+            }
+            if (depth < 3 && ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)
+                && !typeof(Delegate).IsAssignableFrom(ft) && ft.Namespace?.StartsWith("System", StringComparison.Ordinal) != true
+                && ft.GetConstructor(Type.EmptyTypes) != null)
+            {
+                object o = Activator.CreateInstance(ft);
+                foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (IsSerialized(f) && f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
+                    {
+                        object inner = NewPlain(f.FieldType, depth + 1);
+                        if (inner != null)
+                        {
+                            f.SetValue(o, inner);
+                        }
+                    }
+                }
+                return o;
+            }
+            return null;
+        }
+
+        // ---- inspector values from data files: <ResourcesPath>/Inspector/<ClassName>.json ----
+
+        /// <summary>
+        /// Sets the fields named in Inspector/&lt;ClassName&gt;.json. Plain values are read as JSON of the field's type.
+        /// For references: "prefab:ClassName" is a prefab made from that class, "new:ClassName" a child made from that class,
+        /// another string a placeholder child of that
+        /// name, an object {"name": ..., "field": value, ...} a child with its own values; a list of these (or a count)
+        /// fills an array or list of references.
+        /// </summary>
+        internal static void ApplyData(Component component)
+        {
+            string file = Path.Combine(EngineHost.ResourcesPath, "Inspector", component.GetType().Name + ".json");
+            if (!File.Exists(file))
+            {
+                return;
+            }
+            using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            List<FieldInfo> fields = SerializedFields(component.GetType());
+            foreach (JsonProperty p in doc.RootElement.EnumerateObject())
+            {
+                FieldInfo f = fields.Find(x => x.Name == p.Name) ?? fields.Find(x => string.Equals(x.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+                if (f == null)
+                {
+                    Console.Error.WriteLine("[engine] " + file + ": no serialized field '" + p.Name + "'");
+                    continue;
+                }
+                f.SetValue(component, ReadValue(component.gameObject, f.Name, f.FieldType, p.Value));
+                if (p.Value.ValueKind == JsonValueKind.Null)
+                {
+                    _dataNulls.GetOrCreateValue(component).Add(f.Name);
+                }
+            }
+        }
+
+        private static bool IsReference(Type t)
+        {
+            return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+        }
+
+        private static object ReadValue(GameObject owner, string fieldName, Type type, JsonElement value)
+        {
+            if (IsReference(type))
+            {
+                return ReadReference(owner, fieldName, type, value);
+            }
+            Type element = type.IsArray ? type.GetElementType()
+                : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element != null && IsReference(element))
+            {
+                List<object> items = new List<object>();
+                if (value.ValueKind == JsonValueKind.Number)
+                {
+                    for (int i = 0; i < value.GetInt32(); i++)
+                    {
+                        items.Add(ReadReference(owner, fieldName + "_" + i, element, default(JsonElement)));
+                    }
+                }
+                else
+                {
+                    foreach (JsonElement item in value.EnumerateArray())
+                    {
+                        items.Add(ReadReference(owner, fieldName + "_" + items.Count, element, item));
+                    }
+                }
+                IList list = type.IsArray ? Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (type.IsArray)
+                    {
+                        list[i] = items[i];
+                    }
+                    else
+                    {
+                        list.Add(items[i]);
+                    }
+                }
+                return list;
+            }
+            return value.Deserialize(type, DataOptions);
+        }
+
+        private static object ReadReference(GameObject owner, string fieldName, Type type, JsonElement value)
+        {
+            if (value.ValueKind == JsonValueKind.Null)
+            {
+                return null;
+            }
+            if (value.ValueKind == JsonValueKind.Object && type != typeof(GameObject) && Concrete(type) != null)
+            {
+                // {"name": "Child", "field": value, ...}: one object's own values, e.g. which variant a button is for.
+                GameObject child = Placeholder(owner, value.TryGetProperty("name", out JsonElement name) ? name.GetString() : fieldName);
+                Component made = child.AddComponent(Concrete(type));
+                ApplyData(made);
+                List<FieldInfo> fields = SerializedFields(made.GetType());
+                foreach (JsonProperty p in value.EnumerateObject())
+                {
+                    FieldInfo f = fields.Find(x => x.Name == p.Name);
+                    if (f != null)
+                    {
+                        f.SetValue(made, ReadValue(child, f.Name, f.FieldType, p.Value));
+                    }
+                }
+                Fill(made, FillDepth, null);
+                return made;
+            }
+            string text = value.ValueKind == JsonValueKind.String ? value.GetString() : fieldName;
+            GameObject go;
+            if (text.StartsWith("prefab:", StringComparison.Ordinal))
+            {
+                Type prefabType = FindComponentType(text.Substring(7));
+                if (prefabType == null)
+                {
+                    Console.Error.WriteLine("[engine] no component class '" + text.Substring(7) + "' for a prefab");
+                    return null;
+                }
+                if (_building.Contains(prefabType))
+                {
+                    return null;
+                }
+                go = BuildPrefab(prefabType);
+            }
+            else if (text.StartsWith("new:", StringComparison.Ordinal))
+            {
+                // "new:ClassName": a child (named after the field) made from that class, e.g. a button carrying its controller.
+                go = Placeholder(owner, fieldName);
+                Type madeType = FindComponentType(text.Substring(4));
+                if (madeType != null)
+                {
+                    Component made = go.AddComponent(madeType);
+                    ApplyData(made);
+                    Fill(made, FillDepth, null);
+                }
+            }
+            else
+            {
+                go = Placeholder(owner, text);
+                if (type != typeof(GameObject) && type != typeof(Transform) && Concrete(type) != null)
+                {
+                    Component c = go.AddComponent(Concrete(type));
+                    ApplyData(c);
+                    Fill(c, FillDepth, null);
+                }
+            }
+            if (type == typeof(GameObject))
+            {
+                return go;
+            }
+            return go.GetComponent(type);
+        }
+    }
+}

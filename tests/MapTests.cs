@@ -1,0 +1,385 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Assets.MyScripts.Controllers;
+using Assets.MyScripts.Controllers.AppUpdateWindow;
+using Assets.MyScripts.Controllers.Indicator;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The map (J09) and what hangs on it: lives and coins panels (J22), bonus levels and treasure (J08),
+/// sea friends (J30), the special season (J31), season unlock (J40, J46), help from a friend (J41),
+/// patch-note gift (J42), support mail (J33), update prompt (J34) and free coins by video (J37).
+/// </summary>
+public class MapTests
+{
+    private static readonly string Prefs = Path.Combine(Path.GetTempPath(), "map-tests.prefs");
+
+    /// <summary>A new install: the program booted into the menu (the statics a new run starts with, too).</summary>
+    private static AppController Boot()
+    {
+        EngineHost.PrefsPath = Prefs;
+        File.Delete(Prefs);
+        EngineHost.Reset();
+        UserDataHolder.PreviousSeason = -1;
+        UserDataHolder.PreviousMapPosition = Vector3.zero;
+        MapGUIController.DailyBonusWindowShowed = false;
+        Program.Boot();
+        return AppController.GetInstance();
+    }
+
+    private static void Click(string path)
+    {
+        GameObject target = EngineHost.Find(path);
+        Assert.True(target != null && target.activeInHierarchy, "no active object at " + path);
+        EngineHost.Click(target);
+        EngineHost.RunFor(1f);
+    }
+
+    private static void Load(string scene)
+    {
+        AppController.GetInstance().LoadSceneAsync(scene);
+        EngineHost.RunFor(3f);
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>Wins the levels of season 0 up to the given count with the given stars, as the field reports them.</summary>
+    private static void WinLevels(int count, int stars)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Normal, Season = 0, LevelNumber = i, Points = 1000, Stars = stars });
+        }
+    }
+
+    private static PlayButtonController Button(MapGUIController map, int index)
+    {
+        return map.Buttons[index].GetComponent<PlayButtonController>();
+    }
+
+    private static string Text(string path)
+    {
+        return EngineHost.Find(path).GetComponent<TextMeshController>().Text;
+    }
+
+    private static string Printed(Action action)
+    {
+        TextWriter output = Console.Out;
+        TextWriter error = Console.Error;
+        StringWriter captured = new StringWriter();
+        Console.SetOut(captured);
+        Console.SetError(captured);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(output);
+            Console.SetError(error);
+        }
+        return captured.ToString();
+    }
+
+    private static T OpenWindow<T>(WindowType type) where T : BaseWindow
+    {
+        T window = AppController.GetInstance().WindowsController.ShowWindow<T>(type);
+        EngineHost.RunFor(0.2f);
+        return window;
+    }
+
+    /// <summary>A window no window type names, made from its class and handed the windows controller.</summary>
+    private static T MakeWindow<T>() where T : BaseWindow
+    {
+        T window = EngineHost.CreateFromClass(typeof(T)).GetComponent<T>();
+        window.SetController(AppController.GetInstance().WindowsController);
+        EngineHost.RunFor(0.2f);
+        return window;
+    }
+
+    [Fact]
+    public void J09_PlayInTheMenuOpensTheMap_AtTheOpenLevel_AndBackGoesToTheMenu()
+    {
+        AppController app = Boot();
+
+        Click("MenuGUIController/PlayButton");
+        EngineHost.RunFor(2f);
+
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        MapGUIController map = UnityEngine.Object.FindObjectOfType<MapGUIController>();
+        Assert.Equal(40, map.Buttons.Length);
+        Assert.True(Button(map, 0).GetActiveState());
+        Assert.False(Button(map, 1).GetActiveState());
+        Assert.Equal(Button(map, 0).transform.position - new Vector3(0, 0, 5), map.MermaidIndicator.transform.position);
+
+        Click("MapGUIController/Buttons_1");
+        Assert.Equal(0, app.WindowsController.GetWindowsCount());
+        Click("MapGUIController/Buttons_0");
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.LevelStart));
+
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(0, app.WindowsController.GetWindowsCount());
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFor(3f);
+        Assert.Equal("menu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J09_SavedProgressOpensItsLevels_AndTheNextSeasonStaysBlockedUntilLevel40IsPassed()
+    {
+        AppController app = Boot();
+        WinLevels(5, 2);
+        Load("map");
+        MapGUIController map = UnityEngine.Object.FindObjectOfType<MapGUIController>();
+
+        Assert.True(Button(map, 5).GetActiveState());
+        Assert.False(Button(map, 6).GetActiveState());
+        Assert.Equal("10", map.ConchesText.text);
+
+        EngineHost.Click(map.SeasonIncreaseButton.gameObject);
+        EngineHost.RunFor(0.5f);
+
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.BlockSeason));
+        Assert.Equal(0, Button(map, 0).GetSeasonNumber());
+    }
+
+    [Fact]
+    public void J22_LivesAndCoinsPanelsFollowTheCounts()
+    {
+        Boot();
+        Load("map");
+
+        Assert.Equal("5", Text("PanelsController/_livesPanel/LivesCount"));
+        Assert.Equal("500", Text("PanelsController/_coinsPanel/CoinsText"));
+
+        LivesController.Instance.DecreaseLives();
+        UserDataHolder.GiveAdReward();
+        EngineHost.RunFor(1f);
+
+        Assert.Equal("4", Text("PanelsController/_livesPanel/LivesCount"));
+        Assert.True(EngineHost.Find("PanelsController/_livesPanel/Timer").activeSelf);
+        Assert.Equal("550", Text("PanelsController/_coinsPanel/CoinsText"));
+    }
+
+    [Fact]
+    public void J08_BonusLevelNeeds20ConchesPerStep_ThenStartsAtOnce_AndItsFirstWinPaysTheTreasure()
+    {
+        AppController app = Boot();
+        WinLevels(6, 3);
+        Load("map");
+
+        Click("MapGUIController/BonusButtons_0");
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.Info));
+
+        WinLevels(7, 3);
+        Load("map");
+        Click("MapGUIController/BonusButtons_0");
+        EngineHost.RunFor(2f);
+        Assert.Equal("game", SceneManager.GetActiveScene().name);
+        Assert.Equal(LevelType.Bonus, app.currentLevelVersion);
+
+        int coins = UserDataHolder.GetCoins();
+        EndBattleResult result = UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Bonus, Season = 0, LevelNumber = 0, Points = 500, Stars = 3 });
+        Assert.True(result.Treasure);
+        Assert.Equal(coins + 100, UserDataHolder.GetCoins());
+        Assert.False(UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Bonus, Season = 0, LevelNumber = 0, Points = 600, Stars = 3 }).Treasure);
+    }
+
+    [Fact]
+    public void J08_TreasureWindowTakesWithoutSharing_WhenNotSignedIn()
+    {
+        AppController app = Boot();
+        TreasureWindow window = OpenWindow<TreasureWindow>(WindowType.Treasure);
+        window.Initalize(new System.Collections.Generic.List<RewardNodeItem>(UserDataHolder.GetBonusLevelReward(1)));
+
+        Click(window.name + "/_takeButton");
+
+        Assert.Equal(0, app.WindowsController.GetWindowsCount());
+    }
+
+    [Fact]
+    public void J30_SeaFriendsShowOpenedSeasons_AndASeasonButtonOpensTheMapThere()
+    {
+        Boot();
+        UserDataHolder.OpenSeason(1);
+        Load("seafriends");
+
+        Assert.True(EngineHost.Find("SavedFishesController/_buttons_1").activeSelf);
+        Assert.Equal("0/120", Text("SavedFishesController/_buttons_1/_seashellText"));
+
+        Click("SavedFishesController/_buttons_1/_button");
+        EngineHost.RunFor(3f);
+
+        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Button(UnityEngine.Object.FindObjectOfType<MapGUIController>(), 0).GetSeasonNumber());
+    }
+
+    [Fact]
+    public void J31_MotivationWindowSendsToTheSpecialSeason_WhichKeepsItsOwnBestScores()
+    {
+        AppController app = Boot();
+        Load("map");
+
+        MotivationWindowSpecial window = OpenWindow<MotivationWindowSpecial>(WindowType.MotivationWindowSpecial);
+        Click(window.name + "/_playButton");
+        EngineHost.RunFor(2f);
+        Assert.Equal("special_season", SceneManager.GetActiveScene().name);
+        Assert.Equal(SpecialSeasonMode.Lily2016, app.SpecialMode);
+
+        SpecialSeasonUserDataHolder.StartBattle();
+        SpecialSeasonUserDataHolder.EndBattle(new LevelEndData { IsWin = true, LevelNumber = 0, Points = 900, Stars = 2 });
+        SpecialSeasonUserDataHolder.EndBattle(new LevelEndData { IsWin = true, LevelNumber = 0, Points = 400, Stars = 1 });
+
+        Assert.Equal(900, SpecialSeasonUserDataHolder.GetScoreForLevel(0));
+        Assert.Equal(2, SpecialSeasonUserDataHolder.GetStarsForLevel(0));
+        Assert.Equal(1, SpecialSeasonUserDataHolder.GetOpenedLevel());
+        Assert.InRange(app.SpecialSeasonChecker.GetToEndTimer(SpecialSeasonMode.Lily2016), 3 * 24 * 3600 - 60, 3 * 24 * 3600);
+    }
+
+    [Fact]
+    public void J31_SpecialSeasonStartsOverWhenItsTimeRunsOut()
+    {
+        AppController app = Boot();
+        SpecialSeasonUserDataHolder.EndBattle(new LevelEndData { IsWin = true, LevelNumber = 0, Points = 900, Stars = 2 });
+        PlayerPrefs.SetString("special_season_user_data", PlayerPrefs.GetString("special_season_user_data")
+            .Replace("\"start_time\":\"\"", "\"start_time\":\"" + DateTime.Now.AddDays(-4).ToString(Constants.TIME_PATTERN) + "\""));
+
+        app.SpecialSeasonChecker.RefreshSpecialSeason(SpecialSeasonMode.Lily2016);
+
+        Assert.Equal(0, SpecialSeasonUserDataHolder.GetScoreForLevel(0));
+    }
+
+    [Fact]
+    public void J40_J46_FirstSeasonOpensFree_AnotherCosts750_AndWithoutCoinsTheBankOpens()
+    {
+        Boot();
+        Load("map");
+
+        OpenSeasonWindow free = MakeWindow<OpenSeasonWindow>();
+        WindowsTest.OpenSeasonWindowTest test = EngineHost.CreateFromClass(typeof(WindowsTest.OpenSeasonWindowTest)).GetComponent<WindowsTest.OpenSeasonWindowTest>();
+        typeof(WindowsTest.OpenSeasonWindowTest).GetField("_season", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(test, 1);
+        test.RunTest(free);
+        EngineHost.Click(free.ActionButton.gameObject);
+        EngineHost.RunFor(0.5f);
+        Assert.True(UserDataHolder.IsSeasonOpened(1));
+        Assert.Equal(500, UserDataHolder.GetCoins());
+
+        OpenSeasonWindow paid = MakeWindow<OpenSeasonWindow>();
+        paid.Init(2);
+        EngineHost.Click(paid.ActionButton.gameObject);
+        EngineHost.RunFor(0.5f);
+        Assert.False(UserDataHolder.IsSeasonOpened(2));
+        Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.Bank));
+        Click(FindWindow("BankWindow") + "/_closeButton");
+        Assert.True(paid.IsBankWasOpened);
+
+        UserDataHolder.GiveAdRewardFromDailyBonusWindow(250);
+        OpenSeasonWindow bought = MakeWindow<OpenSeasonWindow>();
+        bought.Init(2);
+        EngineHost.Click(bought.ActionButton.gameObject);
+        EngineHost.RunFor(0.5f);
+        Assert.True(UserDataHolder.IsSeasonOpened(2));
+        Assert.Equal(0, UserDataHolder.GetCoins());
+    }
+
+    [Fact]
+    public void J41_HelpFromAFriendClosesWhenNoFriendHasPassedTheSeason()
+    {
+        Boot();
+        HelpFromFriendWindow window = MakeWindow<HelpFromFriendWindow>();
+
+        window.Init(0);
+        EngineHost.RunFor(0.2f);
+
+        Assert.True(window == null);
+    }
+
+    [Fact]
+    public void J42_PatchNoteGiftOf700CoinsWaitsPastSeason2_AndIsTakenOnce()
+    {
+        AppController app = Boot();
+        UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Normal, Season = 2, LevelNumber = 0, Points = 1000, Stars = 1 });
+        Load("map");
+
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.PatchNote));
+        Click(FindWindow("PatchNoteWindow") + "/_takeButton");
+        Assert.Equal(1200, UserDataHolder.GetCoins());
+        Assert.False(app.WindowsController.IsWindowActive(WindowType.PatchNote));
+
+        Load("map");
+        Assert.False(app.WindowsController.IsWindowActive(WindowType.PatchNote));
+    }
+
+    [Fact]
+    public void J33_HelpWindowMailsSupportWithTheDeviceData()
+    {
+        Boot();
+        Application.platform = RuntimePlatform.Android;
+        try
+        {
+            HelpWindow window = OpenWindow<HelpWindow>(WindowType.Help);
+            string printed = Printed(() => Click(window.name + "/_sendMailButton"));
+
+            Assert.Contains("android.support@studio.example", printed);
+            Assert.Contains("Version: 1.0", printed);
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+        }
+    }
+
+    [Fact]
+    public void J34_UpdatePromptShowsTheNewVersionOnce_AndItsButtonOpensTheStore()
+    {
+        AppController app = Boot();
+        WinLevels(1, 3);
+        Application.version = "0.9";
+        try
+        {
+            Load("map");
+            Assert.True(app.WindowsController.IsWindowActive(WindowType.AppUpdate));
+
+            string printed = Printed(() => Click(FindWindow("AppUpdateWindow") + "/_updateButton"));
+            Assert.Contains("market://details?id=com.example.mermaid", printed);
+            Assert.False(app.WindowsController.IsWindowActive(WindowType.AppUpdate));
+
+            Load("map");
+            Assert.False(app.WindowsController.IsWindowActive(WindowType.AppUpdate));
+        }
+        finally
+        {
+            Application.version = "1.0";
+        }
+    }
+
+    [Fact]
+    public void J37_FreeCoinsVideoPays50Coins_AndShowsTheReward()
+    {
+        AppController app = Boot();
+        Load("map");
+
+        Click("MapGUIController/FreeCoinsButton");
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.Ad));
+        Click(FindWindow("AdWindowController") + "/_watchButton");
+
+        Assert.Equal(550, UserDataHolder.GetCoins());
+        Assert.False(app.WindowsController.IsWindowActive(WindowType.Ad));
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.Reward));
+    }
+
+    private static string FindWindow(string name)
+    {
+        foreach (GameObject root in EngineHost.Roots)
+        {
+            if (root.name.StartsWith(name, StringComparison.Ordinal) && root.activeInHierarchy)
+            {
+                return root.name;
+            }
+        }
+        return name;
+    }
+}

@@ -1,0 +1,285 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using JsonNodeObject = System.Text.Json.Nodes.JsonObject;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Sign-in (J23), sync with the game server stand-in (J24), the friends' mini-top (J26), invites
+/// (J27), wall posts (J28), and the rules they rest on.
+/// </summary>
+public class SocialTests : IDisposable
+{
+    private const string Secret = "YOUR_SECRET_KEY";
+    private static readonly string Prefs = Path.Combine(Path.GetTempPath(), "social-tests.prefs");
+    private GameServer _server;
+
+    /// <summary>The game server stand-in on a free port, and the game pointed at it.</summary>
+    private GameServer StartServer(string secret = Secret)
+    {
+        _server = new GameServer(0, secret, null, Path.Combine(AppContext.BaseDirectory, "chests.json"));
+        _server.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Url);
+        return _server;
+    }
+
+    public void Dispose()
+    {
+        if (_server != null)
+        {
+            _server.Dispose();
+        }
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+    }
+
+    /// <summary>A fresh start of the program with this save (or none).</summary>
+    private static SocialWorker Boot(string userData = null)
+    {
+        File.Delete(Prefs);
+        EngineHost.PrefsPath = Prefs;
+        EngineHost.Reset();
+        if (userData != null)
+        {
+            PlayerPrefs.SetString("user_data", userData);
+        }
+        Program.Boot();
+        return AppController.GetInstance().SocialWorker;
+    }
+
+    private static void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 600 && !done(); i++)
+        {
+            EngineHost.Frame(0.05f);
+        }
+        Assert.True(done());
+    }
+
+    private static LoginResponse Login(SocialWorker socialWorker, SocialNetworkType network)
+    {
+        LoginResponse result = null;
+        socialWorker.Login(network, response => result = response);
+        RunUntil(() => result != null);
+        return result;
+    }
+
+    private static JsonArray Seasons(string json)
+    {
+        return JsonNode.Parse(json).AsArray();
+    }
+
+    private static GameObject Child(Component owner, string name)
+    {
+        return owner.transform.Find(name).gameObject;
+    }
+
+    [Fact]
+    public void J23_FirstSignIn_GivesTheRewardOnce_ThenSignOut()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+        int coins = UserDataHolder.GetCoins();
+
+        Assert.Equal(10, Login(socialWorker, SocialNetworkType.VK).Code);
+        Assert.True(socialWorker.IsLogined());
+        socialWorker.TryGetAuthReward(false);
+        socialWorker.TryGetAuthReward(false);
+
+        Assert.Equal(coins + 1000, UserDataHolder.GetCoins());
+        Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.Reward));
+
+        bool signedOut = false;
+        socialWorker.Logout(() => signedOut = true);
+        RunUntil(() => signedOut);
+        Assert.False(socialWorker.IsLogined());
+        Assert.Equal(SocialNetworkType.None, socialWorker.GetCurrentType());
+    }
+
+    [Fact]
+    public void J24_Sync_MergesProgressBothWays_WithFriendsOnTheMapAndTheChests()
+    {
+        StartServer();
+        PlayerRecord remote = _server.Store.Get("vk_mobile", "local-1");
+        remote.Merge(Seasons("[{\"levels\":[{\"score\":900,\"stars\":3,\"moves\":4}]}]"));
+        remote.SyncCoins = 2000;
+        _server.Store.Get("vk_mobile", "local-2").Merge(Seasons("[{\"levels\":[{\"score\":100},{\"score\":700,\"stars\":2}]}]"));
+        SocialWorker socialWorker = Boot("{\"coins\":500,\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500,\"stars\":1,\"moves\":9},{\"score\":300,\"stars\":1}]}]}");
+
+        Login(socialWorker, SocialNetworkType.VK);
+
+        Assert.Equal(900, UserDataHolder.GetScoreForLevel(0, 0));
+        Assert.Equal(3, UserDataHolder.GetStarsForLevel(0, 0));
+        Assert.Equal(300, remote.GetLevel(0, 1).score);
+        Assert.Equal(2000, UserDataHolder.GetCoins());
+        FriendProgress friend = Assert.Single(socialWorker.GetFriendsProgress());
+        Assert.Equal("local-2", friend.profile.Uid);
+        Assert.Equal(2, friend.Level);
+        Assert.True(ChestsController.Instance.GetTimeLeft() > TimeSpan.Zero);
+        Assert.NotNull(ChestsController.Instance.GetChestCheckpointData(1));
+
+        bool? synced = null;
+        socialWorker.OnSyncFinished += success => synced = success;
+        socialWorker.StartSyncroinzation();
+        RunUntil(() => synced != null);
+        Assert.True(synced.Value);
+    }
+
+    [Fact]
+    public void J24_ServerStopped_TheSyncFails_AndTheProgressStays()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot("{\"coins\":500,\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500,\"stars\":1}]}]}");
+        Login(socialWorker, SocialNetworkType.VK);
+        _server.Dispose();
+        _server = null;
+
+        bool? synced = null;
+        socialWorker.OnSyncFinished += success => synced = success;
+        socialWorker.StartSyncroinzation();
+        RunUntil(() => synced != null);
+
+        Assert.False(synced.Value);
+        Assert.False(socialWorker.IsSyncStarted());
+        Assert.Equal(500, UserDataHolder.GetScoreForLevel(0, 0));
+    }
+
+    [Fact]
+    public void J26_MiniTop_PlayerFirst_FriendsWithTheirScoresAndCups()
+    {
+        StartServer();
+        _server.Store.Get("vk_mobile", "local-2").Merge(Seasons("[{\"levels\":[{\"score\":700,\"stars\":2}]}]"));
+        SocialWorker socialWorker = Boot("{\"coins\":500,\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500,\"stars\":1}]}]}");
+        Login(socialWorker, SocialNetworkType.VK);
+
+        FriendsLevelScore scores = null;
+        socialWorker.OnFriendScoreRecieved += result => scores = result;
+        socialWorker.GetFriendsScore(0, 0);
+        RunUntil(() => scores != null);
+        Assert.Same(scores, socialWorker.GetCachedFriendsScore(0, 0));
+
+        var panel = EngineHost.CreateFromClass(typeof(LevelWindowSocialPanel)).GetComponent<LevelWindowSocialPanel>();
+        panel.RefreshPanel(LevelWindowSocialMode.Online, scores.Friends, socialWorker.GetCurrentSocialProfile(), 500);
+
+        var rows = panel.GetComponentsInChildren<SocialArea.ScrollableMiniTopItem>();
+        Assert.Equal(2, rows.Length);
+        Assert.Equal("Player", Child(rows[0], "_nameTextMesh_0").GetComponent<TextMeshController>().Text);
+        Assert.Equal("500", Child(rows[0], "_scoreTextMesh_0").GetComponent<TextMeshController>().Text);
+        Assert.Equal("cup_02", Child(rows[0], "_placeSprite_0").GetComponent<tk2dSprite>().spriteName);
+        Assert.Equal("700", Child(rows[1], "_scoreTextMesh_0").GetComponent<TextMeshController>().Text);
+        Assert.Equal("cup_01", Child(rows[1], "_placeSprite_0").GetComponent<tk2dSprite>().spriteName);
+    }
+
+    [Fact]
+    public void J27_Invite_TheSelectedFriendsGetIt_OnOkAWallPostInstead()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+        Login(socialWorker, SocialNetworkType.VK);
+        var select = new SelectFriendData(SelectFriend.WindowMode.Invite, SelectFriendSource.Unknown) { Message = "Come and play" };
+        FriendWindowData data = FriendWindowData.GetDummy(select);
+
+        bool? invited = null;
+        socialWorker.ShowFriendWindow(data, response => invited = response.Code == 10);
+        var window = UnityEngine.Object.FindObjectOfType<SelectFriendWindow>();
+        EngineHost.Click(Child(window, "_sendButton"));
+        RunUntil(() => invited != null);
+
+        Assert.True(invited.Value);
+        Assert.False(data.IsPostWall);
+        Assert.Equal(1, data.Count);
+
+        bool signedOut = false;
+        socialWorker.Logout(() => signedOut = true);
+        RunUntil(() => signedOut);
+        Login(socialWorker, SocialNetworkType.OK);
+        bool? posted = null;
+        socialWorker.ShowFriendWindow(data, response => posted = response.Code == 10);
+        RunUntil(() => posted != null);
+        Assert.True(data.IsPostWall);
+    }
+
+    [Fact]
+    public void J28_WallPost_SignsInFirst_ThenPosts()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+
+        bool? posted = null;
+        socialWorker.OnPostFinished += (success, post) => posted = success;
+        socialWorker.PostWall(new PostWallData("I found a turtle", "link", "picture"));
+        var auth = UnityEngine.Object.FindObjectOfType<AuthWindow>();
+        EngineHost.Click(Child(auth, "_vkButton"));
+        RunUntil(() => posted != null);
+
+        Assert.True(posted.Value);
+        Assert.Equal(SocialNetworkType.VK, socialWorker.GetCurrentType());
+    }
+
+    [Fact]
+    public void J29_VkGroup_JoinsAsAMember_ThenTheButtonOpensIt()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+        Login(socialWorker, SocialNetworkType.VK);
+        var window = EngineHost.CreateFromClass(typeof(VkGroupsWindow)).GetComponent<VkGroupsWindow>();
+        window.SetController(AppController.GetInstance().WindowsController);
+        window.Init();
+        RunUntil(() => window.VkMermaidText.Text == "Вступить");
+
+        EngineHost.Click(window.MermaidButton.gameObject);
+        RunUntil(() => window.VkMermaidText.Text == "Перейти");
+
+        Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.Info));
+        Assert.Equal("Вступить", window.VkGamesText.Text);
+    }
+
+    [Fact]
+    public void FirstSignInReward_TheServerKnowsItWasGiven_OnAnotherDeviceNone()
+    {
+        StartServer();
+        _server.Store.Get("vk_mobile", "local-1").AuthRewardGiven = true;
+        SocialWorker socialWorker = Boot();
+        int coins = UserDataHolder.GetCoins();
+
+        Login(socialWorker, SocialNetworkType.VK);
+        socialWorker.TryGetAuthReward(false);
+
+        Assert.Equal(coins, UserDataHolder.GetCoins());
+    }
+
+    [Fact]
+    public void WrongSignature_TheServerRefuses_AndTheSignInReportsTheFailedRefresh()
+    {
+        StartServer("another key");
+        SocialWorker socialWorker = Boot();
+
+        Assert.Equal(666, Login(socialWorker, SocialNetworkType.VK).Code);
+        Assert.Null(_server.Store.Find("vk_mobile", "local-1"));
+    }
+
+    [Fact]
+    public void Merge_KeepsTheLargerValues_CapsStars_AndLevel39OpensTheNextSeason()
+    {
+        var levels = new JsonArray();
+        for (int j = 0; j < 40; j++)
+        {
+            levels.Add(new JsonNodeObject { ["score"] = j == 0 ? 500 : j == 39 ? 100 : 0, ["stars"] = j == 0 ? 5 : -1, ["moves"] = -1, ["time"] = -1 });
+        }
+        var reply = new JsonNodeObject { ["success"] = true, ["requestId"] = 1, ["data"] = new JsonNodeObject { ["player"] = new JsonNodeObject { ["seasons"] = new JsonArray(new JsonNodeObject { ["levels"] = levels }) } } };
+        var remote = new ServerDataModel.SocialPlayerData();
+        remote.ReadFromJson(reply.ToJsonString());
+        var local = new UserData();
+        local.Seasons[0].Levels[0].Score = 800;
+        local.Seasons[0].Levels[0].Moves = 5;
+
+        new SyncHelper().ChangeUserProgress(local, remote);
+
+        Assert.Equal(800, local.Seasons[0].Levels[0].Score);
+        Assert.Equal(3, local.Seasons[0].Levels[0].Stars);
+        Assert.Equal(5, local.Seasons[0].Levels[0].Moves);
+        Assert.True(local.Seasons[1].IsOpened);
+        Assert.Equal(-1, remote.data.player.syncCoins);
+    }
+}

@@ -1,0 +1,77 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The start (AppController, the host's boot) and the saved data behind it.
+/// </summary>
+public class StartTests
+{
+    private static void FreshWorld()
+    {
+        string prefs = Path.Combine(Path.GetTempPath(), "start-tests.prefs");
+        File.Delete(prefs);
+        EngineHost.PrefsPath = prefs;
+        EngineHost.Reset();
+    }
+
+    [Fact]
+    public void Boot_ReadsTheSave_BuildsTheFirstScene_AndAChangeSurvivesARestart()
+    {
+        FreshWorld();
+        Program.Boot();
+
+        AppController app = AppController.GetInstance();
+        Assert.NotNull(app.WindowsController);
+        Assert.Equal("menu", SceneManager.GetActiveScene().name);
+        Assert.Equal(500, UserDataHolder.GetCoins());
+
+        UserDataHolder.OnSucessLoginedFirstTime();
+        app.currentLevelVersion = LevelType.Normal;
+        app.StartBattle();
+        EngineHost.RunFor(1f);
+        Assert.Equal("game", SceneManager.GetActiveScene().name);
+
+        EngineHost.Reset();
+        Program.Boot();
+
+        Assert.NotSame(app, AppController.GetInstance());
+        Assert.Equal(1500, UserDataHolder.GetCoins());
+        Assert.Equal(Constants.MAX_LIVES - 1, LivesController.Instance.GetLivesCount());
+        Assert.InRange(LivesController.Instance.GetTimer(), Constants.LIVE_RESTORE_TIME - 5, Constants.LIVE_RESTORE_TIME);
+    }
+
+    [Fact]
+    public void SavedData_RoundTripsThroughPlayerPrefs()
+    {
+        FreshWorld();
+        UserDataHolder.LoadUserData();
+        UserDataHolder.ReportSelectionTutorialCompleted();
+        UserDataHolder.OpenSeason(3);
+        UserDataHolder.UseBonus(BonusTypes.Hoop);
+
+        EngineHost.Reset();
+        UserDataHolder.LoadUserData();
+
+        Assert.True(UserDataHolder.IsSelectionTutorialComplete());
+        Assert.True(UserDataHolder.IsSeasonOpened(3));
+        Assert.False(UserDataHolder.IsSeasonOpened(4));
+        Assert.Equal(Constants.DEFAULT_HOOP_AMOUNT - 1, UserDataHolder.GetBonus(BonusTypes.Hoop));
+    }
+
+    [Fact]
+    public void MissingKeys_InTheSave_GiveTheDefaults()
+    {
+        FreshWorld();
+        PlayerPrefs.SetString("user_data", "{\"coins\":-20,\"seasons\":[{\"is_opened\":true}]}");
+
+        UserDataHolder.LoadUserData();
+        UserDataHolder.LoadOptions();
+
+        Assert.Equal(0, UserDataHolder.GetCoins());
+        Assert.Equal(1, UserDataHolder.GetScratchTickets());
+        Assert.Equal(0, UserDataHolder.GetStarsForLevel(0, 0));
+        Assert.True(UserDataHolder.Options.Sound);
+    }
+}
