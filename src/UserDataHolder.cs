@@ -953,6 +953,7 @@ public class UserDataHolder
 	{
 		LivesController.Instance.IncreaseLives(5);
 		_userData.Coins -= 300;
+		WriteUserData();
 		FireOnCoinsChangedEvent();
 	}
 

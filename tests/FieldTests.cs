@@ -281,22 +281,34 @@ public class FieldTests
         Assert.False(Tasks().GetIsLooseState());
     }
 
-    /// <summary>J05: the level-start window's play button takes a life and opens the field of that level.</summary>
+    /// <summary>
+    /// J05: the level-start window of a passed level offers its variants; the jar variant chosen,
+    /// play takes a life and opens that variant's field.
+    /// </summary>
     [Fact]
-    public void LevelStartWindow_PlayOpensTheField()
+    public void LevelStartWindow_ChosenVariantIsPlayed()
     {
-        AppController app = Boot();
+        File.Delete(Prefs);
+        EngineHost.PrefsPath = Prefs;
+        EngineHost.ResourcesPath = null;
+        EngineHost.Reset();
+        PlayerPrefs.SetString("user_data", "{\"coins\":500,\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":9000,\"stars\":3}]}]}");
+        Program.Boot();
+        AppController app = AppController.GetInstance();
         app.currentSeason = 0;
-        app.currentLevel = 3;
+        app.currentLevel = 0;
         int lives = LivesController.Instance.GetLivesCount();
         LevelStartWindow window = app.WindowsController.ShowWindow<LevelStartWindow>(WindowType.LevelStart);
         EngineHost.RunFor(0.5f);
 
+        EngineHost.Click(EngineHost.Find(window.name + "/_levelTypePanel/Jar/_button"));
+        Assert.Equal(LevelType.Jar, app.currentLevelVersion);
         EngineHost.Click(window.PlayButton.gameObject);
         RunUntil(() => Field() != null);
+        EngineHost.RunFor(0.5f);
 
         Assert.Equal(lives - 1, LivesController.Instance.GetLivesCount());
-        Assert.Equal(3, app.currentLevel);
+        Assert.True(Tasks().GetCurrentTask().HasTaskItem(TaskType.jar));
     }
 
     /// <summary>J06: a won level is stored with its seashells, and the win window's next button leads to the map.</summary>
@@ -428,6 +440,26 @@ public class FieldTests
 
         Assert.NotSame(corner, At(7, 0));
         Assert.True(Tasks().GetCurrentScore() >= 60 * Constants.FISH_POINTS);
+    }
+
+    /// <summary>
+    /// Boots fall with the fish and are collected at the bottom; the last goal done wins the level.
+    /// Two run fish clear the board under them.
+    /// </summary>
+    [Fact]
+    public void Boots_CollectedAtTheBottomWinTheLevel()
+    {
+        Play(2);
+        Assert.Equal(2, Tasks().GetTaskCount(TaskType.boot));
+        At(3, 7).ChangeSuperType(FigureType.SuperLong, false);
+        At(3, 7).CommitSuperLong();
+        At(4, 7).ChangeSuperType(FigureType.SuperLong, false);
+        At(4, 7).CommitSuperLong();
+
+        Swap(3, 7, 4, 7);
+
+        Assert.Equal(0, Tasks().GetTaskCount(TaskType.boot));
+        Assert.True(Tasks().GetIsWinState());
     }
 
     /// <summary>A board with no move is shuffled into one that has a move; the hint then shows it after 5 s.</summary>

@@ -162,6 +162,14 @@ public class MapTests
         Assert.Equal("4", Text("PanelsController/_livesPanel/LivesCount"));
         Assert.True(EngineHost.Find("PanelsController/_livesPanel/Timer").activeSelf);
         Assert.Equal("550", Text("PanelsController/_coinsPanel/CoinsText"));
+
+        for (int i = 0; i < 4; i++)
+        {
+            LivesController.Instance.DecreaseLives();
+        }
+        Click("MapGUIController/Buttons_0");
+        Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.BuyLives));
+        Assert.False(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.LevelStart));
     }
 
     [Fact]
@@ -186,6 +194,26 @@ public class MapTests
         Assert.True(result.Treasure);
         Assert.Equal(coins + 100, UserDataHolder.GetCoins());
         Assert.False(UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Bonus, Season = 0, LevelNumber = 0, Points = 600, Stars = 3 }).Treasure);
+    }
+
+    [Fact]
+    public void J08_AfterABonusWinTheNextButtonGoesToTheFirstUnplayedMode()
+    {
+        AppController app = Boot();
+        WinLevels(1, 3);
+        EndBattleResult result = UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Type = LevelType.Bonus, Season = 0, LevelNumber = 0, Points = 500, Stars = 3 });
+        app.isBonusContext = true;
+        BonusContextWindow window = OpenWindow<BonusContextWindow>(WindowType.BonusContext);
+        LevelWinWindowResult closed = LevelWinWindowResult.Close;
+        window.OnBonusContextWindowClosed += r => closed = r;
+        window.Init(result);
+
+        Assert.Equal("100", window.CoinsRewardText.Text);
+        Click(FindWindow("BonusContextWindow") + "/NextLevelButton/uiItem");
+
+        Assert.Equal(LevelWinWindowResult.AnotherMode, closed);
+        Assert.Equal(LevelType.Jar, app.currentLevelVersion);
+        Assert.Equal(0, app.currentLevel);
     }
 
     [Fact]
@@ -218,16 +246,37 @@ public class MapTests
     }
 
     [Fact]
-    public void J31_MotivationWindowSendsToTheSpecialSeason_WhichKeepsItsOwnBestScores()
+    public void J31_OnResumeTheMapInvitesToTheSpecialSeason_WhoseLevelsOpenOneByOne()
     {
         AppController app = Boot();
         Load("map");
+        MapGUIController.DailyBonusWindowShowed = true;
 
-        MotivationWindowSpecial window = OpenWindow<MotivationWindowSpecial>(WindowType.MotivationWindowSpecial);
-        Click(window.name + "/_playButton");
+        EngineHost.Pause(true);
+        EngineHost.Pause(false);
+        EngineHost.RunFor(0.5f);
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.MotivationWindowSpecial));
+        Assert.False(SpecialSeasonUserDataHolder.IsCanShowMotivationWindow());
+
+        Click(FindWindow("MotivationWindowSpecial") + "/_playButton");
         EngineHost.RunFor(2f);
         Assert.Equal("special_season", SceneManager.GetActiveScene().name);
         Assert.Equal(SpecialSeasonMode.Lily2016, app.SpecialMode);
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.EnterSpecial));
+        Click(FindWindow("EnterWindowSpecial") + "/_closeButton");
+        Assert.True(SpecialSeasonUserDataHolder.IsEnterWindowClosed());
+
+        Click("SpecialSeasonMapController/Buttons_1");
+        Assert.Equal(0, app.WindowsController.GetWindowsCount());
+        Click("SpecialSeasonMapController/Buttons_0");
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.LevelStartSpecial));
+        Assert.Equal(0, app.currentLevel);
+    }
+
+    [Fact]
+    public void J31_SpecialSeasonKeepsItsOwnBestScores_AndItsTimerRunsFromTheFirstLevel()
+    {
+        AppController app = Boot();
 
         SpecialSeasonUserDataHolder.StartBattle();
         SpecialSeasonUserDataHolder.EndBattle(new LevelEndData { IsWin = true, LevelNumber = 0, Points = 900, Stars = 2 });
@@ -314,14 +363,18 @@ public class MapTests
     }
 
     [Fact]
-    public void J33_HelpWindowMailsSupportWithTheDeviceData()
+    public void J33_SettingsHelpMailsSupportWithTheDeviceData()
     {
-        Boot();
+        AppController app = Boot();
+        Load("map");
         Application.platform = RuntimePlatform.Android;
         try
         {
-            HelpWindow window = OpenWindow<HelpWindow>(WindowType.Help);
-            string printed = Printed(() => Click(window.name + "/_sendMailButton"));
+            Click("MapGUIController/SettingsButton");
+            Click(FindWindow("SettingsWindow") + "/_helpButton");
+            Assert.True(app.WindowsController.IsWindowActive(WindowType.Help));
+
+            string printed = Printed(() => Click(FindWindow("HelpWindow") + "/_sendMailButton"));
 
             Assert.Contains("android.support@studio.example", printed);
             Assert.Contains("Version: 1.0", printed);

@@ -18,8 +18,9 @@ using Xunit;
 /// </summary>
 public class ShopTests : IDisposable
 {
-    private static readonly string Prefs = Path.Combine(Path.GetTempPath(), "shop-tests.prefs");
-    private static readonly string DataCopy = Path.Combine(Path.GetTempPath(), "shop-tests-resources");
+    /// <summary>Per process, as several test runs may share the machine.</summary>
+    private static readonly string Prefs = Path.Combine(Path.GetTempPath(), "shop-tests-" + Environment.ProcessId + ".prefs");
+    private static readonly string DataCopy = Path.Combine(Path.GetTempPath(), "shop-tests-resources-" + Environment.ProcessId);
 
     /// <summary>Season 0 with levels 0 to 9 passed: the offers' checkpoint.</summary>
     private const string LevelNinePassed =
@@ -28,10 +29,25 @@ public class ShopTests : IDisposable
         "{\"score\":100},{\"score\":100},{\"score\":100},{\"score\":100},{\"score\":100}]}]}";
 
     private readonly RuntimePlatform _platform = Application.platform;
+    private readonly List<OnePF.Purchase> _paid = new List<OnePF.Purchase>();
 
-    /// <summary>Other tests get the game's own data and platform back.</summary>
+    public ShopTests()
+    {
+        OnePF.OpenIABEventManager.purchaseSucceededEvent += _paid.Add;
+    }
+
+    /// <summary>
+    /// Other tests get the game's own data and platform back, and a store without the purchases
+    /// that this test paid (the refused ones stay owned until they are used up).
+    /// </summary>
     public void Dispose()
     {
+        OnePF.OpenIABEventManager.purchaseSucceededEvent -= _paid.Add;
+        foreach (OnePF.Purchase purchase in _paid)
+        {
+            OnePF.OpenIAB.consumeProduct(purchase);
+        }
+        EngineHost.Frame(0.05f);
         EngineHost.ResourcesPath = null;
         Application.platform = _platform;
     }
@@ -498,7 +514,7 @@ public class ShopTests : IDisposable
     [Fact]
     public void PriceLookup_DefaultPriceUntilTheStoreAnswers_ThenTheStorePrice()
     {
-        string catalogue = Path.Combine(Path.GetTempPath(), "shop-tests-catalogue.json");
+        string catalogue = Path.Combine(Path.GetTempPath(), "shop-tests-catalogue-" + Environment.ProcessId + ".json");
         File.WriteAllText(catalogue, "{\"items\":[{\"id\":\"sku.coins1\",\"type\":\"Coins1\",\"default_price\":\"1,49 EUR\"," +
                                      "\"default_price_value\":\"1.49\",\"default_currency_code\":\"EUR\"}]}");
         Environment.SetEnvironmentVariable(OnePF.OpenIAB.CatalogueVariable, catalogue);

@@ -104,6 +104,7 @@ public class SocialTests : IDisposable
         PlayerRecord remote = _server.Store.Get("vk_mobile", "local-1");
         remote.Merge(Seasons("[{\"levels\":[{\"score\":900,\"stars\":3,\"moves\":4}]}]"));
         remote.SyncCoins = 2000;
+        remote.UnlimitedMinutes = 30;
         _server.Store.Get("vk_mobile", "local-2").Merge(Seasons("[{\"levels\":[{\"score\":100},{\"score\":700,\"stars\":2}]}]"));
         SocialWorker socialWorker = Boot("{\"coins\":500,\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500,\"stars\":1,\"moves\":9},{\"score\":300,\"stars\":1}]}]}");
 
@@ -113,11 +114,18 @@ public class SocialTests : IDisposable
         Assert.Equal(3, UserDataHolder.GetStarsForLevel(0, 0));
         Assert.Equal(300, remote.GetLevel(0, 1).score);
         Assert.Equal(2000, UserDataHolder.GetCoins());
+        Assert.True(LivesController.Instance.IsUnlimitedLives());
         FriendProgress friend = Assert.Single(socialWorker.GetFriendsProgress());
         Assert.Equal("local-2", friend.profile.Uid);
         Assert.Equal(2, friend.Level);
         Assert.True(ChestsController.Instance.GetTimeLeft() > TimeSpan.Zero);
         Assert.NotNull(ChestsController.Instance.GetChestCheckpointData(1));
+
+        AppController.GetInstance().LoadSceneAsync("map");
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<ScrollableFriendPanel>() != null);
+        EngineHost.Frame(0.05f);
+        var friendRow = UnityEngine.Object.FindObjectOfType<ScrollableFriendPanel>().GetComponentInChildren<ScrollableAreaNamedPersonItem>();
+        Assert.Equal("Anna", Child(friendRow, "_nameTextMesh_0").GetComponent<TextMeshController>().Text);
 
         bool? synced = null;
         socialWorker.OnSyncFinished += success => synced = success;
@@ -153,14 +161,13 @@ public class SocialTests : IDisposable
         SocialWorker socialWorker = Boot("{\"coins\":500,\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500,\"stars\":1}]}]}");
         Login(socialWorker, SocialNetworkType.VK);
 
-        FriendsLevelScore scores = null;
-        socialWorker.OnFriendScoreRecieved += result => scores = result;
-        socialWorker.GetFriendsScore(0, 0);
-        RunUntil(() => scores != null);
-        Assert.Same(scores, socialWorker.GetCachedFriendsScore(0, 0));
-
-        var panel = EngineHost.CreateFromClass(typeof(LevelWindowSocialPanel)).GetComponent<LevelWindowSocialPanel>();
-        panel.RefreshPanel(LevelWindowSocialMode.Online, scores.Friends, socialWorker.GetCurrentSocialProfile(), 500);
+        AppController app = AppController.GetInstance();
+        app.currentSeason = 0;
+        app.currentLevel = 0;
+        var window = app.WindowsController.ShowWindow(WindowType.LevelStart);
+        var panel = window.GetComponentInChildren<LevelWindowSocialPanel>();
+        RunUntil(() => socialWorker.GetCachedFriendsScore(0, 0) != null);
+        EngineHost.Frame(0.05f);
 
         var rows = panel.GetComponentsInChildren<SocialArea.ScrollableMiniTopItem>();
         Assert.Equal(2, rows.Length);

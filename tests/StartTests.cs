@@ -43,6 +43,28 @@ public class StartTests
     }
 
     [Fact]
+    public void NoLivesLeft_TheMapOffersLives_BoughtForCoins()
+    {
+        FreshWorld();
+        Program.Boot();
+        for (int i = 0; i < Constants.MAX_LIVES; i++)
+        {
+            LivesController.Instance.DecreaseLives();
+        }
+        Program.Execute("click MenuGUIController/PlayButton");
+        Program.Execute("click MapGUIController/Buttons_0");
+        Assert.True(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.BuyLives));
+
+        Program.Execute("click BuyLivesWindow(Clone)/_buyButton");
+
+        Assert.False(AppController.GetInstance().WindowsController.IsWindowActive(WindowType.BuyLives));
+        Assert.Equal(Constants.MAX_LIVES, LivesController.Instance.GetLivesCount());
+        EngineHost.Reset();
+        UserDataHolder.LoadUserData();
+        Assert.Equal(Constants.DEFAULT_COINS - Constants.LIVES_PRICE, UserDataHolder.GetCoins());
+    }
+
+    [Fact]
     public void SavedData_RoundTripsThroughPlayerPrefs()
     {
         FreshWorld();

@@ -43,11 +43,6 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
-        public static string persistentDataPath
-        {
-            get { return AppContext.BaseDirectory; }
-        }
-
         public static int loadedLevel
         {
             get { return World.ActiveSceneIndex; }

@@ -212,7 +212,6 @@ namespace UnityEngine
         {
             _placeholders++;
             GameObject child = new GameObject(name, false);
-            child._placeholder = true;
             child.transform.SetParent(parent.transform, false);
             return child;
         }

@@ -13,6 +13,12 @@ namespace UnityEngine
 
         internal static Object Clone(Object original)
         {
+            return Clone(original, null);
+        }
+
+        /// <summary>The copy goes under the parent (keeping its local placement) before it wakes.</summary>
+        internal static Object Clone(Object original, Transform parent)
+        {
             if (original is null || original._destroyed)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -32,7 +38,16 @@ namespace UnityEngine
                 CopyFields(from, to, map);
             }
             root.name = source.name + "(Clone)";
-            World.AddRoot(root);
+            if (parent == null)
+            {
+                World.AddRoot(root);
+            }
+            else
+            {
+                root.transform._parent = parent;
+                parent._children.Add(root.transform);
+                World.SetInScene(root, parent.gameObject._inScene);
+            }
             World.ActivationChanged(root, root.activeInHierarchy);
             return original is GameObject ? root : (Object)map[original];
         }
@@ -41,7 +56,6 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(source.name, false);
             copy._activeSelf = source._activeSelf;
-            copy._placeholder = source._placeholder;
             copy.layer = source.layer;
             copy.tag = source.tag;
             map[source] = copy;

@@ -76,16 +76,9 @@ namespace UnityEngine
             get { return _isDone ? 1f : 0f; }
         }
 
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
-        public event System.Action<AsyncOperation> completed;
-
         internal void Finish()
         {
             _isDone = true;
-            completed?.Invoke(this);
         }
 
         internal static AsyncOperation Completed()

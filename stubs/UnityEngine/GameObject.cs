@@ -14,8 +14,6 @@ namespace UnityEngine
         /// <summary>False for assets (prefabs made by Resources.Load): they get no messages and are not found.</summary>
         internal bool _inScene;
         internal bool _dontDestroy;
-        /// <summary>Made by the stand-in for a serialized reference that no scene file fills.</summary>
-        internal bool _placeholder;
         private readonly Transform _transform;
 
         public GameObject() : this("New Game Object")

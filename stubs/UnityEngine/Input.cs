@@ -92,17 +92,5 @@ namespace UnityEngine
         {
             return _held.Contains(KeyCode.Mouse0 + button);
         }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return _down.Contains(KeyCode.Mouse0 + button);
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return _up.Contains(KeyCode.Mouse0 + button);
-        }
-
-        public static Vector3 mousePosition { get; internal set; }
     }
 }

@@ -73,9 +73,5 @@ namespace UnityEngine
     /// <summary>A data object kept as an asset (loaded with Resources.Load from its data file).</summary>
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject, new()
-        {
-            return new T();
-        }
     }
 }

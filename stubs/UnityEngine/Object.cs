@@ -84,10 +84,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original, Transform parent)
         {
-            Object copy = Cloner.Clone(original);
-            GameObject go = copy as GameObject ?? ((Component)copy).gameObject;
-            go.transform.SetParent(parent, false);
-            return copy;
+            return Cloner.Clone(original, parent);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object

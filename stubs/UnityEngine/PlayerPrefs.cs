@@ -120,12 +120,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            _dirty = true;
-        }
-
         public static void SetInt(string key, int value)
         {
             Set(key, value);

@@ -3,33 +3,19 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
 
         public string name { get; }
-
-        public int buildIndex { get; }
-
-        public bool isLoaded
-        {
-            get { return name == World.ActiveScene; }
-        }
-    }
-
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
     }
 
     public static class SceneManager
     {
         public static Scene GetActiveScene()
         {
-            return new Scene(World.ActiveScene, World.ActiveSceneIndex);
+            return new Scene(World.ActiveScene);
         }
 
         /// <summary>The scene is swapped at the start of the next frame.</summary>

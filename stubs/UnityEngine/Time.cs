@@ -13,16 +13,9 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup { get; private set; }
 
-        public static float timeSinceLevelLoad
-        {
-            get { return time - _levelLoadTime; }
-        }
-
         public static float timeScale { get; set; } = 1f;
 
         public static int frameCount { get; private set; }
-
-        private static float _levelLoadTime;
 
         internal static void Advance(float delta)
         {
@@ -34,11 +27,6 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void LevelLoaded()
-        {
-            _levelLoadTime = time;
-        }
-
         internal static void Reset()
         {
             time = 0f;
@@ -48,7 +36,6 @@ namespace UnityEngine
             realtimeSinceStartup = 0f;
             timeScale = 1f;
             frameCount = 0;
-            _levelLoadTime = 0f;
         }
     }
 }

@@ -290,8 +290,16 @@ namespace UnityEngine
                 }
             }
             EngineHost.RaiseBeforeFrame();
-            RunStarts();
-            foreach (MonoBehaviour b in LiveBehaviours())
+            List<MonoBehaviour> live = LiveBehaviours();
+            foreach (MonoBehaviour b in live)
+            {
+                if (!b._started && b._enabledState && !b._destroyed)
+                {
+                    b._started = true;
+                    Messages.Send(b, "Start");
+                }
+            }
+            foreach (MonoBehaviour b in live)
             {
                 if (b._started && b._enabledState && !b._destroyed)
                 {
@@ -300,7 +308,7 @@ namespace UnityEngine
             }
             RunInvokes();
             RunCoroutines(false);
-            foreach (MonoBehaviour b in LiveBehaviours())
+            foreach (MonoBehaviour b in live)
             {
                 if (b._started && b._enabledState && !b._destroyed && Messages.Has(b, "LateUpdate"))
                 {
@@ -311,18 +319,6 @@ namespace UnityEngine
             RunDestroys();
             PlayerPrefs.Flush();
             Input.EndFrame();
-        }
-
-        private static void RunStarts()
-        {
-            foreach (MonoBehaviour b in LiveBehaviours())
-            {
-                if (!b._started && b._enabledState && !b._destroyed)
-                {
-                    b._started = true;
-                    Messages.Send(b, "Start");
-                }
-            }
         }
 
         // ---- Invoke ----
@@ -668,7 +664,6 @@ namespace UnityEngine
             _pendingDestroy.RemoveAll(o => o._destroyed);
             ActiveScene = name;
             ActiveSceneIndex = SceneOrder.IndexOf(name);
-            Time.LevelLoaded();
             Builder.BuildScene(roots);
         }
 
