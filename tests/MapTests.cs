@@ -15,7 +15,7 @@ using Xunit;
 /// </summary>
 public class MapTests
 {
-    private static readonly string Prefs = Path.Combine(Path.GetTempPath(), "map-tests.prefs");
+    private static readonly string Prefs = Path.Combine(Path.GetTempPath(), "map-tests-" + Environment.ProcessId + ".prefs");
 
     /// <summary>A new install: the program booted into the menu (the statics a new run starts with, too).</summary>
     private static AppController Boot()
@@ -255,7 +255,7 @@ public class MapTests
         EngineHost.Pause(true);
         EngineHost.Pause(false);
         EngineHost.RunFor(0.5f);
-        Assert.True(app.WindowsController.IsWindowActive(WindowType.MotivationWindowSpecial));
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.MotivationWindowSpecial), Roots());
         Assert.False(SpecialSeasonUserDataHolder.IsCanShowMotivationWindow());
 
         Click(FindWindow("MotivationWindowSpecial") + "/_playButton");
@@ -422,6 +422,16 @@ public class MapTests
         Assert.Equal(550, UserDataHolder.GetCoins());
         Assert.False(app.WindowsController.IsWindowActive(WindowType.Ad));
         Assert.True(app.WindowsController.IsWindowActive(WindowType.Reward));
+    }
+
+    private static string Roots()
+    {
+        string names = "";
+        foreach (GameObject root in EngineHost.Roots)
+        {
+            names += root.name + (root.activeInHierarchy ? " " : "(off) ");
+        }
+        return names;
     }
 
     private static string FindWindow(string name)

@@ -10,7 +10,7 @@ public class StartTests
 {
     private static void FreshWorld()
     {
-        string prefs = Path.Combine(Path.GetTempPath(), "start-tests.prefs");
+        string prefs = Path.Combine(Path.GetTempPath(), "start-tests-" + System.Environment.ProcessId + ".prefs");
         File.Delete(prefs);
         EngineHost.PrefsPath = prefs;
         EngineHost.Reset();

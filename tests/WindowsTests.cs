@@ -224,21 +224,4 @@ public class WindowsTests
         Assert.Contains("\"event_id\":\"10.74\"", printed);
         Assert.Contains("\"event_label\":\"appstart\"", printed);
     }
-
-    [Fact]
-    public void Tmp_ActionWindow()
-    {
-        Fresh();
-        Program.Boot();
-        AppController.GetInstance().PaymentController.TryInit();
-        var w = AppController.GetInstance().WindowsController.ShowWindow<ActionWindow>(WindowType.Action);
-        bool called = false;
-        w.Init(PurchaseType.Action3, () => called = true);
-        EngineHost.Frame(0.05f);
-        foreach (var t in w.GetComponentsInChildren<TextMesh>(true)) Console.WriteLine("TXT " + t.gameObject.name + " = " + t.text);
-        EngineHost.Click(w.transform.Find("_buyButton").gameObject);
-        EngineHost.RunFor(1f);
-        Assert.True(called);
-        Assert.Empty(EngineHost.Exceptions);
-    }
 }
