@@ -22,6 +22,7 @@ public class AppController : MonoBehaviour
     [SerializeField] private PaymentController _paymentController;
     [SerializeField] private HappyHourController _happyHourController;
     [SerializeField] private FBAnalyticsController _fbAnalyticsController;
+    // Held so that the lives live with the program; its Awake sets LivesController.Instance.
     [SerializeField] private LivesController _livesController;
     [SerializeField] private OfferWallLoader _offerWallLoader;
     [SerializeField] private GameObject _loadingScreen;

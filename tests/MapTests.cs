@@ -128,7 +128,7 @@ public class MapTests
     }
 
     [Fact]
-    public void J09_SavedProgressOpensItsLevels_AndTheNextSeasonStaysBlockedUntilLevel40IsPassed()
+    public void J09_SavedProgressOpensItsLevels_ThePopupChainReachesTheDailyBonus_AndTheNextSeasonStaysBlocked()
     {
         AppController app = Boot();
         WinLevels(5, 2);
@@ -138,6 +138,7 @@ public class MapTests
         Assert.True(Button(map, 5).GetActiveState());
         Assert.False(Button(map, 6).GetActiveState());
         Assert.Equal("10", map.ConchesText.text);
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.DailyBonus), Roots());
 
         EngineHost.Click(map.SeasonIncreaseButton.gameObject);
         EngineHost.RunFor(0.5f);

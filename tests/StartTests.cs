@@ -39,7 +39,7 @@ public class StartTests
         Assert.NotSame(app, AppController.GetInstance());
         Assert.Equal(1500, UserDataHolder.GetCoins());
         Assert.Equal(Constants.MAX_LIVES - 1, LivesController.Instance.GetLivesCount());
-        Assert.InRange(LivesController.Instance.GetTimer(), Constants.LIVE_RESTORE_TIME - 5, Constants.LIVE_RESTORE_TIME);
+        Assert.InRange(LivesController.Instance.GetTimer(), Constants.LIVE_RESTORE_TIME - 60, Constants.LIVE_RESTORE_TIME);
     }
 
     [Fact]

@@ -62,6 +62,7 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Writes the file whole (a new file moved over the old one, so that a reader never sees half of it).</summary>
         public static void Save()
         {
             if (_values == null)
@@ -97,7 +98,9 @@ namespace UnityEngine
             string path = EngineHost.PrefsPath;
             string dir = Path.GetDirectoryName(Path.GetFullPath(path));
             Directory.CreateDirectory(dir);
-            File.WriteAllBytes(path, stream.ToArray());
+            string temp = path + "." + Environment.ProcessId + ".tmp";
+            File.WriteAllBytes(temp, stream.ToArray());
+            File.Move(temp, path, true);
             _dirty = false;
         }
 
