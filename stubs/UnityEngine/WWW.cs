@@ -80,6 +80,8 @@ namespace UnityEngine
                 return;
             }
             HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
+            // each request on its own connection, as the engine's: a server restarted on the same port is met afresh
+            request.Headers.ConnectionClose = true;
             string contentType = "application/x-www-form-urlencoded";
             if (postData != null)
             {
