@@ -1,6 +1,7 @@
 // The start: plays the engine's part (see README.md). It builds the boot object with AppController,
 // holds the scene table, runs the frames and reads typed commands, one a line:
-//   show | click <path> | tap <path> | escape | wait <seconds> | quit
+//   show | click <path> | tap <path> | drag <path> <path> | escape | wait <seconds> | quit
+// A path part "Name[2]" is the third active object of that name among its siblings (show prints the index).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +21,7 @@ public static class Program
     private static readonly string[][] SceneTable =
     {
         new[] { "menu", "MenuGUIController" },
-        new[] { "map", "MapGUIController", "PanelsController", "OffersShowController" },
+        new[] { "map", "MapGUIController", "PanelsController", "OffersShowController", "HappyHourButton", "Autumn2016OfferMapButton", "PaperBoat2016OfferMapButton", "SmileFestival2016OfferMapButton", "SpringFall2017Button", "ValentinesDay2017Button" },
         new[] { "game", "PanelsController", "OffersShowController", "FieldController", "TaskController", "FieldGenerator", "TilePoolController", "FieldParticlesController", "FieldGUIController", "FieldWindowsHelper", "HintController", "FieldTutorialsContoller", "TaskParticlesController", "TaskStarEmmiter", "BonusesController", "Hoop", "Dolphin" },
         new[] { "seafriends", "SavedFishesController" },
         new[] { "special_season", "SpecialSeasonMapController", "PanelsController" }
@@ -29,6 +30,8 @@ public static class Program
     public static int Main(string[] args)
     {
         EngineHost.PrefsPath = Environment.GetEnvironmentVariable("GAME_PREFS") ?? "player.prefs";
+        // The game is a phone game: it runs as the Android player, with that player's purchase check.
+        Application.platform = RuntimePlatform.Android;
         Boot();
         Console.Out.Write(View(false));
         string line;
@@ -80,12 +83,28 @@ public static class Program
                     return View(true);
                 case "click":
                 case "tap":
-                    GameObject target = argument.StartsWith("field/", StringComparison.Ordinal) ? FieldCell(argument) : EngineHost.Find(argument);
-                    if (target == null || !target.activeInHierarchy)
+                    GameObject target = Target(argument);
+                    if (target == null)
                     {
                         return "no active object at '" + argument + "'\n";
                     }
                     EngineHost.Click(target);
+                    EngineHost.RunFor(0.5f, Step);
+                    break;
+                case "drag":
+                    // Names may hold spaces ("Main Camera"): the two paths split at the first space that leaves both found.
+                    GameObject from = null;
+                    GameObject to = null;
+                    for (int i = argument.IndexOf(' '); i > 0 && (from == null || to == null); i = argument.IndexOf(' ', i + 1))
+                    {
+                        from = Target(argument.Substring(0, i).Trim());
+                        to = Target(argument.Substring(i + 1).Trim());
+                    }
+                    if (from == null || to == null)
+                    {
+                        return "no two active objects at '" + argument + "' (drag <path> <path>)\n";
+                    }
+                    EngineHost.Drag(from, to);
                     EngineHost.RunFor(0.5f, Step);
                     break;
                 case "escape":
@@ -96,7 +115,7 @@ public static class Program
                     EngineHost.RunFor(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture), Step);
                     break;
                 default:
-                    return "commands: show, click <path>, tap <path>, escape, wait <seconds>, quit\n";
+                    return "commands: show, click <path>, tap <path>, drag <path> <path>, escape, wait <seconds>, quit\n";
             }
         }
         catch (Exception e)
@@ -104,6 +123,15 @@ public static class Program
             return "error: " + e.Message + "\n";
         }
         return View(false);
+    }
+
+    /// <summary>
+    /// The active object at the path ("field/I/J" a piece of the field), or null.
+    /// </summary>
+    private static GameObject Target(string path)
+    {
+        GameObject target = path.StartsWith("field/", StringComparison.Ordinal) ? FieldCell(path) : EngineHost.Find(path);
+        return target != null && target.activeInHierarchy ? target : null;
     }
 
     /// <summary>
@@ -121,7 +149,7 @@ public static class Program
         {
             if (root.activeInHierarchy)
             {
-                Walk(root, root.name, 0, full ? text : null, buttons);
+                Walk(root, PathPart(root), 0, full ? text : null, buttons);
             }
         }
         // With a window open, only its buttons are listed (the window covers the rest).
@@ -145,15 +173,38 @@ public static class Program
         }
         if (tree != null)
         {
-            tree.Append(' ', depth * 2).Append(go.name).Append(Describe(go)).Append('\n');
+            tree.Append(' ', depth * 2).Append(path.Substring(path.LastIndexOf('/') + 1)).Append(Describe(go)).Append('\n');
         }
         foreach (Transform child in go.transform)
         {
             if (child.gameObject.activeSelf)
             {
-                Walk(child.gameObject, path + "/" + child.name, depth + 1, tree, buttons);
+                Walk(child.gameObject, path + "/" + PathPart(child.gameObject), depth + 1, tree, buttons);
             }
         }
+    }
+
+    /// <summary>
+    /// The object's name in a path: "Name[k]" when active siblings share the name (k its place among them).
+    /// </summary>
+    private static string PathPart(GameObject go)
+    {
+        IEnumerable siblings = go.transform.parent != null ? go.transform.parent : EngineHost.Roots;
+        int count = 0;
+        int index = 0;
+        foreach (object sibling in siblings)
+        {
+            GameObject other = sibling is Transform t ? t.gameObject : (GameObject)sibling;
+            if (other.activeSelf && other.name == go.name)
+            {
+                if (other == go)
+                {
+                    index = count;
+                }
+                count++;
+            }
+        }
+        return count > 1 ? go.name + "[" + index + "]" : go.name;
     }
 
     private static string Describe(GameObject go)
@@ -199,10 +250,10 @@ public static class Program
                     continue;
                 }
                 names.Add(window.Type + " (" + window.Window.gameObject.name + ")");
-                top = window.Window.gameObject.name;
+                top = PathPart(window.Window.gameObject);
                 for (Transform parent = window.Window.transform.parent; parent != null; parent = parent.parent)
                 {
-                    top = parent.name + "/" + top;
+                    top = PathPart(parent.gameObject) + "/" + top;
                 }
             }
         }

@@ -30,6 +30,7 @@ public class AppController : MonoBehaviour
 
     private SpecialSeasonChecker _specialSeasonChecker;
     private GameCenterInitailzer _gameCenterInitailzer;
+    private DeviceMemoryAnalyticsController _deviceMemoryAnalyticsController;
     private float _timersTime;
 
     public int currentSeason;
@@ -109,6 +110,8 @@ public class AppController : MonoBehaviour
         _fbAnalyticsController.Initialize();
         _happyHourController.Initialize();
         _gameCenterInitailzer.Authenticate();
+        _deviceMemoryAnalyticsController = new DeviceMemoryAnalyticsController();
+        _deviceMemoryAnalyticsController.SendMemoryEvent(MemoryAnalyticsSendReason.Appstart);
 
         LoadSceneAsync(FIRST_SCENE);
     }
@@ -154,6 +157,7 @@ public class AppController : MonoBehaviour
     {
         yield return SceneManager.LoadSceneAsync(scene);
         _windowsController.OnSceneChanged();
+        _deviceMemoryAnalyticsController.SendMemoryEvent(MemoryAnalyticsSendReason.SceneLoaded);
     }
 
     public void SetActiveLoading(bool visible)

@@ -46,7 +46,7 @@ public static class AuthWindowAnalyticsController
         ev.event_name = "auth-reward";
         ev.event_category = "system";
         ev.event_label = socialPrefix;
-        ev.coin_operations = 1000;
+        ev.coin_operations = Constants.AUTH_REWARD;
         ev.screen = GetSourceSceen();
         ev.text3 = GetSourceText3();
         AppController.GetInstance().AnalyticsSender.SendEvent(ev);

@@ -13,7 +13,6 @@ namespace Assets.MyScripts.Controllers
     public class BackgroundHelper
     {
         private const string BUNDLE_NAME = "MapBackground_";
-        private const int LAST_SEASON = 66;
 
         private static readonly Dictionary<int, tk2dSpriteCollectionData> _cache = new Dictionary<int, tk2dSpriteCollectionData>();
         private static tk2dSpriteCollectionData _dummy;
@@ -57,7 +56,7 @@ namespace Assets.MyScripts.Controllers
         public IEnumerator AdditionalCache(int season)
         {
             int next = season + 1;
-            if (next <= LAST_SEASON && GetBackgroundSource(next) == BackgroundLoadSource.AssetBundleRemote)
+            if (next < Constants.MAX_SEASON_COUNT && GetBackgroundSource(next) == BackgroundLoadSource.AssetBundleRemote)
             {
                 yield return Download(next);
             }

@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public abstract class BaseFriendHelpWindow : WindowWithClose
 {
-    private const int LEVELS_IN_SEASON = 40;
-
     [SerializeField]
     protected TextMeshController _friendNameText;
 
@@ -20,7 +18,7 @@ public abstract class BaseFriendHelpWindow : WindowWithClose
     protected bool GetHelperFriend(int season)
     {
         _helperFriend = null;
-        int seasonEnd = LEVELS_IN_SEASON * (season + 1);
+        int seasonEnd = Constants.MAX_LEVEL_IN_SEASON * (season + 1);
         string helperUid = ViralController.GetFriendHelper();
 
         foreach (FriendProgress friend in AppController.GetInstance().SocialWorker.GetFriendsProgress())

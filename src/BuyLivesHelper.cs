@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Where the buy-lives window was asked for.
 /// </summary>
@@ -17,7 +15,6 @@ public static class BuyLivesHelper
 {
     public static void ShowBuyLivesWindow(BuyLivesReason reason)
     {
-        Debug.Log("Buy lives window: " + reason);
         AppController.GetInstance().WindowsController.ShowWindow(WindowType.BuyLives);
     }
 }

@@ -24,6 +24,11 @@ public class FieldWindowsHelper : MonoBehaviour
             BonusContextWindow bonusWindow = app.WindowsController.ShowWindow<BonusContextWindow>(WindowType.BonusContext);
             bonusWindow.OnBonusContextWindowClosed += OnWinWindowClosed;
             bonusWindow.Init(result);
+            // A first bonus-level win opens the treasure over the bonus chain.
+            if (result.Treasure)
+            {
+                app.WindowsController.ShowWindow<TreasureWindow>(WindowType.Treasure).Initalize(new System.Collections.Generic.List<RewardNodeItem>(UserDataHolder.GetBonusLevelReward(result.levelWinData.LevelNumber)));
+            }
         }
         else
         {
@@ -41,7 +46,8 @@ public class FieldWindowsHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// AnotherMode plays the level that the window has set as current; otherwise the map opens.
+    /// AnotherMode plays the level that the window has set as current; otherwise the map opens (the
+    /// special season's own map in its mode, as its lose window does).
     /// </summary>
     private void OnWinWindowClosed(LevelWinWindowResult result)
     {
@@ -52,7 +58,7 @@ public class FieldWindowsHelper : MonoBehaviour
         }
         else
         {
-            app.LoadSceneAsync(MAP_SCENE);
+            app.LoadSceneAsync(app.SpecialMode != SpecialSeasonMode.None ? "special_season" : MAP_SCENE);
         }
     }
 }

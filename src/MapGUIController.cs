@@ -636,7 +636,7 @@ public class MapGUIController : BaseMapController
     /// </summary>
     private void IncreaseSeason(tk2dUIItem obj) {
         if (_seasonIndex < 66) {
-            if (UserDataHolder.IsLevelPassed(_seasonIndex, 39, LevelType.Normal)) {
+            if (UserDataHolder.IsLevelPassed(_seasonIndex, 39)) {
                 _seasonIndex++;
                 RefreshBackgroundGraphics(false);
             }

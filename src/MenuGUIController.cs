@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The start menu: Play goes to the map, the Facebook button signs in or out, Settings opens the
-/// settings window. Indicator is the busy spinner that menu windows show while they wait for
-/// the network.
+/// settings window, the VK groups button the VK groups window. Indicator is the busy spinner that
+/// menu windows show while they wait for the network.
 /// </summary>
 public class MenuGUIController : MonoBehaviour
 {
@@ -13,6 +13,7 @@ public class MenuGUIController : MonoBehaviour
     public tk2dUIItem FacebookButton;
     public tk2dSprite FacebookButtonSprite;
     public tk2dUIItem SettingsButton;
+    public tk2dUIItem VkGroupsButton;
 
     public Transform WindowPoint;
     public Transform LoadingBackgroundPoint;
@@ -25,6 +26,7 @@ public class MenuGUIController : MonoBehaviour
         PlayButton.OnClickUIItem += OnPlayButtonPressed;
         FacebookButton.OnClickUIItem += OnFacebookButtonPressed;
         SettingsButton.OnClickUIItem += OnSettingsButtonPressed;
+        VkGroupsButton.OnClickUIItem += OnVkGroupsButtonPressed;
         _ac.SocialWorker.OnLoginFinishedEvent += OnLoginFinished;
     }
 
@@ -33,6 +35,7 @@ public class MenuGUIController : MonoBehaviour
         PlayButton.OnClickUIItem -= OnPlayButtonPressed;
         FacebookButton.OnClickUIItem -= OnFacebookButtonPressed;
         SettingsButton.OnClickUIItem -= OnSettingsButtonPressed;
+        VkGroupsButton.OnClickUIItem -= OnVkGroupsButtonPressed;
         _ac.SocialWorker.OnLoginFinishedEvent -= OnLoginFinished;
     }
 
@@ -70,6 +73,11 @@ public class MenuGUIController : MonoBehaviour
     private void OnSettingsButtonPressed(tk2dUIItem obj)
     {
         _ac.WindowsController.ShowWindow<SettingsWindow>(WindowType.Settings).Initalize(false);
+    }
+
+    private void OnVkGroupsButtonPressed(tk2dUIItem obj)
+    {
+        _ac.WindowsController.ShowWindow<VkGroupsWindow>(WindowType.VkGroups).Init();
     }
 
     private void OnLoginFinished(LoginResponse response)

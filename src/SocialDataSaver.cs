@@ -14,9 +14,6 @@ namespace Assets.Scripts.Main.Managers
     {
         private const string SOCIAL_CACHE_KEY = "social_cache";
 
-        public const int SEASONS_COUNT = 67;
-        public const int LEVELS_COUNT = 40;
-
         #region data keys
         private const string KEY_NETWORK = "network";
         private const string KEY_PROFILE = "profile";
@@ -43,7 +40,7 @@ namespace Assets.Scripts.Main.Managers
         private List<SocialProfile> _appFriends = new List<SocialProfile>();
         private List<SocialProfile> _invitableFriends = new List<SocialProfile>();
         private List<FriendProgress> _friendsProgress = new List<FriendProgress>();
-        private FriendsLevelScore[,] _friendsScores = new FriendsLevelScore[SEASONS_COUNT, LEVELS_COUNT];
+        private FriendsLevelScore[,] _friendsScores = new FriendsLevelScore[Constants.MAX_SEASON_COUNT, Constants.MAX_LEVEL_IN_SEASON];
 
         public void ReadData(SocialNetworkType network)
         {
@@ -70,7 +67,7 @@ namespace Assets.Scripts.Main.Managers
                 score.Season = scoreJson.ToInt(KEY_SEASON);
                 score.Level = scoreJson.ToInt(KEY_LEVEL);
                 score.Friends = ReadProgress(scoreJson.ToArray<JSON>(KEY_FRIENDS));
-                if (score.Season < SEASONS_COUNT && score.Level < LEVELS_COUNT)
+                if (score.Season < Constants.MAX_SEASON_COUNT && score.Level < Constants.MAX_LEVEL_IN_SEASON)
                 {
                     _friendsScores[score.Season, score.Level] = score;
                 }
@@ -102,7 +99,7 @@ namespace Assets.Scripts.Main.Managers
             if (profile != null && profile.NetworkType != _network)
             {
                 _network = profile.NetworkType;
-                _friendsScores = new FriendsLevelScore[SEASONS_COUNT, LEVELS_COUNT];
+                _friendsScores = new FriendsLevelScore[Constants.MAX_SEASON_COUNT, Constants.MAX_LEVEL_IN_SEASON];
             }
             _userProfile = profile;
             Write();
@@ -128,7 +125,7 @@ namespace Assets.Scripts.Main.Managers
             _appFriends = new List<SocialProfile>();
             _invitableFriends = new List<SocialProfile>();
             _friendsProgress = new List<FriendProgress>();
-            _friendsScores = new FriendsLevelScore[SEASONS_COUNT, LEVELS_COUNT];
+            _friendsScores = new FriendsLevelScore[Constants.MAX_SEASON_COUNT, Constants.MAX_LEVEL_IN_SEASON];
             PlayerPrefs.DeleteKey(SOCIAL_CACHE_KEY);
             PlayerPrefs.Save();
         }

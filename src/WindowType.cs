@@ -54,5 +54,6 @@ public enum WindowType
     SpringFall2017,
     StepsFromFriend,
     Treasure,
-    ValentinesDay2017
+    ValentinesDay2017,
+    VkGroups
 }

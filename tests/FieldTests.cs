@@ -196,8 +196,8 @@ public class FieldTests
     }
 
     /// <summary>
-    /// J03: the hoop, stock in hand, takes away the fish it is put on. Its animation's events (the
-    /// hit, the end), which the engine stand-in's Animator does not play, are raised by the test.
+    /// J03: the hoop, stock in hand, takes away the fish it is put on (its animation's events, the
+    /// hit and the end, come from the engine stand-in's Animator).
     /// </summary>
     [Fact]
     public void Hoop_DestroysTheChosenFishAndSpendsOne()
@@ -210,10 +210,7 @@ public class FieldTests
         EngineHost.Click(bonuses.HoopButton.gameObject);
         EngineHost.Frame(0.05f);
         EngineHost.Click(target.gameObject);
-        EngineHost.RunFor(1f);
-        bonuses.Hoop.OnUseAnimation();
-        EngineHost.RunFor(1f);
-        bonuses.Hoop.OnAnimationEnds();
+        EngineHost.RunFor(2f);
         Settle();
 
         Assert.Equal(stock - 1, UserDataHolder.GetBonus(BonusTypes.Hoop));

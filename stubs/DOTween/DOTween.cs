@@ -156,24 +156,9 @@ namespace DG.Tweening
             DOTween.Add(this);
         }
 
-        public bool IsActive()
-        {
-            return !_killed;
-        }
-
         public bool IsPlaying()
         {
             return !_killed && !_completed && !_paused;
-        }
-
-        public bool IsComplete()
-        {
-            return _completed;
-        }
-
-        public float Elapsed()
-        {
-            return Math.Max(0f, _time - Delay);
         }
 
         /// <summary>The whole length (all loops) after the delay; infinite loops count as one.</summary>
@@ -447,7 +432,6 @@ namespace DG.Tweening.Core
         private readonly Func<T1, T1, float, T1> _lerp;
         public T1 startValue;
         public T2 endValue;
-        public TPlugOptions plugOptions;
         internal Action AfterStartup;
 
         internal TweenerCore(DOGetter<T1> getter, DOSetter<T1> setter, T2 endValue, float duration, Func<T1, T1, float, T1> lerp) : base(duration)
@@ -475,16 +459,13 @@ namespace DG.Tweening.Plugins.Options
 {
     public struct VectorOptions
     {
-        public bool snapping;
     }
 
     public struct ColorOptions
     {
-        public bool alphaOnly;
     }
 
     public struct FloatOptions
     {
-        public bool snapping;
     }
 }

@@ -83,12 +83,6 @@ namespace JsonObject
             return value == null ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
-        public long ToLong(string fieldName)
-        {
-            object value = this[fieldName];
-            return value == null ? 0L : Convert.ToInt64(value, CultureInfo.InvariantCulture);
-        }
-
         public float ToFloat(string fieldName)
         {
             object value = this[fieldName];

@@ -22,11 +22,6 @@ namespace OnePF
             billingSupportedEvent?.Invoke();
         }
 
-        internal static void RaiseBillingNotSupported(string error)
-        {
-            billingNotSupportedEvent?.Invoke(error);
-        }
-
         internal static void RaiseQueryInventorySucceeded(Inventory inventory)
         {
             queryInventorySucceededEvent?.Invoke(inventory);

@@ -18,9 +18,6 @@ namespace Spine
 
         internal object Owner { get; set; }
 
-        /// <summary>The animation on track 0, or null when the track is empty.</summary>
-        public string CurrentAnimationName => _animationName;
-
         public float TimeScale { get; set; } = 1f;
 
         public void SetAnimation(int trackIndex, string animationName, bool loop)

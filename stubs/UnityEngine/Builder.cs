@@ -210,6 +210,14 @@ namespace UnityEngine
 
         private static GameObject Placeholder(GameObject parent, string name)
         {
+            // "Layout/Button": the child goes under the owner's child of that name, e.g. a button inside a layout.
+            int slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                Transform under = parent.transform.Find(name.Substring(0, slash));
+                parent = under != null ? under.gameObject : Placeholder(parent, name.Substring(0, slash));
+                name = name.Substring(slash + 1);
+            }
             _placeholders++;
             GameObject child = new GameObject(name, false);
             child.transform.SetParent(parent.transform, false);
@@ -464,7 +472,7 @@ namespace UnityEngine
         /// <summary>
         /// Sets the fields named in Inspector/&lt;ClassName&gt;.json. Plain values are read as JSON of the field's type.
         /// For references: "prefab:ClassName" is a prefab made from that class, "new:ClassName" a child made from that class,
-        /// another string a placeholder child of that
+        /// "self" a component on the object itself, another string a placeholder child of that (a path "A/B" puts it under the child A)
         /// name, an object {"name": ..., "field": value, ...} a child with its own values; a list of these (or a count)
         /// fills an array or list of references.
         /// </summary>
@@ -566,6 +574,11 @@ namespace UnityEngine
             }
             string text = value.ValueKind == JsonValueKind.String ? value.GetString() : fieldName;
             GameObject go;
+            if (text == "self" && type != typeof(GameObject) && Concrete(type) != null)
+            {
+                // "self": a component on the object itself, e.g. the Animator whose clips call the script's methods.
+                return owner.GetComponent(type) ?? owner.AddComponent(Concrete(type));
+            }
             if (text.StartsWith("prefab:", StringComparison.Ordinal))
             {
                 Type prefabType = FindComponentType(text.Substring(7));

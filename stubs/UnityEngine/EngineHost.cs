@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player: the host-facing controls of the stand-in (world reset, scenes, frames, keys, clicks, lookup).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -39,6 +40,7 @@ namespace UnityEngine
         {
             World.Reset();
             DG.Tweening.DOTween.KillAll();
+            Animator.ResetAll();
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Load();
@@ -119,10 +121,44 @@ namespace UnityEngine
             to.SendMessage("OnMouseExit");
         }
 
-        /// <summary>The object at the hierarchy path "Root/Child/Child" (active or not), or null.</summary>
+        /// <summary>
+        /// The object at the hierarchy path "Root/Child/Child" (active or not; an active one first), or null.
+        /// A part "Name[2]" is the third active object of that name among its siblings.
+        /// </summary>
         public static GameObject Find(string path)
         {
-            return World.FindPath(path.Trim('/'));
+            return FindPart(World.Roots.ToArray(), path.Trim('/').Split('/'), 0);
+        }
+
+        private static GameObject FindPart(IList<GameObject> siblings, string[] parts, int at)
+        {
+            string name = parts[at];
+            int index = -1;
+            int open = name.LastIndexOf('[');
+            if (open > 0 && name.EndsWith("]", StringComparison.Ordinal) && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out index)
+                && !siblings.Any(go => go.name == name))
+            {
+                name = name.Substring(0, open);
+            }
+            else
+            {
+                index = -1;
+            }
+            List<GameObject> matches = siblings.Where(go => go.name == name && (index < 0 || go.activeSelf)).OrderBy(go => go.activeSelf ? 0 : 1).ToList();
+            if (index >= 0)
+            {
+                matches = index < matches.Count ? new List<GameObject> { matches[index] } : new List<GameObject>();
+            }
+            foreach (GameObject match in matches)
+            {
+                GameObject found = at == parts.Length - 1 ? match
+                    : FindPart(match.transform.Cast<Transform>().Select(t => t.gameObject).ToList(), parts, at + 1);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         /// <summary>The scene's root objects, in order.</summary>

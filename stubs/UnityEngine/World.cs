@@ -308,6 +308,7 @@ namespace UnityEngine
             }
             RunInvokes();
             RunCoroutines(false);
+            Animator.Advance();
             foreach (MonoBehaviour b in live)
             {
                 if (b._started && b._enabledState && !b._destroyed && Messages.Has(b, "LateUpdate"))

@@ -25,11 +25,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
     }
 }
 
-public class tk2dSpriteDefinition
-{
-    public string name;
-}
-
 [RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
@@ -41,12 +36,6 @@ public class tk2dBaseSprite : MonoBehaviour
     private string _spriteName = "";
     private Color _color = new Color(1f, 1f, 1f, 1f);
     private Vector3 _scale = new Vector3(1f, 1f, 1f);
-
-    public tk2dSpriteCollectionData Collection
-    {
-        get { return _collection; }
-        set { _collection = value; }
-    }
 
     private tk2dSpriteCollectionData Names
     {
@@ -63,11 +52,6 @@ public class tk2dBaseSprite : MonoBehaviour
     {
         get { return _spriteId; }
         set { SetSprite(value); }
-    }
-
-    public tk2dSpriteDefinition CurrentSprite
-    {
-        get { return new tk2dSpriteDefinition { name = _spriteName }; }
     }
 
     public Color color

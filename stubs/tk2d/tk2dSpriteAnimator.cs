@@ -78,11 +78,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     private bool _playing;
     private bool _paused;
 
-    public tk2dSpriteAnimationClip CurrentClip
-    {
-        get { return _current; }
-    }
-
     public tk2dSpriteAnimationClip DefaultClip
     {
         get { return string.IsNullOrEmpty(DefaultClipName) ? null : tk2dSpriteAnimation.GetClip(DefaultClipName); }
@@ -91,16 +86,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public bool Playing
     {
         get { return _playing && !_paused; }
-    }
-
-    public bool Paused
-    {
-        get { return _paused; }
-    }
-
-    public float ClipTimeSeconds
-    {
-        get { return _clipTime; }
     }
 
     private void Start()
