@@ -1,6 +1,6 @@
 // The start: plays the engine's part (see README.md). It builds the boot object with AppController,
 // holds the scene table, runs the frames and reads typed commands, one a line:
-//   show | click <path> | tap <path> | drag <path> <path> | escape | wait <seconds> | quit
+//   show | click <path> | tap <path> | drag <path> <path> | escape | pause | resume | wait <seconds> | quit
 // A path part "Name[2]" is the third active object of that name among its siblings (show prints the index).
 using System;
 using System.Collections;
@@ -111,11 +111,17 @@ public static class Program
                     EngineHost.PressKey(KeyCode.Escape);
                     EngineHost.RunFor(0.5f, Step);
                     break;
+                case "pause":
+                case "resume":
+                    // The app goes to the background or comes back (OnApplicationPause).
+                    EngineHost.Pause(parts[0] == "pause");
+                    EngineHost.RunFor(0.5f, Step);
+                    break;
                 case "wait":
                     EngineHost.RunFor(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture), Step);
                     break;
                 default:
-                    return "commands: show, click <path>, tap <path>, drag <path> <path>, escape, wait <seconds>, quit\n";
+                    return "commands: show, click <path>, tap <path>, drag <path> <path>, escape, pause, resume, wait <seconds>, quit\n";
             }
         }
         catch (Exception e)

@@ -230,9 +230,8 @@ public class SocialTests : IDisposable
         StartServer();
         SocialWorker socialWorker = Boot();
         Login(socialWorker, SocialNetworkType.VK);
-        var window = EngineHost.CreateFromClass(typeof(VkGroupsWindow)).GetComponent<VkGroupsWindow>();
-        window.SetController(AppController.GetInstance().WindowsController);
-        window.Init();
+        EngineHost.Click(EngineHost.Find("MenuGUIController/VkGroupsButton"));
+        var window = UnityEngine.Object.FindObjectOfType<VkGroupsWindow>();
         RunUntil(() => window.VkMermaidText.Text == "Вступить");
 
         EngineHost.Click(window.MermaidButton.gameObject);

@@ -311,7 +311,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The one object of that game type in the scene (or among the roots being made), or null. Not for prefabs:
+        /// The one controller of that game type in the scene (or among the roots being made), or null. Controllers are
+        /// the components on root objects (the scene's roots, the boot object) and on the direct children of a root kept
+        /// across scenes (the boot object's services); placeholders and other parts are never shared. Not for prefabs:
         /// an asset does not point into a scene.
         /// </summary>
         private static Component FindSingle(Type type, List<Component> candidates)
@@ -324,14 +326,18 @@ namespace UnityEngine
             int count = 0;
             foreach (Object o in World.FindObjects(type, false))
             {
-                single = (Component)o;
-                count++;
+                Transform parent = ((Component)o).transform.parent;
+                if (parent == null || (parent.parent == null && parent.gameObject._dontDestroy))
+                {
+                    single = (Component)o;
+                    count++;
+                }
             }
             if (candidates != null)
             {
                 foreach (Component root in candidates)
                 {
-                    foreach (Component c in root.gameObject.GetComponentsInChildren<Component>(true))
+                    foreach (Component c in root.gameObject.GetComponents<Component>())
                     {
                         if (type.IsInstanceOfType(c))
                         {
@@ -545,7 +551,84 @@ namespace UnityEngine
                 }
                 return list;
             }
+            if (value.ValueKind == JsonValueKind.Object && HoldsReferences(type, 0))
+            {
+                return ReadPlain(owner, fieldName, type, value);
+            }
+            if (value.ValueKind == JsonValueKind.Array && element != null && HoldsReferences(element, 0))
+            {
+                // [{"rewards": 2}, ...]: each item a plain object whose references are made under the owner ("<field>_<i>/...").
+                IList list = type.IsArray ? Array.CreateInstance(element, value.GetArrayLength()) : (IList)Activator.CreateInstance(type);
+                int i = 0;
+                foreach (JsonElement item in value.EnumerateArray())
+                {
+                    object plain = item.ValueKind == JsonValueKind.Object ? ReadPlain(owner, fieldName + "_" + i, element, item) : item.Deserialize(element, DataOptions);
+                    if (type.IsArray)
+                    {
+                        list[i] = plain;
+                    }
+                    else
+                    {
+                        list.Add(plain);
+                    }
+                    i++;
+                }
+                return list;
+            }
             return value.Deserialize(type, DataOptions);
+        }
+
+        /// <summary>A [Serializable] plain class of the game (not an engine object) with a reference among its fields, or in a plain class inside it.</summary>
+        private static bool HoldsReferences(Type type, int depth)
+        {
+            if (depth >= 3 || !type.IsClass || type.IsAbstract || !type.IsSerializable || typeof(Object).IsAssignableFrom(type)
+                || type.Namespace?.StartsWith("System", StringComparison.Ordinal) == true || type.GetConstructor(Type.EmptyTypes) == null)
+            {
+                return false;
+            }
+            foreach (FieldInfo f in SerializedFields(type))
+            {
+                Type ft = f.FieldType;
+                Type element = ft.IsArray ? ft.GetElementType()
+                    : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : ft;
+                if (IsReference(element) || HoldsReferences(element, depth + 1))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// A plain object read field by field like a component's inspector values: its references are made under the owner,
+        /// named "&lt;path&gt;/&lt;field&gt;" where the data gives no name; fields not given get the engine's plain values.
+        /// </summary>
+        private static object ReadPlain(GameObject owner, string path, Type type, JsonElement value)
+        {
+            object o = Activator.CreateInstance(type);
+            List<FieldInfo> fields = SerializedFields(type);
+            foreach (JsonProperty p in value.EnumerateObject())
+            {
+                FieldInfo f = fields.Find(x => x.Name == p.Name) ?? fields.Find(x => string.Equals(x.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+                if (f == null)
+                {
+                    Console.Error.WriteLine("[engine] " + type.Name + " (" + owner.name + "/" + path + "): no serialized field '" + p.Name + "'");
+                    continue;
+                }
+                f.SetValue(o, ReadValue(owner, path + "/" + f.Name, f.FieldType, p.Value));
+            }
+            foreach (FieldInfo f in fields)
+            {
+                if (f.GetValue(o) == null && !IsReference(f.FieldType))
+                {
+                    object plain = NewPlain(f.FieldType, 1);
+                    if (plain != null)
+                    {
+                        f.SetValue(o, plain);
+                    }
+                }
+            }
+            return o;
         }
 
         private static object ReadReference(GameObject owner, string fieldName, Type type, JsonElement value)
