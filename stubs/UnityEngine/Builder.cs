@@ -479,7 +479,8 @@ namespace UnityEngine
         /// Sets the fields named in Inspector/&lt;ClassName&gt;.json. Plain values are read as JSON of the field's type.
         /// For references: "prefab:ClassName" is a prefab made from that class, "new:ClassName" a child made from that class,
         /// "self" a component on the object itself, another string a placeholder child of that (a path "A/B" puts it under the child A)
-        /// name, an object {"name": ..., "field": value, ...} a child with its own values; a list of these (or a count)
+        /// name, an object {"name": ..., "active": false, "field": value, ...} a child with its own values (and starting
+        /// hidden with "active": false); a list of these (or a count)
         /// fills an array or list of references.
         /// </summary>
         internal static void ApplyData(Component component)
@@ -637,10 +638,19 @@ namespace UnityEngine
             {
                 return null;
             }
-            if (value.ValueKind == JsonValueKind.Object && type != typeof(GameObject) && Concrete(type) != null)
+            if (value.ValueKind == JsonValueKind.Object && (type == typeof(GameObject) || Concrete(type) != null))
             {
-                // {"name": "Child", "field": value, ...}: one object's own values, e.g. which variant a button is for.
+                // {"name": "Child", "active": false, "field": value, ...}: one object's own values, e.g. which variant a
+                // button is for, or a part that starts hidden until the code shows it.
                 GameObject child = Placeholder(owner, value.TryGetProperty("name", out JsonElement name) ? name.GetString() : fieldName);
+                if (value.TryGetProperty("active", out JsonElement active))
+                {
+                    child.SetActive(active.GetBoolean());
+                }
+                if (type == typeof(GameObject))
+                {
+                    return child;
+                }
                 Component made = child.AddComponent(Concrete(type));
                 ApplyData(made);
                 List<FieldInfo> fields = SerializedFields(made.GetType());
