@@ -29,6 +29,7 @@ public class FieldTests
         EngineHost.PrefsPath = Prefs;
         EngineHost.ResourcesPath = null;
         EngineHost.Reset();
+        TestWorld.ForgetStatics();
         Program.Boot();
         return AppController.GetInstance();
     }

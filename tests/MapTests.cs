@@ -23,9 +23,7 @@ public class MapTests
         EngineHost.PrefsPath = Prefs;
         File.Delete(Prefs);
         EngineHost.Reset();
-        UserDataHolder.PreviousSeason = -1;
-        UserDataHolder.PreviousMapPosition = Vector3.zero;
-        MapGUIController.DailyBonusWindowShowed = false;
+        TestWorld.ForgetStatics();
         Program.Boot();
         return AppController.GetInstance();
     }

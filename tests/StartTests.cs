@@ -14,6 +14,7 @@ public class StartTests
         File.Delete(prefs);
         EngineHost.PrefsPath = prefs;
         EngineHost.Reset();
+        TestWorld.ForgetStatics();
     }
 
     [Fact]

@@ -17,8 +17,7 @@ public class VerifyMapTests
         EngineHost.PrefsPath = Prefs;
         File.Delete(Prefs);
         EngineHost.Reset();
-        UserDataHolder.PreviousSeason = -1;
-        UserDataHolder.PreviousMapPosition = Vector3.zero;
+        TestWorld.ForgetStatics();
         MapGUIController.DailyBonusWindowShowed = true;
         Program.Boot();
         return AppController.GetInstance();
