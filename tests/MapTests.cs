@@ -444,4 +444,49 @@ public class MapTests
         }
         return name;
     }
+
+    /// <summary>Plays the current level and wins it with the field's win button, once its task panel is gone.</summary>
+    private static void StartAndWin(AppController app)
+    {
+        app.StartBattle();
+        EngineHost.RunFor(3f);
+        Assert.Equal("game", SceneManager.GetActiveScene().name);
+        Click("Main Camera/GameTasksPanel(Clone)/AllWindowButton");
+        Click("TaskController/WinButton");
+        EngineHost.RunFor(5f);
+    }
+
+    [Fact]
+    public void J08_AFirstBonusWinOpensTheTreasureOverTheBonusChain()
+    {
+        AppController app = Boot();
+        MapGUIController.DailyBonusWindowShowed = true;
+        app.currentSeason = 0;
+        app.currentLevel = 0;
+        app.currentLevelVersion = LevelType.Bonus;
+
+        StartAndWin(app);
+
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.Treasure));
+        Click("TreasureWindow(Clone)/_takeButton");
+        Assert.False(app.WindowsController.IsWindowActive(WindowType.Treasure));
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.BonusContext));
+    }
+
+    [Fact]
+    public void J31_ASpecialSeasonWinLeadsBackToItsOwnMap()
+    {
+        AppController app = Boot();
+        MapGUIController.DailyBonusWindowShowed = true;
+        app.SpecialMode = Constants.SPECIAL_SEASON_MODE.Key;
+        app.currentSeason = 0;
+        app.currentLevel = 0;
+        app.currentLevelVersion = LevelType.Normal;
+
+        StartAndWin(app);
+        Click("LevelWinWindow(Clone)/NextButton/uiItem");
+        EngineHost.RunFor(3f);
+
+        Assert.Equal("special_season", SceneManager.GetActiveScene().name);
+    }
 }
