@@ -68,6 +68,7 @@ public class ShopTests : IDisposable
         File.Delete(Prefs);
         EngineHost.PrefsPath = Prefs;
         EngineHost.Reset();
+        TestWorld.ForgetStatics();
         Application.platform = RuntimePlatform.Android;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         if (save != null)

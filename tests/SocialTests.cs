@@ -40,6 +40,7 @@ public class SocialTests : IDisposable
         File.Delete(Prefs);
         EngineHost.PrefsPath = Prefs;
         EngineHost.Reset();
+        TestWorld.ForgetStatics();
         if (userData != null)
         {
             PlayerPrefs.SetString("user_data", userData);

@@ -14,5 +14,10 @@ public static class TestWorld
         MapGUIController.DailyBonusWindowShowed = false;
         typeof(MapGUIController).GetMethod("ResetMode", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         MapGUIController.PrevSceneName = null;
+        // The plain singletons read the save when first used: a new run makes them anew.
+        foreach (System.Type single in new[] { typeof(ChestsController), typeof(FreeLivesController), typeof(Assets.MyScripts.Controllers.AppUpdateWindow.AppUpdateController), typeof(Assets.MyScripts.Controllers.CrossPromo) })
+        {
+            single.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
     }
 }

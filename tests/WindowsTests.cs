@@ -19,6 +19,7 @@ public class WindowsTests
         EngineHost.PrefsPath = Prefs;
         File.Delete(Prefs);
         EngineHost.Reset();
+        TestWorld.ForgetStatics();
         ForgetLanguage();
     }
 

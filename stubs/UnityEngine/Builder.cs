@@ -208,15 +208,31 @@ namespace UnityEngine
             return fields;
         }
 
+        private static readonly HashSet<GameObject> _pathParents = new HashSet<GameObject>();
+
         private static GameObject Placeholder(GameObject parent, string name)
         {
             // "Layout/Button": the child goes under the owner's child of that name, e.g. a button inside a layout.
+            // A parent made here first is the one that its own field gets later.
             int slash = name.LastIndexOf('/');
             if (slash > 0)
             {
                 Transform under = parent.transform.Find(name.Substring(0, slash));
-                parent = under != null ? under.gameObject : Placeholder(parent, name.Substring(0, slash));
+                if (under == null)
+                {
+                    under = Placeholder(parent, name.Substring(0, slash)).transform;
+                    _pathParents.Add(under.gameObject);
+                }
+                parent = under.gameObject;
                 name = name.Substring(slash + 1);
+            }
+            else
+            {
+                Transform made = parent.transform.Find(name);
+                if (made != null && _pathParents.Remove(made.gameObject))
+                {
+                    return made.gameObject;
+                }
             }
             _placeholders++;
             GameObject child = new GameObject(name, false);
