@@ -25,7 +25,7 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Type> _concrete = new Dictionary<Type, Type>();
         /// <summary>Reference fields a data file sets to null on purpose (an empty inspector slot): left empty.</summary>
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> _dataNulls = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
-        private static readonly JsonSerializerOptions DataOptions = CreateOptions();
+        internal static readonly JsonSerializerOptions DataOptions = CreateOptions();
 
         private static JsonSerializerOptions CreateOptions()
         {
@@ -40,6 +40,19 @@ namespace UnityEngine
             return options;
         }
 
+        /// <summary>The types of an assembly that load (a type whose dependency is missing is left out).</summary>
+        private static Type[] LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return Array.FindAll(e.Types, t => t != null);
+            }
+        }
+
         /// <summary>The component class of that name in the loaded assemblies, or null.</summary>
         internal static Type FindComponentType(string name)
         {
@@ -52,16 +65,7 @@ namespace UnityEngine
                 Type found = null;
                 foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    Type[] types;
-                    try
-                    {
-                        types = assembly.GetTypes();
-                    }
-                    catch (ReflectionTypeLoadException e)
-                    {
-                        types = Array.FindAll(e.Types, t => t != null);
-                    }
-                    foreach (Type t in types)
+                    foreach (Type t in LoadableTypes(assembly))
                     {
                         if (t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
                         {
@@ -286,16 +290,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Type[] types;
-                    try
-                    {
-                        types = assembly.GetTypes();
-                    }
-                    catch (ReflectionTypeLoadException e)
-                    {
-                        types = Array.FindAll(e.Types, t => t != null);
-                    }
-                    foreach (Type t in types)
+                    foreach (Type t in LoadableTypes(assembly))
                     {
                         if (type.IsAssignableFrom(t) && CanMake(t))
                         {

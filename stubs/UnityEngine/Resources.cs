@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -53,15 +52,7 @@ namespace UnityEngine
 
         private static Object LoadScriptable(string file, Type type)
         {
-            JsonSerializerOptions options = new JsonSerializerOptions
-            {
-                IncludeFields = true,
-                PropertyNameCaseInsensitive = true,
-                AllowTrailingCommas = true,
-                ReadCommentHandling = JsonCommentHandling.Skip
-            };
-            options.Converters.Add(new JsonStringEnumConverter());
-            Object asset = (Object)JsonSerializer.Deserialize(File.ReadAllText(file), type, options);
+            Object asset = (Object)JsonSerializer.Deserialize(File.ReadAllText(file), type, Builder.DataOptions);
             if (asset != null)
             {
                 asset.name = Path.GetFileNameWithoutExtension(file);
