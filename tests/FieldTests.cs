@@ -597,7 +597,7 @@ public class FieldTests
         Assert.Equal(12, data.SeahorseCounter[5, 5]);
         Assert.Equal(30, data.Task.Terms.Moves);
         Assert.True(data.Task.Terms.IsHasMoves);
-        Assert.Null(LevelFieldData.Load(0, 39, LevelType.Normal));
+        Assert.Null(LevelFieldData.Load(1, 0, LevelType.Normal));
 
         Play(7);
         Assert.IsType<Bottle>(Grid()[1, 0]);

@@ -145,6 +145,21 @@ public class MapTests
         Assert.Equal(0, Button(map, 0).GetSeasonNumber());
     }
 
+    /// <summary>Passing the last of the 40 levels opens the next season, and the map opens there.</summary>
+    [Fact]
+    public void J09_PassingTheLastLevelOpensTheNextSeason_AndTheMapShowsIt()
+    {
+        Boot();
+        WinLevels(40, 1);
+        Load("map");
+        MapGUIController map = UnityEngine.Object.FindObjectOfType<MapGUIController>();
+
+        Assert.True(UserDataHolder.IsSeasonOpened(1));
+        Assert.Equal(1, Button(map, 0).GetSeasonNumber());
+        Assert.True(Button(map, 0).GetActiveState());
+        Assert.False(Button(map, 1).GetActiveState());
+    }
+
     [Fact]
     public void J22_LivesAndCoinsPanelsFollowTheCounts()
     {
