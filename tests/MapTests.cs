@@ -376,6 +376,27 @@ public class MapTests
         Assert.False(app.WindowsController.IsWindowActive(WindowType.PatchNote));
     }
 
+    /// <summary>Back on the map from a level that took the last life, the cross-promotion banner shows, once.</summary>
+    [Fact]
+    public void J42_CrossPromoBannerShowsBackFromTheLastLife_Once()
+    {
+        AppController app = Boot();
+        MapGUIController.DailyBonusWindowShowed = true;
+        for (int i = 0; i < 4; i++)
+        {
+            LivesController.Instance.DecreaseLives();
+        }
+        app.currentSeason = 0;
+        app.currentLevel = 0;
+        app.currentLevelVersion = LevelType.Normal;
+        app.StartBattle();
+        EngineHost.RunFor(3f);
+
+        Assert.Contains("Cross promotion banner", Printed(() => Load("map")));
+        Load("game");
+        Assert.DoesNotContain("Cross promotion banner", Printed(() => Load("map")));
+    }
+
     [Fact]
     public void J33_SettingsHelpMailsSupportWithTheDeviceData()
     {
