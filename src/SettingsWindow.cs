@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Settings: sound on or off, the language, the support mail (help) and, outside a game, signing
-/// out of the social network.
+/// out of the social network; where the store allows it, restoring the purchases.
 /// </summary>
 public class SettingsWindow : WindowWithClose
 {
@@ -10,11 +10,13 @@ public class SettingsWindow : WindowWithClose
     [SerializeField] private tk2dUIItem _languageButton;
     [SerializeField] private tk2dUIItem _helpButton;
     [SerializeField] private tk2dUIItem _logoutButton;
+    [SerializeField] private tk2dUIItem _restoreButton;
 
     public void Initalize(bool isInGame)
     {
         _soundToggle.IsOn = UserDataHolder.Options.Sound;
         _logoutButton.gameObject.SetActive(!isInGame && AppController.GetInstance().SocialWorker.IsLogined());
+        _restoreButton.gameObject.SetActive(AppController.GetInstance().PaymentController.IsRestoreAvaliable());
     }
 
     protected override void OnEnable()
@@ -24,6 +26,7 @@ public class SettingsWindow : WindowWithClose
         _languageButton.OnClickUIItem += OnLanguageButtonPressed;
         _helpButton.OnClickUIItem += OnHelpButtonPressed;
         _logoutButton.OnClickUIItem += OnLogoutButtonPressed;
+        _restoreButton.OnClickUIItem += OnRestoreButtonPressed;
     }
 
     protected override void OnDisable()
@@ -33,6 +36,7 @@ public class SettingsWindow : WindowWithClose
         _languageButton.OnClickUIItem -= OnLanguageButtonPressed;
         _helpButton.OnClickUIItem -= OnHelpButtonPressed;
         _logoutButton.OnClickUIItem -= OnLogoutButtonPressed;
+        _restoreButton.OnClickUIItem -= OnRestoreButtonPressed;
     }
 
     private void OnSoundToggled(tk2dUIToggleButton toggle)
@@ -53,6 +57,11 @@ public class SettingsWindow : WindowWithClose
     private void OnHelpButtonPressed(tk2dUIItem obj)
     {
         _windowsController.ShowWindow(WindowType.Help);
+    }
+
+    private void OnRestoreButtonPressed(tk2dUIItem obj)
+    {
+        AppController.GetInstance().PaymentController.RestorePurchases();
     }
 
     private void OnLogoutButtonPressed(tk2dUIItem obj)

@@ -228,7 +228,7 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
-    public void J20_Restore_ChecksTheOwnedPurchasesAgain()
+    public void J20_RestoreFromSettings_ChecksTheOwnedPurchasesAgain()
     {
         AppController app = Boot();
         StartStore(app);
@@ -236,10 +236,11 @@ public class ShopTests : IDisposable
         app.PaymentController.PurchaseItem(PurchaseType.CoinsPackage11);
         RunUntil(() => app.WindowsController.IsWindowActive(WindowType.FailedPurchase));
         int coins = UserDataHolder.GetCoins();
+        SettingsWindow settings = app.WindowsController.ShowWindow<SettingsWindow>(WindowType.Settings);
+        settings.Initalize(false);
         int windows = app.WindowsController.GetWindowsCount();
 
-        Assert.True(app.PaymentController.IsRestoreAvaliable());
-        Assert.True(app.PaymentController.RestorePurchases());
+        Click(Field<tk2dUIItem>(settings, "_restoreButton"));
         RunUntil(() => app.WindowsController.GetWindowsCount() > windows);
 
         Assert.True(app.WindowsController.GetWindowsCount() > windows);
