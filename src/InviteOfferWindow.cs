@@ -53,6 +53,13 @@ public abstract class InviteOfferWindow : BaseOfferWindow
         base.OnDisable();
         _inviteButton.OnClickUIItem -= OnInviteButtonPressed;
         _purchaseButton.OnClickUIItem -= OnPurchaseButtonPressed;
+    }
+
+    /// <summary>
+    /// Not on disable: the select-friend window hides this one until the invite is done.
+    /// </summary>
+    private void OnDestroy()
+    {
         if (_socialWorker != null)
         {
             _socialWorker.FriendWindowFinished -= OnFriendsWindowFinished;

@@ -209,6 +209,22 @@ public class SocialTests : IDisposable
     }
 
     [Fact]
+    public void J27_InviteFromTheAutumnOffer_SwitchesItToItsSharedPackage()
+    {
+        StartServer();
+        Login(Boot(), SocialNetworkType.VK);
+        AppController.GetInstance().PaymentController.TryInit();
+        EngineHost.Click(Child(EngineHost.CreateFromClass(typeof(Autumn2016OfferMapButton)).transform, "_button"));
+        var offer = UnityEngine.Object.FindObjectOfType<Autumn2016OfferWindow>();
+        EngineHost.Click(Child(offer, "_inviteButton"));
+        EngineHost.Click(Child(UnityEngine.Object.FindObjectOfType<SelectFriendWindow>(), "_sendButton"));
+        RunUntil(() => OfferUserDataHolder.IsOfferShared("Autumn2016"));
+
+        Assert.True(Child(offer, "_layouts_1").activeSelf);
+        Assert.Equal("5000", Child(offer, "_coins_1").GetComponent<TextMeshController>().Text);
+    }
+
+    [Fact]
     public void J28_WallPost_SignsInFirst_ThenPosts()
     {
         StartServer();
