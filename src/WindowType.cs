@@ -53,7 +53,9 @@ public enum WindowType
     SmileFestival2016,
     SpringFall2017,
     StepsFromFriend,
+    Summer2016,
     Treasure,
     ValentinesDay2017,
-    VkGroups
+    VkGroups,
+    Whale2016
 }
