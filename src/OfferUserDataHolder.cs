@@ -169,6 +169,7 @@ public class OfferUserDataHolder
         if (_data.ContainsKey(offerId))
         {
             _data[offerId].UserData.IsOfferShared = true;
+            WriteUserData();
         }
     }
 
