@@ -376,6 +376,30 @@ public class MapTests
         Assert.False(app.WindowsController.IsWindowActive(WindowType.PatchNote));
     }
 
+    /// <summary>The map's scratch button opens the card; scratching spends the ticket and gives the prizes it shows.</summary>
+    [Fact]
+    public void J42_ScratchTicketFromTheMapGivesThePrizesShown()
+    {
+        AppController app = Boot();
+        Load("map");
+        int Held() => UserDataHolder.GetCoins() + UserDataHolder.GetBonus(BonusTypes.Hoop) + UserDataHolder.GetBonus(BonusTypes.Dolphin) + UserDataHolder.GetBonus(BonusTypes.Tornado);
+        int before = Held();
+
+        Click("MapGUIController/ScratchTicketsButton");
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.Scratch));
+        string window = FindWindow("ScratchWindow");
+        Click(window + "/_scratchButton");
+
+        int shown = 0;
+        for (int i = 0; i < 3; i++)
+        {
+            shown += int.Parse(Text(window + "/_rewardNodes_" + i + "/_quantityMesh").Split(' ')[0]);
+        }
+        Assert.Equal(0, UserDataHolder.GetScratchTickets());
+        Assert.Equal("0", Text(window + "/_ticketsText"));
+        Assert.Equal(before + shown, Held());
+    }
+
     /// <summary>Back on the map from a level that took the last life, the cross-promotion banner shows, once.</summary>
     [Fact]
     public void J42_CrossPromoBannerShowsBackFromTheLastLife_Once()

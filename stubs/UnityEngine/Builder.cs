@@ -195,11 +195,11 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>The serialized fields of the game's own classes (the engine's own types are left out).</summary>
-        internal static List<FieldInfo> SerializedFields(Type type)
+        /// <summary>The serialized fields of the game's own classes (the engine's own types are left out, unless data sets them: a tk2d button's send-message target).</summary>
+        internal static List<FieldInfo> SerializedFields(Type type, bool withEngine = false)
         {
             List<FieldInfo> fields = new List<FieldInfo>();
-            for (Type t = type; t != null && t.Assembly != EngineAssembly; t = t.BaseType)
+            for (Type t = type; t != null && (withEngine || t.Assembly != EngineAssembly); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
@@ -506,6 +506,14 @@ namespace UnityEngine
             foreach (JsonProperty p in doc.RootElement.EnumerateObject())
             {
                 FieldInfo f = fields.Find(x => x.Name == p.Name) ?? fields.Find(x => string.Equals(x.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+                if (f == null && p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("class", out JsonElement childClass)
+                    && FindComponentType(childClass.GetString()) is Type childType)
+                {
+                    // "Name": {"class": "tk2dUIItem", ...}: a child that no field names, made from that class with its own values,
+                    // e.g. a button that reaches its handler through tk2d's send message.
+                    ReadReference(component.gameObject, p.Name, childType, p.Value);
+                    continue;
+                }
                 if (f == null)
                 {
                     Console.Error.WriteLine("[engine] " + file + ": no serialized field '" + p.Name + "'");
@@ -664,7 +672,7 @@ namespace UnityEngine
                 }
                 Component made = child.AddComponent(Concrete(type));
                 ApplyData(made);
-                List<FieldInfo> fields = SerializedFields(made.GetType());
+                List<FieldInfo> fields = SerializedFields(made.GetType(), true);
                 foreach (JsonProperty p in value.EnumerateObject())
                 {
                     FieldInfo f = fields.Find(x => x.Name == p.Name);
@@ -682,6 +690,12 @@ namespace UnityEngine
             {
                 // "self": a component on the object itself, e.g. the Animator whose clips call the script's methods.
                 return owner.GetComponent(type) ?? owner.AddComponent(Concrete(type));
+            }
+            if (text == "root")
+            {
+                // "root": the object made from the class, e.g. the target of a child button's send message.
+                GameObject top = owner.transform.root.gameObject;
+                return type == typeof(GameObject) ? top : top.GetComponent(type);
             }
             if (text.StartsWith("prefab:", StringComparison.Ordinal))
             {
