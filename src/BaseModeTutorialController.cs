@@ -33,4 +33,17 @@ public class BaseModeTutorialController : MonoBehaviour
             UserDataHolder.ReportSelectionTutorialCompleted();
         }
     }
+
+    // A mode chosen while the tutorial is shown changes nothing: it waits for the play button.
+    public void OnNormalModeSelected()
+    {
+    }
+
+    public void OnJarModeSelected()
+    {
+    }
+
+    public void OnTimeModeSelected()
+    {
+    }
 }

@@ -14,6 +14,9 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
 	public tk2dUIItem NextButton;
 	public tk2dUIItem ReplayButton;
 	public tk2dUIItem ShareButton;
+	public tk2dUIItem FirstButton;
+	public tk2dUIItem SecondButton;
+	public tk2dUIItem ThirdButton;
 
 	#endregion
 
@@ -37,6 +40,8 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
   private SocialWorker _socialWorker;
     private PostWallData _postWallData;
   public WindowStarAnimationController StarsAnimation;
+	private LevelType CurrentType;
+	private LevelType _openedLevelType;
 	#endregion
 
 	#region publFunctions
@@ -46,10 +51,9 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
 		int season = AppController.GetInstance().currentSeason;
 		int level = AppController.GetInstance().currentLevel;
 
-		// These fields are set before ChangeCurrentLevelType, which the base class may read when
-		// refreshing the mode buttons.
+		// The opened type decides which modes the buttons may choose.
 		_openedLevelType = UserDataHolder.GetOpenedLevelType(season, level);
-		_conches = UserDataHolder.GetConchesForLevel(season, level);
+		_seashells = UserDataHolder.GetSeashellsForLevel(season, level);
 
 		string currLevel = (AppController.GetInstance().GetCurrentLevelEnumeration() + 1).ToString();
 		string headerText = string.Format(LangManager.GetText(LangElement.WinLevelWindowHeader), currLevel);
@@ -77,7 +81,7 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
 		bool tutorExists = false;
 		if (_modeTutorial != null)
 		{
-			tutorExists = _modeTutorial.OnModeSelectionStart();
+			tutorExists = _modeTutorial.OnModeSelectionStart(season, level, out _);
 		}
 
 		// While a mode tutorial is active the star and label animations are skipped.
@@ -177,7 +181,6 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
     FirstButton.OnClickUIItem += OnFirstButtonClick;
     SecondButton.OnClickUIItem += OnSecondButtonClick;
     ThirdButton.OnClickUIItem += OnThirdButtonClick;
-    CloseButton.OnClickUIItem += OnCloseButtonPressed;
     PlayButton.OnClickUIItem += OnPlayButtonClick;
     NextButton.OnClickUIItem += OnNextButtonClick;
     ReplayButton.OnClickUIItem += OnReplayButtonClick;
@@ -191,7 +194,6 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
     FirstButton.OnClickUIItem -= OnFirstButtonClick;
     SecondButton.OnClickUIItem -= OnSecondButtonClick;
     ThirdButton.OnClickUIItem -= OnThirdButtonClick;
-    CloseButton.OnClickUIItem -= OnCloseButtonPressed;
     PlayButton.OnClickUIItem -= OnPlayButtonClick;
     NextButton.OnClickUIItem -= OnNextButtonClick;
     ReplayButton.OnClickUIItem -= OnReplayButtonClick;
@@ -210,11 +212,11 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
   }
   
 
-	void OnCloseButtonPressed(tk2dUIItem obj)
+	protected override void tk2dOnCloseButtonPressed(tk2dUIItem obj)
 	{
 		// The third argument is false for close and true for next, which tells the map whether to
 		// move on.
-		MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, false);
+		MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, false, true);
 		OnWindowClose();
         FireCallback(VictoryWindowResult.Close);
 	}
@@ -234,7 +236,7 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
 
 	void OnNextButtonClick(tk2dUIItem obj)
 	{
-		MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, true);
+		MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, true, true);
 		OnWindowClose();
         FireCallback(VictoryWindowResult.Next);
 	}
@@ -245,9 +247,9 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
         FireCallback(VictoryWindowResult.Replay);
 	}
 
-	protected override void ChangeCurrentLevelType(LevelType type)
+	protected void ChangeCurrentLevelType(LevelType type)
 	{
-		base.ChangeCurrentLevelType(type);
+		CurrentType = type;
 		// Next, replay and share are shown only for the mode that was just played; any other
 		// selected mode shows only the play button.
 		if (type == AppController.GetInstance().currentLevelVersion)
@@ -319,7 +321,7 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
 	void OnSecondButtonClick(tk2dUIItem obj)
 	{
 		// The tutorial is told about the selection even when the mode cannot be chosen.
-		if (isCanSelectJarType())
+		if (_openedLevelType >= LevelType.Jar)
 		{
 			ChangeCurrentLevelType(LevelType.Jar);
 		}
@@ -332,7 +334,7 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
 
 	void OnThirdButtonClick(tk2dUIItem obj)
 	{
-		if (isCanSelectTimeType())
+		if (_openedLevelType >= LevelType.Time)
 		{
 			ChangeCurrentLevelType(LevelType.Time);
 		}
@@ -390,7 +392,7 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
     data.PictureSet.Add(SocialNetworkType.VK, PostWallPictures.GetLevelCompleteCommonPicture(SocialNetworkType.VK));
 
     data.AdditionalData.Add(AdditionalPostDataType.AppTitle, LangManager.GetText(LangElement.OkPostTitle));
-    worker.PostWallNoCallback(data);
+    worker.PostWall(data);
     Indication.StartShare();
     // Kept so OnPostFinished can tell this post apart from others by reference.
     _postWallData = data;
