@@ -195,11 +195,13 @@ public class AppController : MonoBehaviour
     }
 
     /// <summary>
-    /// The level data of currentSeason/currentLevel in its currentLevelVersion.
+    /// The level data of currentSeason/currentLevel in its currentLevelVersion; in a special mode, of
+    /// the special season's own levels.
     /// </summary>
     public LevelFieldData LoadCurrentLevel()
     {
-        return LevelFieldData.Load(currentSeason, currentLevel, currentLevelVersion);
+        string season = SpecialMode == SpecialSeasonMode.None ? currentSeason.ToString() : Constants.SPECIAL_SEASON_MODE.Value;
+        return LevelFieldData.Load(season, currentLevel, currentLevelVersion);
     }
 
     /// <summary>

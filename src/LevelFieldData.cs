@@ -7,7 +7,7 @@ using UnityEngine;
 /// A level as the field is built from it: the layers of the 8x8 field (I the column, J the row
 /// from the top), the fish colour chances, the creatures, the goals and the terms.
 /// Load reads it from Resources/Levels/&lt;season&gt;/&lt;type&gt;_&lt;level&gt;.json (type: normal, jar, time,
-/// bonus; season and level from 0):
+/// bonus; season and level from 0; the special season's levels under its key):
 /// <code>
 /// {
 ///   "columns": 8, "rows": 8,                        board size; the cells used are the left columns, top rows
@@ -78,7 +78,7 @@ public class LevelFieldData : LevelTarget
     /// <summary>
     /// The level's file name under Resources.
     /// </summary>
-    public static string GetPath(int season, int level, LevelType type)
+    public static string GetPath(object season, int level, LevelType type)
     {
         return "Levels/" + season + "/" + type.ToString().ToLowerInvariant() + "_" + level;
     }
@@ -91,7 +91,7 @@ public class LevelFieldData : LevelTarget
     /// <summary>
     /// Reads a level; null when the level has no file.
     /// </summary>
-    public static LevelFieldData Load(int season, int level, LevelType type)
+    public static LevelFieldData Load(object season, int level, LevelType type)
     {
         TextAsset file = Resources.Load(GetPath(season, level, type), typeof(TextAsset)) as TextAsset;
         if (file == null)

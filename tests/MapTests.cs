@@ -316,6 +316,19 @@ public class MapTests
     }
 
     [Fact]
+    public void J31_TheSpecialMapPlaysItsOwnLevels_WhateverSeasonTheMainMapShows()
+    {
+        AppController app = Boot();
+        app.currentSeason = 1;
+        Load("special_season");
+        Click(FindWindow("EnterWindowSpecial") + "/_closeButton");
+
+        Click("SpecialSeasonMapController/Buttons_0");
+
+        Assert.Equal("12", Text(FindWindow("LevelStartWindowSpecial") + "/_taskPanel/Nodes_0/CountText"));
+    }
+
+    [Fact]
     public void J40_J46_FirstSeasonOpensFree_AnotherCosts750_AndWithoutCoinsTheBankOpens()
     {
         Boot();
