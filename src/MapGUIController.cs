@@ -208,6 +208,9 @@ public class MapGUIController : BaseMapController
         _ac.PaymentController.TryInit();
 
         _ac.SpecialMode = SpecialSeasonMode.None;
+        if (SpecialSeasonUserDataHolder.GetOpenedLevel () == Constants.SPECIAL_SEASON_LEVELS && !SpecialSeasonUserDataHolder.IsRewardToken ()) {
+            _wc.ShowWindow<WindowWithClose> (WindowType.SeasonCompleteWindowSpecial).OnWindowDestroy += OnSeasonCompleteWindowClose;
+        }
         _ac.SpecialSeasonChecker.RefreshSpecialSeason (Constants.SPECIAL_SEASON_MODE.Key);
         ChangeOfferWallButtonVisibility ();
 

@@ -48,6 +48,7 @@ public enum WindowType
     Reward,
     RewardWindowSpecial,
     Scratch,
+    SeasonCompleteWindowSpecial,
     SelectFriend,
     Settings,
     SmileFestival2016,

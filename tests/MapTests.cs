@@ -329,6 +329,29 @@ public class MapTests
     }
 
     [Fact]
+    public void J31_AllFiveSpecialWins_TheMapShowsTheSeasonComplete_ThenTheRewardOnce()
+    {
+        AppController app = Boot();
+        MapGUIController.DailyBonusWindowShowed = true;
+        for (int level = 0; level < Constants.SPECIAL_SEASON_LEVELS; level++)
+        {
+            SpecialSeasonUserDataHolder.EndBattle(new LevelEndData { IsWin = true, LevelNumber = level, Points = 900, Stars = 1 });
+        }
+        int coins = UserDataHolder.GetCoins();
+        int hoops = UserDataHolder.GetBonus(BonusTypes.Hoop);
+
+        Load("map");
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.SeasonCompleteWindowSpecial), Roots());
+        Click(FindWindow("WindowWithClose") + "/_closeButton");
+        Click(FindWindow("WindowWithClose") + "/_closeButton");
+        Load("map");
+
+        Assert.Equal(coins + 500, UserDataHolder.GetCoins());
+        Assert.Equal(hoops + 1, UserDataHolder.GetBonus(BonusTypes.Hoop));
+        Assert.False(app.WindowsController.IsWindowActive(WindowType.SeasonCompleteWindowSpecial));
+    }
+
+    [Fact]
     public void J40_J46_FirstSeasonOpensFree_AnotherCosts750_AndWithoutCoinsTheBankOpens()
     {
         Boot();
