@@ -108,7 +108,8 @@ public class LevelWinWindow : BaseLevelWindow
     {
         if (!IsWindowBlocked())
         {
-            MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, false, true);
+            if (!_result.IsSpecialSeason)
+                MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, false, true);
             OnWindowClose();
             FireOnWinWindowClosed(LevelWinWindowResult.Close);
         }
@@ -149,7 +150,8 @@ public class LevelWinWindow : BaseLevelWindow
     private void OnNextButtonClick()
     {
         
-        MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, true, true);
+        if (!_result.IsSpecialSeason)
+            MapGUIController.PrepareMapController(_result.IsNewLevel, _result.IsNewSeason, true, true);
         OnWindowClose();
         FireOnWinWindowClosed(LevelWinWindowResult.Next);
     }
