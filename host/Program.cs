@@ -88,6 +88,13 @@ public static class Program
                     {
                         return "no active object at '" + argument + "'\n";
                     }
+                    GameObject cover = EngineHost.Cover(target);
+                    if (cover != null)
+                    {
+                        string topWindow;
+                        OpenWindows(out topWindow);
+                        return "'" + argument + "' is covered by " + (topWindow ?? cover.name) + ": the tap goes nowhere\n";
+                    }
                     EngineHost.Click(target);
                     EngineHost.RunFor(0.5f, Step);
                     break;

@@ -138,6 +138,8 @@ public class MapTests
         Assert.Equal("10", map.ConchesText.text);
         Assert.True(app.WindowsController.IsWindowActive(WindowType.DailyBonus), Roots());
 
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFor(0.5f);
         EngineHost.Click(map.SeasonIncreaseButton.gameObject);
         EngineHost.RunFor(0.5f);
 
@@ -190,6 +192,7 @@ public class MapTests
     public void J08_BonusLevelNeeds20ConchesPerStep_ThenStartsAtOnce_AndItsFirstWinPaysTheTreasure()
     {
         AppController app = Boot();
+        MapGUIController.DailyBonusWindowShowed = true;
         WinLevels(6, 3);
         Load("map");
 

@@ -86,9 +86,13 @@ namespace UnityEngine
             Input.Press(key);
         }
 
-        /// <summary>A tap on the object: its tk2dUIItem's press and click, else OnMouseDown then OnMouseUp(AsButton).</summary>
+        /// <summary>A tap on the object: its tk2dUIItem's press and click, else OnMouseDown then OnMouseUp(AsButton); none when a cover lies over it.</summary>
         public static void Click(GameObject target)
         {
+            if (Covered(target))
+            {
+                return;
+            }
             tk2dUIItem item = target.GetComponent<tk2dUIItem>();
             if (item != null)
             {
@@ -111,6 +115,10 @@ namespace UnityEngine
         /// <summary>A drag with the button held from one object over another: OnMouseDown on the first, OnMouseExit, OnMouseEnter on the second, OnMouseUp on the first.</summary>
         public static void Drag(GameObject from, GameObject to)
         {
+            if (Covered(from))
+            {
+                return;
+            }
             Input.SetMouseButton(true);
             from.SendMessage("OnMouseEnter");
             from.SendMessage("OnMouseDown");
@@ -119,6 +127,42 @@ namespace UnityEngine
             Input.SetMouseButton(false);
             from.SendMessage("OnMouseUp");
             to.SendMessage("OnMouseExit");
+        }
+
+        /// <summary>
+        /// What takes the taps meant for the object, or null. A touch goes to the nearest collider: an active collider that takes
+        /// no touch itself (no tk2dUIItem, as a window's shadow) covers the screen as it was when it came on; only objects made
+        /// or switched on after it (the window shown over it), and their children, lie above it.
+        /// </summary>
+        public static GameObject Cover(GameObject target)
+        {
+            GameObject cover = null;
+            foreach (GameObject go in World.AllObjects())
+            {
+                Collider box = go.GetComponent<Collider>();
+                if (box != null && box.enabled && go.activeInHierarchy && go.GetComponent<tk2dUIItem>() == null && (cover == null || go._shownAt > cover._shownAt))
+                {
+                    cover = go;
+                }
+            }
+            for (Transform t = target.transform; t != null && cover != null; t = t.parent)
+            {
+                if (t.gameObject._shownAt > cover._shownAt)
+                {
+                    return null;
+                }
+            }
+            return cover;
+        }
+
+        private static bool Covered(GameObject target)
+        {
+            GameObject cover = Cover(target);
+            if (cover != null)
+            {
+                Console.Error.WriteLine("[engine] '" + target.name + "' lies under '" + cover.name + "': the tap misses it");
+            }
+            return cover != null;
         }
 
         /// <summary>

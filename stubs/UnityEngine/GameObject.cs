@@ -15,6 +15,9 @@ namespace UnityEngine
         internal bool _inScene;
         internal bool _dontDestroy;
         private readonly Transform _transform;
+        private static int s_shown;
+        /// <summary>When the object was made or last switched on: what comes on later lies above it (EngineHost.Cover).</summary>
+        internal int _shownAt = ++s_shown;
 
         public GameObject() : this("New Game Object")
         {
@@ -91,6 +94,10 @@ namespace UnityEngine
             }
             bool was = activeInHierarchy;
             _activeSelf = value;
+            if (value)
+            {
+                _shownAt = ++s_shown;
+            }
             bool now = activeInHierarchy;
             if (was != now)
             {
