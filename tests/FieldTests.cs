@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -321,6 +322,20 @@ public class FieldTests
         EngineHost.Click(Window<LevelWinWindow>().NextButton.uiItem.gameObject);
         RunUntil(() => Field() == null);
         Assert.Null(Window<LevelWinWindow>());
+    }
+
+    /// <summary>J06: the win window's own layout shows the seashells earned and the score.</summary>
+    [Fact]
+    public void Win_WindowShowsTheSeashellsAndScore()
+    {
+        Play(1);
+        EngineHost.Click(Tasks().WinButton.gameObject);
+        RunUntil(() => Window<LevelWinWindow>() != null);
+
+        // the moves left become points: all three seashells
+        LevelWinWindowSeashellsLayout layout = (LevelWinWindowSeashellsLayout)Window<LevelWinWindow>().mainLayout;
+        Assert.Equal(3, layout.seashells.Count(seashell => seashell.gameObject.activeSelf));
+        Assert.Equal(UserDataHolder.GetScoreForLevel(0, 1).ToString(), layout.score.Text);
     }
 
     /// <summary>J07: giving up at the end of the moves opens the lose window; replay plays the level again.</summary>
