@@ -319,6 +319,8 @@ public class FieldTests
         RunUntil(() => Window<LevelWinWindow>() != null);
 
         Assert.True(UserDataHolder.IsLevelPassed(0, 0, LevelType.Normal));
+        // the window takes the next button once its seashells have played
+        RunUntil(() => Window<LevelWinWindow>().mainLayout.IsAllowToCloseWindow());
         EngineHost.Click(Window<LevelWinWindow>().NextButton.uiItem.gameObject);
         RunUntil(() => Field() == null);
         Assert.Null(Window<LevelWinWindow>());
