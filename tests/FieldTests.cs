@@ -24,21 +24,25 @@ public class FieldTests
         "rgbyprgb", "byprgbyp", "prgbyprg", "gbyprgby", "yprgbypr", "rgbyprgb", "byprgbyp", "prgbyprg"
     };
 
-    private static AppController Boot()
+    private static AppController Boot(string userData = null)
     {
         File.Delete(Prefs);
         EngineHost.PrefsPath = Prefs;
         EngineHost.ResourcesPath = null;
         EngineHost.Reset();
         TestWorld.ForgetStatics();
+        if (userData != null)
+        {
+            PlayerPrefs.SetString("user_data", userData);
+        }
         Program.Boot();
         return AppController.GetInstance();
     }
 
     /// <summary>Boots and plays the level until its goals panel has gone and the field is still.</summary>
-    private static FieldController Play(int level, LevelType type = LevelType.Normal)
+    private static FieldController Play(int level, LevelType type = LevelType.Normal, string userData = null)
     {
-        AppController app = Boot();
+        AppController app = Boot(userData);
         app.currentSeason = 0;
         app.currentLevel = level;
         app.currentLevelVersion = type;
@@ -338,6 +342,19 @@ public class FieldTests
         LevelWinWindowSeashellsLayout layout = (LevelWinWindowSeashellsLayout)Window<LevelWinWindow>().mainLayout;
         Assert.Equal(3, layout.seashells.Count(seashell => seashell.gameObject.activeSelf));
         Assert.Equal(UserDataHolder.GetScoreForLevel(0, 1).ToString(), layout.score.Text);
+    }
+
+    /// <summary>J16: while the timed offer runs, the action button on the goals panel opens its window.</summary>
+    [Fact]
+    public void ActionButton_OpensTheRunningOffer()
+    {
+        string started = DateTime.Now.AddMinutes(-5).ToString("yyyy.MM.dd HH:mm:ss");
+        Play(0, LevelType.Normal, "{\"prev_offer_time\":\"" + started + "\",\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":0,\"stars\":0}]}]}");
+
+        EngineHost.Click(Tasks().GetComponent<TaskPanelController>().ActionButton);
+        EngineHost.RunFor(0.5f);
+
+        Assert.NotNull(Window<ActionWindow>());
     }
 
     /// <summary>J07: giving up at the end of the moves opens the lose window; replay plays the level again.</summary>

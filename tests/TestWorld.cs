@@ -14,6 +14,10 @@ public static class TestWorld
         MapGUIController.DailyBonusWindowShowed = false;
         typeof(MapGUIController).GetMethod("ResetMode", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         MapGUIController.PrevSceneName = null;
+        foreach (string offer in new[] { "_firstOffer", "_secondOffer", "_vipOffer" })
+        {
+            typeof(UserDataHolder).GetField(offer, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
         // The plain singletons read the save when first used: a new run makes them anew.
         foreach (System.Type single in new[] { typeof(ChestsController), typeof(FreeLivesController), typeof(Assets.MyScripts.Controllers.AppUpdateWindow.AppUpdateController), typeof(Assets.MyScripts.Controllers.CrossPromo) })
         {

@@ -26,6 +26,8 @@ namespace UnityEngine
         /// <summary>Reference fields a data file sets to null on purpose (an empty inspector slot): left empty.</summary>
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> _dataNulls = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
         internal static readonly JsonSerializerOptions DataOptions = CreateOptions();
+        /// <summary>Data references "scene:Root/Child" of the scene being made, set once all its roots are filled.</summary>
+        private static readonly List<Action<List<Component>>> _sceneReferences = new List<Action<List<Component>>>();
 
         private static JsonSerializerOptions CreateOptions()
         {
@@ -159,6 +161,11 @@ namespace UnityEngine
             {
                 FillAll(c, 0, roots);
             }
+            foreach (Action<List<Component>> set in _sceneReferences)
+            {
+                set(roots);
+            }
+            _sceneReferences.Clear();
             foreach (Component c in roots)
             {
                 Place(c.gameObject);
@@ -512,7 +519,7 @@ namespace UnityEngine
                     continue;
                 }
                 f.SetValue(component, ReadValue(component.gameObject, f.Name, f.FieldType, p.Value));
-                if (p.Value.ValueKind == JsonValueKind.Null)
+                if (p.Value.ValueKind == JsonValueKind.Null || DeferSceneReference(p.Value, f.FieldType, v => f.SetValue(component, v)))
                 {
                     _dataNulls.GetOrCreateValue(component).Add(f.Name);
                 }
@@ -559,6 +566,11 @@ namespace UnityEngine
                     else
                     {
                         list.Add(items[i]);
+                    }
+                    if (value.ValueKind == JsonValueKind.Array)
+                    {
+                        int at = i;
+                        DeferSceneReference(value[i], element, v => list[at] = v);
                     }
                 }
                 return list;
@@ -643,38 +655,89 @@ namespace UnityEngine
             return o;
         }
 
+        /// <summary>
+        /// "scene:Root/Child": an object of the scene being made outside the owner (another root's part, or the root a
+        /// button's messages go to), set once all the scene's roots are filled, before they wake. True when the value is one.
+        /// </summary>
+        private static bool DeferSceneReference(JsonElement value, Type type, Action<object> set)
+        {
+            if (!IsSceneReference(value))
+            {
+                return false;
+            }
+            string[] path = value.GetString().Substring(6).Split('/', 2);
+            _sceneReferences.Add(roots =>
+            {
+                Component root = roots.Find(r => r.name == path[0]);
+                Transform found = root == null || path.Length == 1 ? root?.transform : root.transform.Find(path[1]);
+                if (found == null)
+                {
+                    Console.Error.WriteLine("[engine] no object '" + string.Join("/", path) + "' in the scene");
+                }
+                set(found == null ? null : type == typeof(GameObject) ? found.gameObject : (object)found.GetComponent(type));
+            });
+            return true;
+        }
+
+        private static bool IsSceneReference(JsonElement value)
+        {
+            return value.ValueKind == JsonValueKind.String && value.GetString().StartsWith("scene:", StringComparison.Ordinal);
+        }
+
         private static object ReadReference(GameObject owner, string fieldName, Type type, JsonElement value)
         {
-            if (value.ValueKind == JsonValueKind.Null)
+            if (value.ValueKind == JsonValueKind.Null || IsSceneReference(value))
             {
                 return null;
             }
             if (value.ValueKind == JsonValueKind.Object && (type == typeof(GameObject) || Concrete(type) != null))
             {
                 // {"name": "Child", "active": false, "field": value, ...}: one object's own values, e.g. which variant a
-                // button is for, or a part that starts hidden until the code shows it.
+                // button is for, or a part that starts hidden until the code shows it. "new": the class it carries (a list:
+                // the first takes the values, the others are added beside it), e.g. a GameObject field's button; "children":
+                // blank children that the code reaches by index.
                 GameObject child = Placeholder(owner, value.TryGetProperty("name", out JsonElement name) ? name.GetString() : fieldName);
                 if (value.TryGetProperty("active", out JsonElement active))
                 {
                     child.SetActive(active.GetBoolean());
                 }
-                if (type == typeof(GameObject))
+                if (value.TryGetProperty("children", out JsonElement children))
+                {
+                    foreach (JsonElement blank in children.EnumerateArray())
+                    {
+                        Placeholder(child, blank.GetString());
+                    }
+                }
+                bool named = value.TryGetProperty("new", out JsonElement classes);
+                string[] classNames = !named ? new string[0] : classes.ValueKind == JsonValueKind.Array ? classes.Deserialize<string[]>() : new[] { classes.GetString() };
+                if (type == typeof(GameObject) && !named)
                 {
                     return child;
                 }
-                Component made = child.AddComponent(Concrete(type));
+                Component made = child.AddComponent(named ? FindComponentType(classNames[0]) : Concrete(type));
                 ApplyData(made);
                 List<FieldInfo> fields = SerializedFields(made.GetType());
                 foreach (JsonProperty p in value.EnumerateObject())
                 {
-                    FieldInfo f = fields.Find(x => x.Name == p.Name);
+                    // a stand-in's own values too, e.g. tk2d's send-message wiring
+                    FieldInfo f = fields.Find(x => x.Name == p.Name) ?? made.GetType().GetField(p.Name);
                     if (f != null)
                     {
                         f.SetValue(made, ReadValue(child, f.Name, f.FieldType, p.Value));
+                        if (DeferSceneReference(p.Value, f.FieldType, v => f.SetValue(made, v)))
+                        {
+                            _dataNulls.GetOrCreateValue(made).Add(f.Name);
+                        }
                     }
                 }
                 Fill(made, FillDepth, null);
-                return made;
+                for (int i = 1; i < classNames.Length; i++)
+                {
+                    Component beside = child.AddComponent(FindComponentType(classNames[i]));
+                    ApplyData(beside);
+                    Fill(beside, FillDepth, null);
+                }
+                return type == typeof(GameObject) ? child : (object)child.GetComponent(type);
             }
             string text = value.ValueKind == JsonValueKind.String ? value.GetString() : fieldName;
             GameObject go;

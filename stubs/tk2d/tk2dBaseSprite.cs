@@ -97,9 +97,16 @@ public class tk2dSprite : tk2dBaseSprite
 {
 }
 
+[RequireComponent(typeof(MeshFilter))]
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
     private Vector2 _dimensions = new Vector2(50f, 50f);
+
+    /// <summary>Its mesh, as tk2d builds it: the 4 x 4 vertices of a nine-sliced quad.</summary>
+    private void Awake()
+    {
+        GetComponent<MeshFilter>().sharedMesh.vertices = new Vector3[16];
+    }
 
     public Vector2 dimensions
     {
