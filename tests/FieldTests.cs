@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -23,21 +24,25 @@ public class FieldTests
         "rgbyprgb", "byprgbyp", "prgbyprg", "gbyprgby", "yprgbypr", "rgbyprgb", "byprgbyp", "prgbyprg"
     };
 
-    private static AppController Boot()
+    private static AppController Boot(string userData = null)
     {
         File.Delete(Prefs);
         EngineHost.PrefsPath = Prefs;
         EngineHost.ResourcesPath = null;
         EngineHost.Reset();
         TestWorld.ForgetStatics();
+        if (userData != null)
+        {
+            PlayerPrefs.SetString("user_data", userData);
+        }
         Program.Boot();
         return AppController.GetInstance();
     }
 
     /// <summary>Boots and plays the level until its goals panel has gone and the field is still.</summary>
-    private static FieldController Play(int level, LevelType type = LevelType.Normal)
+    private static FieldController Play(int level, LevelType type = LevelType.Normal, string userData = null)
     {
-        AppController app = Boot();
+        AppController app = Boot(userData);
         app.currentSeason = 0;
         app.currentLevel = level;
         app.currentLevelVersion = type;
@@ -318,9 +323,38 @@ public class FieldTests
         RunUntil(() => Window<LevelWinWindow>() != null);
 
         Assert.True(UserDataHolder.IsLevelPassed(0, 0, LevelType.Normal));
+        // the window takes the next button once its seashells have played
+        RunUntil(() => Window<LevelWinWindow>().mainLayout.IsAllowToCloseWindow());
         EngineHost.Click(Window<LevelWinWindow>().NextButton.uiItem.gameObject);
         RunUntil(() => Field() == null);
         Assert.Null(Window<LevelWinWindow>());
+    }
+
+    /// <summary>J06: the win window's own layout shows the seashells earned and the score.</summary>
+    [Fact]
+    public void Win_WindowShowsTheSeashellsAndScore()
+    {
+        Play(1);
+        EngineHost.Click(Tasks().WinButton.gameObject);
+        RunUntil(() => Window<LevelWinWindow>() != null);
+
+        // the moves left become points: all three seashells
+        LevelWinWindowSeashellsLayout layout = (LevelWinWindowSeashellsLayout)Window<LevelWinWindow>().mainLayout;
+        Assert.Equal(3, layout.seashells.Count(seashell => seashell.gameObject.activeSelf));
+        Assert.Equal(UserDataHolder.GetScoreForLevel(0, 1).ToString(), layout.score.Text);
+    }
+
+    /// <summary>J16: while the timed offer runs, the action button on the goals panel opens its window.</summary>
+    [Fact]
+    public void ActionButton_OpensTheRunningOffer()
+    {
+        string started = DateTime.Now.AddMinutes(-5).ToString("yyyy.MM.dd HH:mm:ss");
+        Play(0, LevelType.Normal, "{\"prev_offer_time\":\"" + started + "\",\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":0,\"stars\":0}]}]}");
+
+        EngineHost.Click(Tasks().GetComponent<TaskPanelController>().ActionButton);
+        EngineHost.RunFor(0.5f);
+
+        Assert.NotNull(Window<ActionWindow>());
     }
 
     /// <summary>J07: giving up at the end of the moves opens the lose window; replay plays the level again.</summary>

@@ -26,6 +26,8 @@ namespace UnityEngine
         /// <summary>Reference fields a data file sets to null on purpose (an empty inspector slot): left empty.</summary>
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> _dataNulls = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
         internal static readonly JsonSerializerOptions DataOptions = CreateOptions();
+        /// <summary>Data references "scene:Root/Child" of the scene being made, set once all its roots are filled.</summary>
+        private static readonly List<Action<List<Component>>> _sceneReferences = new List<Action<List<Component>>>();
 
         private static JsonSerializerOptions CreateOptions()
         {
@@ -159,6 +161,11 @@ namespace UnityEngine
             {
                 FillAll(c, 0, roots);
             }
+            foreach (Action<List<Component>> set in _sceneReferences)
+            {
+                set(roots);
+            }
+            _sceneReferences.Clear();
             foreach (Component c in roots)
             {
                 Place(c.gameObject);
@@ -195,11 +202,11 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>The serialized fields of the game's own classes (the engine's own types are left out, unless data sets them: a tk2d button's send-message target).</summary>
-        internal static List<FieldInfo> SerializedFields(Type type, bool withEngine = false)
+        /// <summary>The serialized fields of the game's own classes (the engine's own types are left out).</summary>
+        internal static List<FieldInfo> SerializedFields(Type type)
         {
             List<FieldInfo> fields = new List<FieldInfo>();
-            for (Type t = type; t != null && (withEngine || t.Assembly != EngineAssembly); t = t.BaseType)
+            for (Type t = type; t != null && t.Assembly != EngineAssembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
@@ -506,12 +513,11 @@ namespace UnityEngine
             foreach (JsonProperty p in doc.RootElement.EnumerateObject())
             {
                 FieldInfo f = fields.Find(x => x.Name == p.Name) ?? fields.Find(x => string.Equals(x.Name, p.Name, StringComparison.OrdinalIgnoreCase));
-                if (f == null && p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("class", out JsonElement childClass)
-                    && FindComponentType(childClass.GetString()) is Type childType)
+                if (f == null && p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("new", out _))
                 {
-                    // "Name": {"class": "tk2dUIItem", ...}: a child that no field names, made from that class with its own values,
+                    // "Name": {"new": "tk2dUIItem", ...}: a child that no field names, made with its class and values,
                     // e.g. a button that reaches its handler through tk2d's send message.
-                    ReadReference(component.gameObject, p.Name, childType, p.Value);
+                    ReadReference(component.gameObject, p.Name, typeof(GameObject), p.Value);
                     continue;
                 }
                 if (f == null)
@@ -520,7 +526,7 @@ namespace UnityEngine
                     continue;
                 }
                 f.SetValue(component, ReadValue(component.gameObject, f.Name, f.FieldType, p.Value));
-                if (p.Value.ValueKind == JsonValueKind.Null)
+                if (p.Value.ValueKind == JsonValueKind.Null || DeferSceneReference(p.Value, f.FieldType, v => f.SetValue(component, v)))
                 {
                     _dataNulls.GetOrCreateValue(component).Add(f.Name);
                 }
@@ -567,6 +573,11 @@ namespace UnityEngine
                     else
                     {
                         list.Add(items[i]);
+                    }
+                    if (value.ValueKind == JsonValueKind.Array)
+                    {
+                        int at = i;
+                        DeferSceneReference(value[i], element, v => list[at] = v);
                     }
                 }
                 return list;
@@ -651,38 +662,89 @@ namespace UnityEngine
             return o;
         }
 
+        /// <summary>
+        /// "scene:Root/Child": an object of the scene being made outside the owner (another root's part, or the root a
+        /// button's messages go to), set once all the scene's roots are filled, before they wake. True when the value is one.
+        /// </summary>
+        private static bool DeferSceneReference(JsonElement value, Type type, Action<object> set)
+        {
+            if (!IsSceneReference(value))
+            {
+                return false;
+            }
+            string[] path = value.GetString().Substring(6).Split('/', 2);
+            _sceneReferences.Add(roots =>
+            {
+                Component root = roots.Find(r => r.name == path[0]);
+                Transform found = root == null || path.Length == 1 ? root?.transform : root.transform.Find(path[1]);
+                if (found == null)
+                {
+                    Console.Error.WriteLine("[engine] no object '" + string.Join("/", path) + "' in the scene");
+                }
+                set(found == null ? null : type == typeof(GameObject) ? found.gameObject : (object)found.GetComponent(type));
+            });
+            return true;
+        }
+
+        private static bool IsSceneReference(JsonElement value)
+        {
+            return value.ValueKind == JsonValueKind.String && value.GetString().StartsWith("scene:", StringComparison.Ordinal);
+        }
+
         private static object ReadReference(GameObject owner, string fieldName, Type type, JsonElement value)
         {
-            if (value.ValueKind == JsonValueKind.Null)
+            if (value.ValueKind == JsonValueKind.Null || IsSceneReference(value))
             {
                 return null;
             }
             if (value.ValueKind == JsonValueKind.Object && (type == typeof(GameObject) || Concrete(type) != null))
             {
                 // {"name": "Child", "active": false, "field": value, ...}: one object's own values, e.g. which variant a
-                // button is for, or a part that starts hidden until the code shows it.
+                // button is for, or a part that starts hidden until the code shows it. "new": the class it carries (a list:
+                // the first takes the values, the others are added beside it), e.g. a GameObject field's button; "children":
+                // blank children that the code reaches by index.
                 GameObject child = Placeholder(owner, value.TryGetProperty("name", out JsonElement name) ? name.GetString() : fieldName);
                 if (value.TryGetProperty("active", out JsonElement active))
                 {
                     child.SetActive(active.GetBoolean());
                 }
-                if (type == typeof(GameObject))
+                if (value.TryGetProperty("children", out JsonElement children))
+                {
+                    foreach (JsonElement blank in children.EnumerateArray())
+                    {
+                        Placeholder(child, blank.GetString());
+                    }
+                }
+                bool named = value.TryGetProperty("new", out JsonElement classes);
+                string[] classNames = !named ? new string[0] : classes.ValueKind == JsonValueKind.Array ? classes.Deserialize<string[]>() : new[] { classes.GetString() };
+                if (type == typeof(GameObject) && !named)
                 {
                     return child;
                 }
-                Component made = child.AddComponent(Concrete(type));
+                Component made = child.AddComponent(named ? FindComponentType(classNames[0]) : Concrete(type));
                 ApplyData(made);
-                List<FieldInfo> fields = SerializedFields(made.GetType(), true);
+                List<FieldInfo> fields = SerializedFields(made.GetType());
                 foreach (JsonProperty p in value.EnumerateObject())
                 {
-                    FieldInfo f = fields.Find(x => x.Name == p.Name);
+                    // a stand-in's own values too, e.g. tk2d's send-message wiring
+                    FieldInfo f = fields.Find(x => x.Name == p.Name) ?? made.GetType().GetField(p.Name);
                     if (f != null)
                     {
                         f.SetValue(made, ReadValue(child, f.Name, f.FieldType, p.Value));
+                        if (DeferSceneReference(p.Value, f.FieldType, v => f.SetValue(made, v)))
+                        {
+                            _dataNulls.GetOrCreateValue(made).Add(f.Name);
+                        }
                     }
                 }
                 Fill(made, FillDepth, null);
-                return made;
+                for (int i = 1; i < classNames.Length; i++)
+                {
+                    Component beside = child.AddComponent(FindComponentType(classNames[i]));
+                    ApplyData(beside);
+                    Fill(beside, FillDepth, null);
+                }
+                return type == typeof(GameObject) ? child : (object)child.GetComponent(type);
             }
             string text = value.ValueKind == JsonValueKind.String ? value.GetString() : fieldName;
             GameObject go;
@@ -690,12 +752,6 @@ namespace UnityEngine
             {
                 // "self": a component on the object itself, e.g. the Animator whose clips call the script's methods.
                 return owner.GetComponent(type) ?? owner.AddComponent(Concrete(type));
-            }
-            if (text == "root")
-            {
-                // "root": the object made from the class, e.g. the target of a child button's send message.
-                GameObject top = owner.transform.root.gameObject;
-                return type == typeof(GameObject) ? top : top.GetComponent(type);
             }
             if (text.StartsWith("prefab:", StringComparison.Ordinal))
             {
