@@ -1,7 +1,7 @@
 /// <summary>
 /// Cell of the 8x8 field: I is the column (left to right), J the row (top to bottom).
 /// </summary>
-public class ItemCoords
+public struct ItemCoords
 {
     public int I;
     public int J;

@@ -559,6 +559,22 @@ public class FieldTests
         }
     }
 
+    /// <summary>A crab walks off its cell after a move that did not touch it, and the cover goes with it.</summary>
+    [Fact]
+    public void Crab_WalksAfterTheMove()
+    {
+        Play(8);
+        Crab crab = Field().GetCrab(new ItemCoords(5, 5));
+        Paint(Plain);
+        Paint(new[] { "rr.r...." });
+
+        Swap(3, 0, 2, 0);
+
+        Assert.False(crab.Coords.I == 5 && crab.Coords.J == 5);
+        Assert.True(At(crab.Coords.I, crab.Coords.J).IsOnCrab());
+        Assert.False(At(5, 5).IsOnCrab());
+    }
+
     /// <summary>Fish of the petard's colour count it down; every fish destroyed counts the seahorse down.</summary>
     [Fact]
     public void PetardAndSeahorse_CountDestroyedFish()
