@@ -296,7 +296,8 @@ public static class Program
     }
 
     /// <summary>
-    /// The field row by row from the top: each piece's kind, "." when empty.
+    /// The field row by row from the top: each piece's kind, "." when empty, in brackets when it takes no swap (in a conch
+    /// or sand, under a crab, in oil, ...: the piece's own IsCanSelect, while the field takes input).
     /// </summary>
     private static void AppendField(StringBuilder text)
     {
@@ -305,6 +306,8 @@ public static class Program
         {
             return;
         }
+        MethodInfo canSelect = typeof(SelectableItem).GetMethod("IsCanSelect", BindingFlags.Instance | BindingFlags.NonPublic);
+        bool locked = UnityEngine.Object.FindObjectOfType<FieldController>().GetInputLockedState();
         text.Append("field (tap field/I/J; I the column, J the row):\n");
         for (int j = 0; j < grid.GetLength(1); j++)
         {
@@ -312,7 +315,12 @@ public static class Program
             for (int i = 0; i < grid.GetLength(0); i++)
             {
                 BaseItem item = grid[i, j];
-                text.Append(' ').Append((item == null ? "." : item.Type.ToString()).PadRight(10));
+                string kind = item == null ? "." : item.Type.ToString();
+                if (item is SelectableItem && !locked && !(bool)canSelect.Invoke(item, null))
+                {
+                    kind = "(" + kind + ")";
+                }
+                text.Append(' ').Append(kind.PadRight(10));
             }
             text.Append('\n');
         }
