@@ -297,7 +297,8 @@ public static class Program
 
     /// <summary>
     /// The field row by row from the top: each piece's kind, "." when empty, in brackets when it takes no swap (in a conch
-    /// or sand, under a crab, in oil, ...: the piece's own IsCanSelect, while the field takes input).
+    /// or sand, under a crab, in oil, ...: the piece's own IsCanSelect, while the field takes input); then the special
+    /// pieces (line, cross, colour bomb) by their cells.
     /// </summary>
     private static void AppendField(StringBuilder text)
     {
@@ -308,6 +309,7 @@ public static class Program
         }
         MethodInfo canSelect = typeof(SelectableItem).GetMethod("IsCanSelect", BindingFlags.Instance | BindingFlags.NonPublic);
         bool locked = UnityEngine.Object.FindObjectOfType<FieldController>().GetInputLockedState();
+        StringBuilder special = new StringBuilder();
         text.Append("field (tap field/I/J; I the column, J the row):\n");
         for (int j = 0; j < grid.GetLength(1); j++)
         {
@@ -320,9 +322,17 @@ public static class Program
                 {
                     kind = "(" + kind + ")";
                 }
+                if (item is Fish fish && fish.GetSuperType() != FigureType.Simple)
+                {
+                    special.Append(' ').Append(i).Append('/').Append(j).Append(' ').Append(fish.GetSuperType());
+                }
                 text.Append(' ').Append(kind.PadRight(10));
             }
             text.Append('\n');
+        }
+        if (special.Length > 0)
+        {
+            text.Append("special pieces:").Append(special).Append('\n');
         }
     }
 }
