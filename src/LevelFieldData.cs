@@ -78,20 +78,20 @@ public class LevelFieldData : LevelTarget
     /// <summary>
     /// The level's file name under Resources.
     /// </summary>
-    public static string GetPath(object season, int level, LevelType type)
+    public static string GetPath(string season, int level, LevelType type)
     {
         return "Levels/" + season + "/" + type.ToString().ToLowerInvariant() + "_" + level;
     }
 
     public static bool Exists(int season, int level, LevelType type)
     {
-        return Resources.Load(GetPath(season, level, type), typeof(TextAsset)) != null;
+        return Resources.Load(GetPath(season.ToString(), level, type), typeof(TextAsset)) != null;
     }
 
     /// <summary>
     /// Reads a level; null when the level has no file.
     /// </summary>
-    public static LevelFieldData Load(object season, int level, LevelType type)
+    public static LevelFieldData Load(string season, int level, LevelType type)
     {
         TextAsset file = Resources.Load(GetPath(season, level, type), typeof(TextAsset)) as TextAsset;
         if (file == null)

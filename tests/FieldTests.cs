@@ -641,13 +641,13 @@ public class FieldTests
     [Fact]
     public void LevelFile_BuildsItsLayers()
     {
-        LevelFieldData data = LevelFieldData.Load(0, 11, LevelType.Normal);
+        LevelFieldData data = LevelFieldData.Load("0", 11, LevelType.Normal);
         Assert.Equal(ItemType.LifebuoyRed, data.MainField[1, 1]);
         Assert.Equal(PetardColor.Red, data.Petard[3, 0].kind);
         Assert.Equal(12, data.SeahorseCounter[5, 5]);
         Assert.Equal(30, data.Task.Terms.Moves);
         Assert.True(data.Task.Terms.IsHasMoves);
-        Assert.Null(LevelFieldData.Load(1, 0, LevelType.Normal));
+        Assert.Null(LevelFieldData.Load("1", 0, LevelType.Normal));
 
         Play(7);
         Assert.IsType<Bottle>(Grid()[1, 0]);
