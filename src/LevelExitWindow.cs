@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Asked when the player leaves the playing field (exit button or Escape): leaving goes back to the
-/// map and the level is given up (its life was spent at the start); closing goes on playing.
+/// map (the special season's own map in its mode) and the level is given up (its life was spent at
+/// the start); closing goes on playing.
 /// </summary>
 public class LevelExitWindow : WindowWithClose
 {
@@ -27,6 +28,6 @@ public class LevelExitWindow : WindowWithClose
         AppController app = AppController.GetInstance();
         app.isBonusContext = false;
         CloseWithEvent();
-        app.LoadSceneAsync(MAP_SCENE);
+        app.LoadSceneAsync(app.SpecialMode != SpecialSeasonMode.None ? "special_season" : MAP_SCENE);
     }
 }

@@ -61,7 +61,8 @@ public class SpecialSeasonMapController : BaseMapController
     }
 
     /// <summary>
-    /// Levels open one after another: the first one not yet won and those before it.
+    /// Levels open one after another: the first one not yet won and those before it. They are
+    /// numbered from 1 whatever season the main map left current.
     /// </summary>
     private void OnLevelButtonPressed(tk2dUIItem button)
     {
@@ -73,6 +74,7 @@ public class SpecialSeasonMapController : BaseMapController
 
         if (LivesController.Instance.GetLivesCount() > 0)
         {
+            _ac.currentSeason = 0;
             _ac.currentLevel = level;
             _ac.currentLevelVersion = LevelType.Normal;
             _wc.ShowWindow(WindowType.LevelStartSpecial);

@@ -29,7 +29,8 @@ public static class SpecialSeasonUserDataHolder
     }
 
     /// <summary>
-    /// Keeps the best score and stars of a won level; the first win of a level opens the next.
+    /// Keeps the best score and stars of a won level; the first win of a level opens the next. The
+    /// win window shows a seashell a star.
     /// </summary>
     public static EndBattleResult EndBattle(LevelEndData data)
     {
@@ -39,6 +40,7 @@ public static class SpecialSeasonUserDataHolder
         if (data.IsWin)
         {
             result.levelWinData = data;
+            result.SeashellCount = data.Stars;
             if (_scores[data.LevelNumber] == 0)
             {
                 result.IsFirstWin = true;

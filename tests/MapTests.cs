@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Assets.MyScripts.Controllers;
 using Assets.MyScripts.Controllers.AppUpdateWindow;
@@ -318,6 +319,7 @@ public class MapTests
         Assert.Equal(0, SpecialSeasonUserDataHolder.GetScoreForLevel(0));
     }
 
+    /// <summary>Its levels are numbered from 1 and its wins show the seashells of their stars.</summary>
     [Fact]
     public void J31_TheSpecialMapPlaysItsOwnLevels_WhateverSeasonTheMainMapShows()
     {
@@ -328,7 +330,16 @@ public class MapTests
 
         Click("SpecialSeasonMapController/Buttons_0");
 
-        Assert.Equal("12", Text(FindWindow("LevelStartWindowSpecial") + "/_taskPanel/Nodes_0/CountText"));
+        string start = FindWindow("LevelStartWindowSpecial");
+        Assert.Equal("12", Text(start + "/_taskPanel/Nodes_0/CountText"));
+        Assert.Equal(string.Format(LangManager.GetText(LangElement.LevelStartWindowHeader), 1), Text(start + "/_headerTextMesh"));
+
+        StartAndWin(app);
+        LevelWinWindow win = UnityEngine.Object.FindObjectOfType<LevelWinWindow>();
+        Assert.Equal(string.Format(LangManager.GetText(LangElement.WinLevelWindowHeader), 1), win.HeaderText.Text);
+        int seashells = ((LevelWinWindowSeashellsLayout)win.mainLayout).seashells.Count(seashell => seashell.gameObject.activeSelf);
+        Assert.Equal(SpecialSeasonUserDataHolder.GetStarsForLevel(0), seashells);
+        Assert.True(seashells > 0);
     }
 
     [Fact]
@@ -583,7 +594,28 @@ public class MapTests
         app.currentLevelVersion = LevelType.Normal;
 
         StartAndWin(app);
+        // the window takes Next once its seashells have played
+        EngineHost.RunFor(5f);
         Click("LevelWinWindow(Clone)/NextButton/uiItem");
+        EngineHost.RunFor(3f);
+
+        Assert.Equal("special_season", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void J31_LeavingASpecialLevelLeadsBackToItsOwnMap()
+    {
+        AppController app = Boot();
+        app.SpecialMode = Constants.SPECIAL_SEASON_MODE.Key;
+        app.currentLevel = 0;
+        app.currentLevelVersion = LevelType.Normal;
+        app.StartBattle();
+        EngineHost.RunFor(3f);
+        Click("Main Camera/GameTasksPanel(Clone)/AllWindowButton");
+
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFor(0.5f);
+        Click("LevelExitWindow(Clone)/ExitButton");
         EngineHost.RunFor(3f);
 
         Assert.Equal("special_season", SceneManager.GetActiveScene().name);
