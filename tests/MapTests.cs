@@ -555,13 +555,19 @@ public class MapTests
         return name;
     }
 
-    /// <summary>Plays the current level and wins it with the field's win button, once its task panel is gone.</summary>
-    private static void StartAndWin(AppController app)
+    /// <summary>Plays the current level and closes its task panel.</summary>
+    private static void Start(AppController app)
     {
         app.StartBattle();
         EngineHost.RunFor(3f);
         Assert.Equal("game", SceneManager.GetActiveScene().name);
         Click("Main Camera/GameTasksPanel(Clone)/AllWindowButton");
+    }
+
+    /// <summary>Plays the current level and wins it with the field's win button, once its task panel is gone.</summary>
+    private static void StartAndWin(AppController app)
+    {
+        Start(app);
         Click("TaskController/WinButton");
         EngineHost.RunFor(5f);
     }
@@ -609,9 +615,7 @@ public class MapTests
         app.SpecialMode = Constants.SPECIAL_SEASON_MODE.Key;
         app.currentLevel = 0;
         app.currentLevelVersion = LevelType.Normal;
-        app.StartBattle();
-        EngineHost.RunFor(3f);
-        Click("Main Camera/GameTasksPanel(Clone)/AllWindowButton");
+        Start(app);
 
         EngineHost.PressKey(KeyCode.Escape);
         EngineHost.RunFor(0.5f);
