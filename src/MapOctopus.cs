@@ -63,6 +63,7 @@ public class MapOctopus : BaseSpecialSeasonMapBoss
     {
         base.ResetSpecialSeasonWithAnimation(callback);
         _animationHelper.Stop();
+        _timer = 0f;
         _mode = AnimationMode.PrepareForDrop;
   
     }
@@ -80,8 +81,8 @@ public class MapOctopus : BaseSpecialSeasonMapBoss
     }
 
     /// <summary>
-    /// _timer rises 5 per second, so the squash curves are sampled over 0..1 in about 0.2 s. _timer
-    /// is not reset here, so a second reset skips straight to the bomb flight.
+    /// _timer rises 5 per second, so the squash curves are sampled over 0..1 in about 0.2 s; each
+    /// reset starts it again from 0.
     /// </summary>
     private void PrepareForDropUpdate()
     {
@@ -115,8 +116,7 @@ public class MapOctopus : BaseSpecialSeasonMapBoss
         else
         {
             _mode = AnimationMode.Idle;
-            // Two particles are emitted for the explosion. OnShakeEffectEnds runs inside the loop,
-            // so the callback fires twice per landing.
+            // Two particles are emitted for the explosion; OnShakeEffectEnds runs once, after them.
             for (int i = 0; i < 2; i++)
             {
                 var parameter = new ParticleSystem.Particle
@@ -128,9 +128,9 @@ public class MapOctopus : BaseSpecialSeasonMapBoss
                     startLifetime = _explode.startLifetime,
                     remainingLifetime = _explode.startLifetime
                 };
-                OnShakeEffectEnds();
                 _explode.Emit(parameter);
             }
+            OnShakeEffectEnds();
             _bombParent.gameObject.SetActive(false);
         }
     }

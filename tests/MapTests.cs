@@ -291,6 +291,20 @@ public class MapTests
         Assert.Equal(0, app.currentLevel);
     }
 
+    /// <summary>The boss's reset ends once, when its bomb lands.</summary>
+    [Fact]
+    public void J31_TheOctopusResetEndsOnce()
+    {
+        Boot();
+        Load("special_season");
+        int ended = 0;
+
+        UnityEngine.Object.FindObjectOfType<MapOctopus>().ResetSpecialSeasonWithAnimation(() => ended++);
+        EngineHost.RunFor(1f);
+
+        Assert.Equal(1, ended);
+    }
+
     [Fact]
     public void J31_SpecialSeasonKeepsItsOwnBestScores_AndItsTimerRunsFromTheFirstLevel()
     {
