@@ -42,6 +42,8 @@ public class LevelWindowSocialPanel : MonoBehaviour
 
     private LevelWindowSocialMode _mode;
 
+    private readonly HashSet<GameObject> _raisedLayouts = new HashSet<GameObject>();
+
     public event Action<bool> OnInvitePressed;
 
     public event Action<SocialNetworkType> OnLoginPressed;
@@ -93,13 +95,13 @@ public class LevelWindowSocialPanel : MonoBehaviour
     }
     
     /// <summary>
-    /// Each call without a score moves the object up by _scoreOffset in world space; the shift adds
-    /// up over repeated refreshes.
+    /// The first call without a score moves the object up by _scoreOffset in world space; repeated
+    /// refreshes leave it there.
     /// </summary>
     private void ChangeLocalizedLayout(GameObject obj, bool active, bool scoreEnabled)
     {
         obj.SetActive(active);
-        if (!scoreEnabled)
+        if (!scoreEnabled && _raisedLayouts.Add(obj))
         {
             obj.GetComponent<Transform>().position += new Vector3(0, _scoreOffset, 0);
         }

@@ -163,6 +163,24 @@ public class MapTests
         Assert.False(Button(map, 1).GetActiveState());
     }
 
+    /// <summary>Offline and with no score, the sign-in buttons move up once, however often the window shows again.</summary>
+    [Fact]
+    public void J05_OfflineLevelStart_KeepsItsSignInButtonsInPlace_WhenShownAgain()
+    {
+        AppController app = Boot();
+        Load("map");
+        Click("MapGUIController/Buttons_0");
+        Transform buttons = EngineHost.Find("LevelStartWindow(Clone)/_socialPanel/AuthButtons/LayoutEn").transform;
+        Vector3 shown = buttons.position;
+
+        OpenWindow<InfoWindow>(WindowType.Info);
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.RunFor(0.5f);
+
+        Assert.True(app.WindowsController.IsWindowActive(WindowType.LevelStart));
+        Assert.Equal(shown, buttons.position);
+    }
+
     [Fact]
     public void J22_LivesAndCoinsPanelsFollowTheCounts()
     {
