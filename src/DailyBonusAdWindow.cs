@@ -38,8 +38,9 @@ public class DailyBonusAdWindow : BaseInfoWindow
 	private void TakeRewardButtonOnClick(tk2dUIItem obj)
 	{
 		Log("TakeRewardButtonOnClick");
-		// The token handler is added only when the player takes the offer and is removed once the
-		// token arrives.
+		// The token handler is added only when the player takes the offer, once however often the
+		// button is tapped, and is removed once the token arrives or the video closes.
+		AdHelper.OnCustomRewardToken -= OnCustomRewardToken;
 		AdHelper.OnCustomRewardToken += OnCustomRewardToken;
 		_loadingSpinner.ReportOperationStart();
 		// The spinner shows during the 0.5 s before the ad starts.
@@ -70,13 +71,18 @@ public class DailyBonusAdWindow : BaseInfoWindow
 	private void CloseWindow()
 	{
 		// This runs 0.5 s after the ad window closes. The reward window opens only if a token
-		// arrived, and it takes over the callback.
+		// arrived, and it takes over the callback; else the callback runs here.
 		OnWindowClose();
+		AdHelper.OnCustomRewardToken -= OnCustomRewardToken;
 		if (_rewardToken)
 		{
 			_loadingSpinner.ReportOperationEnd(true);
 			DailyBonusAdRewardWindow dailyBonusAdRewardWindow = _windowsController.ShowWindow(WindowType.DailyBonusAdReward) as DailyBonusAdRewardWindow;
 			dailyBonusAdRewardWindow.Init(_coinsCount, _callback);
+		}
+		else
+		{
+			InvokeCallback();
 		}
 	}
 

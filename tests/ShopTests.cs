@@ -353,6 +353,49 @@ public class ShopTests : IDisposable
         Assert.True(UserDataHolder.IsDailyBonusAvaliableRemote(DateTime.Now.AddHours(25)));
     }
 
+    /// <summary>The video offered after the daily bonus pays its coins once per window.</summary>
+    [Fact]
+    public void J10_DailyBonusVideo_TwoQuickTapsPayOnce()
+    {
+        AppController app = Boot();
+        AdHelper.TryInitAfterStart();
+        DailyBonusAdWindow window = app.WindowsController.ShowWindow<DailyBonusAdWindow>(WindowType.DailyBonusAd);
+        window.Init(new RewardData(RewardType.Coins, 20), null);
+        int coins = UserDataHolder.GetCoins();
+
+        EngineHost.Click(Field<tk2dUIItem>(window, "_takeButton").gameObject);
+        EngineHost.Click(Field<tk2dUIItem>(window, "_takeButton").gameObject);
+        EngineHost.RunFor(2f);
+
+        Assert.Equal(coins + 20, UserDataHolder.GetCoins());
+    }
+
+    /// <summary>A video that does not play (another is on screen) sends no token.</summary>
+    [Fact]
+    public void J10_DailyBonusVideo_NotPlayed_TheChainGoesOn_AndTheNextVideoPaysOnce()
+    {
+        AppController app = Boot();
+        AdHelper.TryInitAfterStart();
+        bool chainGoesOn = false;
+        DailyBonusAdWindow window = app.WindowsController.ShowWindow<DailyBonusAdWindow>(WindowType.DailyBonusAd);
+        window.Init(new RewardData(RewardType.Coins, 20), () => chainGoesOn = true);
+        int coins = UserDataHolder.GetCoins();
+        PropertyInfo showing = typeof(UnityEngine.Advertisements.Advertisement).GetProperty("isShowing");
+        showing.SetValue(null, true);
+        Click(Field<tk2dUIItem>(window, "_takeButton"));
+        EngineHost.RunFor(0.6f);
+        showing.SetValue(null, false);
+        EngineHost.RunFor(1f);
+        Assert.True(chainGoesOn);
+
+        window = app.WindowsController.ShowWindow<DailyBonusAdWindow>(WindowType.DailyBonusAd);
+        window.Init(new RewardData(RewardType.Coins, 20), null);
+        Click(Field<tk2dUIItem>(window, "_takeButton"));
+        EngineHost.RunFor(2f);
+
+        Assert.Equal(coins + 20, UserDataHolder.GetCoins());
+    }
+
     [Fact]
     public void J11_EverydayGift_ClaimsItsDay()
     {
