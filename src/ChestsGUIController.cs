@@ -50,6 +50,8 @@ public class ChestsGUIController : MonoBehaviour
 
     /// <summary>
     /// Subscriptions here are matched one for one in OnDisable so a disabled map gets no callbacks.
+    /// The engine stops the countdown when the map is disabled, so once inited it starts again
+    /// here from the controller's time.
     /// </summary>
     private void OnEnable()
     {
@@ -61,6 +63,11 @@ public class ChestsGUIController : MonoBehaviour
         }
 
         AppController.GetInstance().OnApplicationUnpaused += OnApplicationUnpause;
+
+        if (_inited)
+        {
+            OnChestsDataUpdated();
+        }
     }
 
     private void OnDisable()

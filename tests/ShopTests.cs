@@ -465,6 +465,26 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
+    public void J13_ChestTimerOnTheMap_RunsOnWhenTheMapIsShownAgain()
+    {
+        Boot(LevelNinePassed);
+        ChestsController.Instance.ReadFromJson(
+            "{\"success\":true,\"data\":{\"level_boost\":{\"left\":3600}," +
+            "\"player\":{\"level_boost\":{\"checkpoints\":[{\"id\":1,\"season\":0,\"level\":12,\"rewards\":[]}]}}}}");
+        AppController.GetInstance().LoadSceneAsync("map");
+        EngineHost.RunFor(3f);
+        ChestsGUIController chests = Find<ChestsGUIController>();
+        chests.gameObject.SetActive(false);
+        chests.gameObject.SetActive(true);
+
+        TextMeshController timer = chests.levelBoostChests[0].timer;
+        string first = timer.Text;
+        EngineHost.RunFor(2.1f);
+
+        Assert.NotEqual(first, timer.Text);
+    }
+
+    [Fact]
     public void J39_NetworkTime_StandInStopped_EndsInTimeout()
     {
         int closedPort;
