@@ -55,7 +55,7 @@ public class ChestsController
             
             boostObject = dataObject.ToJSON(LEVEL_BOOST_KEY);
             // !important: must add string field 'start'
-            boostObject.fields.Add("start", DateTime.UtcNow.ToString());
+            boostObject.fields.Add("start", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             var playerObject = dataObject.ToJSON(PLAYER_KEY);
             // !important: must add object array

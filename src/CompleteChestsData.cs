@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -25,8 +26,9 @@ public class CompleteChestsData
 	public CompleteChestsData(JsonObject.JSON json)
 	{
 		Success = json.ToBoolean(GET_CHEST_KEY);
-		// A missing or unparsable start time falls back to now.
-		if (!System.DateTime.TryParse(json.ToString(TIMER_START_KEY), out StartTime))
+		// A missing or unparsable start time falls back to now. Read in the invariant culture it is
+		// written in, so a change of the device's culture keeps it.
+		if (!System.DateTime.TryParse(json.ToString(TIMER_START_KEY), CultureInfo.InvariantCulture, DateTimeStyles.None, out StartTime))
 		{
 			StartTime = System.DateTime.UtcNow;
 		}
@@ -46,8 +48,8 @@ public class CompleteChestsData
 		JsonObject.JSON result = new JsonObject.JSON();
 
 		result.fields.Add(GET_CHEST_KEY, Success);
-		// Written in the current culture's format, and read back with that culture in TryParse.
-		result.fields.Add(TIMER_START_KEY, StartTime.ToString());
+		// Written in the invariant culture, and read back with that culture in TryParse.
+		result.fields.Add(TIMER_START_KEY, StartTime.ToString(CultureInfo.InvariantCulture));
 		// TotalSeconds is a double, so saved values can have a fraction that ToInt reads back.
 		result.fields.Add(TIMER_LEFT_KEY, TimeLeft.TotalSeconds);
 

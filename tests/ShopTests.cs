@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -482,6 +483,27 @@ public class ShopTests : IDisposable
         EngineHost.RunFor(2.1f);
 
         Assert.NotEqual(first, timer.Text);
+    }
+
+    [Fact]
+    public void J13_ChestStartTime_SurvivesAChangeOfTheDevicesCulture()
+    {
+        Boot();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            ChestsDataHolder holder = new ChestsDataHolder();
+            holder.Data.StartTime = new DateTime(2017, 2, 5, 13, 0, 0);
+            holder.WriteData();
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+
+            Assert.Equal(new DateTime(2017, 2, 5, 13, 0, 0), new ChestsDataHolder().Data.StartTime);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
