@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -17,9 +18,10 @@ public static class ValentinesDay2017Check
         if (PlayerPrefs.HasKey(LAST_DAILY_OPEN_DATE))
         {
             string lastDailyDate = PlayerPrefs.GetString(LAST_DAILY_OPEN_DATE);
-            // Read back in the format UpdateLastDailyDate writes; parsing depends on the current
-            // culture and throws on a malformed value.
-            lastDailyOpen = System.DateTime.Parse(lastDailyDate);
+            // Read back in the format UpdateLastDailyDate writes, whatever the culture; a day saved
+            // earlier with the dots some cultures put in its time reads too. A malformed value throws.
+            lastDailyOpen = System.DateTime.ParseExact(lastDailyDate, new[] { "yyyy.MM.dd HH:mm:ss", "yyyy.MM.dd HH.mm.ss" },
+                                                       CultureInfo.InvariantCulture, DateTimeStyles.None);
         }
         else
         {
@@ -65,7 +67,7 @@ public static class ValentinesDay2017Check
     private static void UpdateLastDailyDate(System.DateTime newDateTime)
     {
         lastDailyOpen = newDateTime;
-        PlayerPrefs.SetString(LAST_DAILY_OPEN_DATE, lastDailyOpen.ToString("yyyy.MM.dd HH:mm:ss"));
+        PlayerPrefs.SetString(LAST_DAILY_OPEN_DATE, lastDailyOpen.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
     }
 
     public static bool IsCanShow()
