@@ -134,6 +134,7 @@ public class WinLevelWindow : BaseLevelWindow, IShareReciever
         }
         else
         {
+          RefreshStarNow(stars);
           RunLabelAnimation(ResetAnimationsState);
         }
       }
