@@ -1910,7 +1910,7 @@ public class UserDataHolder
 			}
 		}
 
-		return _userData.PatchNoteWaitForReward;
+		return _userData != null && _userData.PatchNoteWaitForReward;
 	}
 
 	public static void ConsumePatchNoteReward()
