@@ -27,10 +27,10 @@ public class LevelStartWindow : BaseLevelWindow
         typeData.SelectFirstIfNeed();
         _levelTypePanel.Init(typeData);
 
-        SendShowWindowAnalytics();
-
-        // Set before RefreshTaskPanel, which loads the level for the current variant.
+        // Set before the show analytics, which count the attempts of the current variant, and
+        // before RefreshTaskPanel, which loads the level for it.
         AppController.GetInstance().currentLevelVersion = _levelTypePanel.GetSelected();
+        SendShowWindowAnalytics();
         RefreshTaskPanel(false);
         RefreshHeader();
 
