@@ -38,6 +38,7 @@ public class ShareIndication : MonoBehaviour
 
     public void OnShareFinished(bool result)
     {
+        _addAlpha = false;
         if (result)
         {
             Success.gameObject.SetActive(true);
