@@ -99,6 +99,7 @@ public class BaseLevelWindow : WindowWithClose, ITestWindow
     {
         if (_waitSync && success)
         {
+            _waitSync = false;
             _socialWorker.GetFriendsScore(_season, _level);
         }
     }
