@@ -42,24 +42,21 @@ public class SyncHelper {
 	}
 
 	/// <summary>
-	/// Levels where every field is zero or less add nothing. A season is appended only when the
-	/// level's season index i is past the end of the array. Because PrepareMessage visits seasons
-	/// in order, this adds at most one season per call.
+	/// Levels where every field is zero or less add nothing. Seasons, levels and bonus levels are
+	/// appended until index i (and j) is inside the array, so earlier ones without progress get
+	/// empty entries.
 	/// </summary>
 	private void AddLevel(PlayerData.Level level, AuthenticationMessageParams serverParams, int i, int j, bool bonus = false)
 	{
 		if (IsLocalLevelNotEmpty(level))
 		{
-			if (serverParams.seasons.Length - 1 < i)
+			while (serverParams.seasons.Length - 1 < i)
 			{
 				serverParams.seasons = AppendSeason(serverParams.seasons, new ServerDataModel.Season());
 			}
 			if (!bonus)
 			{
-				// Appends only one slot, so j must be at most one past the current end. Lower
-				// levels that were skipped for being empty leave their own slots unfilled. For
-				// that reason the slot at j is also checked for null below.
-				if (serverParams.seasons[i].levels.Length - 1 < j)
+				while (serverParams.seasons[i].levels.Length - 1 < j)
 				{
 					serverParams.seasons[i].levels = AppendLevel(serverParams.seasons[i].levels, new ServerDataModel.Level());
 				}
@@ -73,7 +70,7 @@ public class SyncHelper {
 			else
 			{
 
-				if (serverParams.seasons[i].bonus_levels.Length - 1 < j)
+				while (serverParams.seasons[i].bonus_levels.Length - 1 < j)
 				{
 					serverParams.seasons[i].bonus_levels = AppendLevel(serverParams.seasons[i].bonus_levels, new ServerDataModel.Level());
 				}

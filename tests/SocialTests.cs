@@ -155,6 +155,20 @@ public class SocialTests : IDisposable
     }
 
     [Fact]
+    public void J24_SignIn_SendsTheLevelsThatFollowLevelsAndSeasonsWithoutProgress()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot("{\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500}]},{}," +
+            "{\"levels\":[{},{\"score\":300}],\"bonus_levels\":[{},{\"score\":200}]}]}");
+
+        Assert.Equal(10, Login(socialWorker, SocialNetworkType.VK).Code);
+
+        SeasonRecord season = _server.Store.Get("vk_mobile", "local-1").Seasons[2];
+        Assert.Equal(300, season.levels[1].score);
+        Assert.Equal(200, season.bonus_levels[1].score);
+    }
+
+    [Fact]
     public void J26_MiniTop_PlayerFirst_FriendsWithTheirScoresAndCups()
     {
         StartServer();
