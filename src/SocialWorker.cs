@@ -23,6 +23,11 @@ public class SocialWorker : MonoBehaviour
     public const int CODE_USER_CANCEL = -101;
 
     private SocialData _socialData;
+    /// <summary>
+    /// A login's change type, classified before RefreshSocialData overwrites _socialData. The
+    /// login's RefreshData takes it once.
+    /// </summary>
+    private UserChangeType? _loginChangeType;
 
 
     private List<SocialProfile> _appFriends;
@@ -406,6 +411,7 @@ public class SocialWorker : MonoBehaviour
                 }
                 // Social data is saved before the server refresh. A later refresh failure
                 // therefore still leaves the new login stored.
+                _loginChangeType = DetectUserChangeType(loginResponse);
                 RefreshSocialData(loginResponse, sync);
 
                 SendAuthDebugEvent("OnGetInvFriendsFinished", loginResponse.UserId, "All friends ok. Refresh data");
@@ -439,16 +445,17 @@ public class SocialWorker : MonoBehaviour
         {
             _socialData.authRewardState = AuthRewardState.WaitForResponce;
         }
-        if (!sync)
-        {
-            SendLoginStateFinished("get-user-data", true, "10.23");
-        }
         _socialData.UserId = loginResponse.UserId;
         _socialData.Type = loginResponse.Type;
         // PrevType is set along with Type. Logout clears only Type, so PrevType keeps the last
         // network for DetectUserChangeType.
         _socialData.PrevType = loginResponse.Type;
         _socialData.AccessToken = loginResponse.AccessToken;
+        // After Type, which names the network in the analytics prefix and the event label.
+        if (!sync)
+        {
+            SendLoginStateFinished("get-user-data", true, "10.23");
+        }
         _socialDataSaver.SaveUserProfile(_userProfile);
         _socialDataSaver.SaveSocialData(_friendsProgress, _appFriends, _invitableFriends);
         // Reports the viral milestone whenever a login finds three or more in-app friends.
@@ -660,9 +667,10 @@ public class SocialWorker : MonoBehaviour
                 break;
         }
         message.@params.mobile_platform = mobilePlatform;
-        // This must run before RefreshSocialData overwrites _socialData, because it compares the
-        // incoming response against the stored identity.
-        var changeType = DetectUserChangeType(response);
+        // The response is compared against the stored identity. A login has done so before
+        // RefreshSocialData overwrote _socialData.
+        var changeType = _loginChangeType ?? DetectUserChangeType(response);
+        _loginChangeType = null;
         
         // The change type decides what progress UserDataHolder puts into the message. A wrong
         // classification can therefore change which progress the server receives.

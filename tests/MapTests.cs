@@ -63,7 +63,7 @@ public class MapTests
         return EngineHost.Find(path).GetComponent<TextMeshController>().Text;
     }
 
-    private static string Printed(Action action)
+    internal static string Printed(Action action)
     {
         TextWriter output = Console.Out;
         TextWriter error = Console.Error;

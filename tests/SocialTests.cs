@@ -99,6 +99,18 @@ public class SocialTests : IDisposable
     }
 
     [Fact]
+    public void J23_FirstSignIn_ItsAnalyticsNameTheNetworkAndAFirstConnect()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+
+        string printed = MapTests.Printed(() => Login(socialWorker, SocialNetworkType.VK));
+
+        Assert.Contains("\"event_name\":\"get-user-data\",\"event_category\":\"system\",\"event_label\":\"vk\"", printed);
+        Assert.Contains("ChangeType: FirstConnect", printed);
+    }
+
+    [Fact]
     public void J24_Sync_MergesProgressBothWays_WithFriendsOnTheMapAndTheChests()
     {
         StartServer();
