@@ -252,9 +252,6 @@ public class SocialWorker : MonoBehaviour
 
     private void SyncroinizationFinishedCallback(BaseResponse response)
     {
-        // Clears the guard set in StartSyncroinzation. OnRefreshDataFinihed calls this after every
-        // refresh, and that includes the refreshes that follow an ordinary login.
-        _isSyncronizationStarted = false;
         if (OnSyncFinished != null)
         {
             // Code 10 is the success code throughout this class. Every other code reports the sync
@@ -524,6 +521,9 @@ public class SocialWorker : MonoBehaviour
             loginResponse.Code = 666;
             OnQueryFailed(callback, loginResponse, sync, OnQueryFailedCallReason.RefreshData);
         }
+        // Clears the guard set in StartSyncroinzation after every refresh, and that includes the
+        // refreshes that follow an ordinary login. A refused sync leaves it to the running one.
+        _isSyncronizationStarted = false;
         SyncroinizationFinishedCallback(loginResponse);
     }
 

@@ -167,6 +167,23 @@ public class SocialTests : IDisposable
     }
 
     [Fact]
+    public void J24_SyncStartedTwice_AThirdStartIsRefusedToo()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+        Login(socialWorker, SocialNetworkType.VK);
+        socialWorker.StartSyncroinzation();
+        socialWorker.StartSyncroinzation();
+
+        bool? synced = null;
+        socialWorker.OnSyncFinished += success => synced = success;
+        socialWorker.StartSyncroinzation();
+
+        Assert.False(synced);
+        RunUntil(() => !socialWorker.IsSyncStarted());
+    }
+
+    [Fact]
     public void J24_SignIn_SendsTheLevelsThatFollowLevelsAndSeasonsWithoutProgress()
     {
         StartServer();
