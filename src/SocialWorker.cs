@@ -577,7 +577,9 @@ public class SocialWorker : MonoBehaviour
 
     private void OnQueryFailed(Action<LoginResponse> callback, LoginResponse response, bool syncroinization, OnQueryFailedCallReason callReason)
     {
-        SendLoginFailEvent(response.Text, response.Code, callReason);
+        // A failure outside sync sends it at the end.
+        if (syncroinization)
+            SendLoginFailEvent(response.Text, response.Code, callReason);
         // Code -14 always forces a logout before listeners and the callback are told. Other
         // failures log out only when the SDK session exists and no earlier login is stored. In
         // every branch, the event and the callback fire exactly once.
