@@ -83,8 +83,9 @@ public class SocketConnector : MonoBehaviour
 
                     _buffer = new byte[0];
 
-                    StopCoroutine(RecieveAsync());
-                    StartCoroutine(RecieveAsync());
+                    if (_recieveAsyncCoroutine != null)
+                        StopCoroutine(_recieveAsyncCoroutine);
+                    _recieveAsyncCoroutine = StartCoroutine(RecieveAsync());
                 }
                 catch (Exception e)
                 {
@@ -250,6 +251,7 @@ public class SocketConnector : MonoBehaviour
     {
         bool packetEnd = false;
 
+        _newPacket = true;
         _packetLength = 0;
 
         _timer = 0f;

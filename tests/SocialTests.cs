@@ -1,14 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using System.Threading;
 using JsonNodeObject = System.Text.Json.Nodes.JsonObject;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Sign-in (J23), sync with the game server stand-in (J24), the friends' mini-top (J26), invites
-/// (J27), wall posts (J28), and the rules they rest on.
+/// Sign-in (J23), sync with the game server stand-in (J24), the socket transport (J25), the
+/// friends' mini-top (J26), invites (J27), wall posts (J28), and the rules they rest on.
 /// </summary>
 public class SocialTests : IDisposable
 {
@@ -74,6 +79,19 @@ public class SocialTests : IDisposable
     private static GameObject Child(Component owner, string name)
     {
         return owner.transform.Find(name).gameObject;
+    }
+
+    /// <summary>
+    /// A socket to the test's own listener, holding what the listener sent, in the connector's
+    /// place: the connector's hosts are names that no lookup here resolves.
+    /// </summary>
+    private static void Answering(SocketConnector connector, TcpListener listener, byte[] answer)
+    {
+        Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        socket.Connect((IPEndPoint)listener.LocalEndpoint);
+        listener.AcceptSocket().Send(answer);
+        SpinWait.SpinUntil(() => socket.Available == answer.Length, 5000);
+        typeof(SocketConnector).GetField("_socket", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, socket);
     }
 
     [Fact]
@@ -195,6 +213,34 @@ public class SocialTests : IDisposable
         SeasonRecord season = _server.Store.Get("vk_mobile", "local-1").Seasons[2];
         Assert.Equal(300, season.levels[1].score);
         Assert.Equal(200, season.bonus_levels[1].score);
+    }
+
+    [Fact]
+    public void J25_AnAnswerCutOffByACloseThenANewRequest_ItGetsItsOwnAnswerOnce()
+    {
+        Boot();
+        SocketConnector connector = EngineHost.CreateFromClass(typeof(SocketConnector)).GetComponent<SocketConnector>();
+        connector.Init();
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var answers = new List<string>();
+        try
+        {
+            // Ten bytes announced and two sent, then the connection is closed from outside.
+            Answering(connector, listener, new byte[] { 0, 0, 0, 10, (byte)'{', (byte)'}' });
+            connector.Send("{}", answer => { });
+            EngineHost.RunFor(0.3f, 0.1f);
+            connector.CloseConnection();
+            Answering(connector, listener, new byte[] { 0, 0, 0, 2, (byte)'{', (byte)'}' });
+            connector.Send("{}", answers.Add);
+            EngineHost.RunFor(16f, 0.1f);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+
+        Assert.Equal(new[] { "{}" }, answers);
     }
 
     [Fact]
