@@ -30,7 +30,8 @@ public class SocketWorker : MonoBehaviour
 
     private void OnGetFriendScoreFirst(string responce)
     {
-        if (IsNormalMessage(responce))
+        // Before any Sync there is no authentication to repeat: the failure is passed on.
+        if (IsNormalMessage(responce) || _prevAuthMessage == null)
         {
             if (_getFriendScoreCallback != null)
                 _getFriendScoreCallback(responce);

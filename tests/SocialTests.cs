@@ -244,6 +244,19 @@ public class SocialTests : IDisposable
     }
 
     [Fact]
+    public void J25_FriendsScoreBeforeAnySync_NoConnection_ReachesTheCaller()
+    {
+        Boot();
+        SocketWorker worker = EngineHost.CreateFromClass(typeof(SocketWorker)).GetComponent<SocketWorker>();
+        worker.Init();
+
+        string result = null;
+        worker.GetFriendScore("{}", answer => result = answer);
+
+        Assert.Equal(SocketConnector.NO_CONNECTION_RESULT, result);
+    }
+
+    [Fact]
     public void J26_MiniTop_PlayerFirst_FriendsWithTheirScoresAndCups()
     {
         StartServer();
