@@ -310,11 +310,14 @@ public class VkGroupsWindow : BaseWindow
 
     private void OnGroupEntered(IntegrationData.HttpUtils.HttpResponse res)
     {
-        // Rechecks membership so the labels follow the join. The info window is shown without
-        // inspecting the response.
+        // Rechecks membership so the labels follow the join. The info window is shown only for a
+        // successful reply with "response" equal to 1.
         CheckIsMember();
-        InfoWindow window = _windowsController.ShowWindow(WindowType.Info) as InfoWindow;
-        window.Init("Информация", "Вы успешно вступили в группу");
+        if (res.Type == IntegrationData.HttpUtils.HttpResponseType.Success && new JsonObject.JSON(res.www.text).ToInt("response") == 1)
+        {
+            InfoWindow window = _windowsController.ShowWindow(WindowType.Info) as InfoWindow;
+            window.Init("Информация", "Вы успешно вступили в группу");
+        }
     }
 
 
