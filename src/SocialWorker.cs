@@ -23,6 +23,11 @@ public class SocialWorker : MonoBehaviour
     public const int CODE_USER_CANCEL = -101;
 
     private SocialData _socialData;
+    /// <summary>
+    /// A login's change type, classified before RefreshSocialData overwrites _socialData. The
+    /// login's RefreshData takes it once.
+    /// </summary>
+    private UserChangeType? _loginChangeType;
 
 
     private List<SocialProfile> _appFriends;
@@ -247,9 +252,6 @@ public class SocialWorker : MonoBehaviour
 
     private void SyncroinizationFinishedCallback(BaseResponse response)
     {
-        // Clears the guard set in StartSyncroinzation. OnRefreshDataFinihed calls this after every
-        // refresh, and that includes the refreshes that follow an ordinary login.
-        _isSyncronizationStarted = false;
         if (OnSyncFinished != null)
         {
             // Code 10 is the success code throughout this class. Every other code reports the sync
@@ -406,6 +408,7 @@ public class SocialWorker : MonoBehaviour
                 }
                 // Social data is saved before the server refresh. A later refresh failure
                 // therefore still leaves the new login stored.
+                _loginChangeType = DetectUserChangeType(loginResponse);
                 RefreshSocialData(loginResponse, sync);
 
                 SendAuthDebugEvent("OnGetInvFriendsFinished", loginResponse.UserId, "All friends ok. Refresh data");
@@ -439,16 +442,17 @@ public class SocialWorker : MonoBehaviour
         {
             _socialData.authRewardState = AuthRewardState.WaitForResponce;
         }
-        if (!sync)
-        {
-            SendLoginStateFinished("get-user-data", true, "10.23");
-        }
         _socialData.UserId = loginResponse.UserId;
         _socialData.Type = loginResponse.Type;
         // PrevType is set along with Type. Logout clears only Type, so PrevType keeps the last
         // network for DetectUserChangeType.
         _socialData.PrevType = loginResponse.Type;
         _socialData.AccessToken = loginResponse.AccessToken;
+        // After Type, which names the network in the analytics prefix and the event label.
+        if (!sync)
+        {
+            SendLoginStateFinished("get-user-data", true, "10.23");
+        }
         _socialDataSaver.SaveUserProfile(_userProfile);
         _socialDataSaver.SaveSocialData(_friendsProgress, _appFriends, _invitableFriends);
         // Reports the viral milestone whenever a login finds three or more in-app friends.
@@ -517,6 +521,9 @@ public class SocialWorker : MonoBehaviour
             loginResponse.Code = 666;
             OnQueryFailed(callback, loginResponse, sync, OnQueryFailedCallReason.RefreshData);
         }
+        // Clears the guard set in StartSyncroinzation after every refresh, and that includes the
+        // refreshes that follow an ordinary login. A refused sync leaves it to the running one.
+        _isSyncronizationStarted = false;
         SyncroinizationFinishedCallback(loginResponse);
     }
 
@@ -570,7 +577,9 @@ public class SocialWorker : MonoBehaviour
 
     private void OnQueryFailed(Action<LoginResponse> callback, LoginResponse response, bool syncroinization, OnQueryFailedCallReason callReason)
     {
-        SendLoginFailEvent(response.Text, response.Code, callReason);
+        // A failure outside sync sends it at the end.
+        if (syncroinization)
+            SendLoginFailEvent(response.Text, response.Code, callReason);
         // Code -14 always forces a logout before listeners and the callback are told. Other
         // failures log out only when the SDK session exists and no earlier login is stored. In
         // every branch, the event and the callback fire exactly once.
@@ -660,9 +669,10 @@ public class SocialWorker : MonoBehaviour
                 break;
         }
         message.@params.mobile_platform = mobilePlatform;
-        // This must run before RefreshSocialData overwrites _socialData, because it compares the
-        // incoming response against the stored identity.
-        var changeType = DetectUserChangeType(response);
+        // The response is compared against the stored identity. A login has done so before
+        // RefreshSocialData overwrote _socialData.
+        var changeType = _loginChangeType ?? DetectUserChangeType(response);
+        _loginChangeType = null;
         
         // The change type decides what progress UserDataHolder puts into the message. A wrong
         // classification can therefore change which progress the server receives.

@@ -1,14 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using System.Threading;
 using JsonNodeObject = System.Text.Json.Nodes.JsonObject;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Sign-in (J23), sync with the game server stand-in (J24), the friends' mini-top (J26), invites
-/// (J27), wall posts (J28), and the rules they rest on.
+/// Sign-in (J23), sync with the game server stand-in (J24), the socket transport (J25), the
+/// friends' mini-top (J26), invites (J27), wall posts (J28), and the rules they rest on.
 /// </summary>
 public class SocialTests : IDisposable
 {
@@ -76,6 +81,19 @@ public class SocialTests : IDisposable
         return owner.transform.Find(name).gameObject;
     }
 
+    /// <summary>
+    /// A socket to the test's own listener, holding what the listener sent, in the connector's
+    /// place: the connector's hosts are names that no lookup here resolves.
+    /// </summary>
+    private static void Answering(SocketConnector connector, TcpListener listener, byte[] answer)
+    {
+        Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        socket.Connect((IPEndPoint)listener.LocalEndpoint);
+        listener.AcceptSocket().Send(answer);
+        SpinWait.SpinUntil(() => socket.Available == answer.Length, 5000);
+        typeof(SocketConnector).GetField("_socket", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(connector, socket);
+    }
+
     [Fact]
     public void J23_FirstSignIn_GivesTheRewardOnce_ThenSignOut()
     {
@@ -96,6 +114,18 @@ public class SocialTests : IDisposable
         RunUntil(() => signedOut);
         Assert.False(socialWorker.IsLogined());
         Assert.Equal(SocialNetworkType.None, socialWorker.GetCurrentType());
+    }
+
+    [Fact]
+    public void J23_FirstSignIn_ItsAnalyticsNameTheNetworkAndAFirstConnect()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+
+        string printed = MapTests.Printed(() => Login(socialWorker, SocialNetworkType.VK));
+
+        Assert.Contains("\"event_name\":\"get-user-data\",\"event_category\":\"system\",\"event_label\":\"vk\"", printed);
+        Assert.Contains("ChangeType: FirstConnect", printed);
     }
 
     [Fact]
@@ -152,6 +182,78 @@ public class SocialTests : IDisposable
         Assert.False(synced.Value);
         Assert.False(socialWorker.IsSyncStarted());
         Assert.Equal(500, UserDataHolder.GetScoreForLevel(0, 0));
+    }
+
+    [Fact]
+    public void J24_SyncStartedTwice_AThirdStartIsRefusedToo()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot();
+        Login(socialWorker, SocialNetworkType.VK);
+        socialWorker.StartSyncroinzation();
+        socialWorker.StartSyncroinzation();
+
+        bool? synced = null;
+        socialWorker.OnSyncFinished += success => synced = success;
+        socialWorker.StartSyncroinzation();
+
+        Assert.False(synced);
+        RunUntil(() => !socialWorker.IsSyncStarted());
+    }
+
+    [Fact]
+    public void J24_SignIn_SendsTheLevelsThatFollowLevelsAndSeasonsWithoutProgress()
+    {
+        StartServer();
+        SocialWorker socialWorker = Boot("{\"seasons\":[{\"is_opened\":true,\"levels\":[{\"score\":500}]},{}," +
+            "{\"levels\":[{},{\"score\":300}],\"bonus_levels\":[{},{\"score\":200}]}]}");
+
+        Assert.Equal(10, Login(socialWorker, SocialNetworkType.VK).Code);
+
+        SeasonRecord season = _server.Store.Get("vk_mobile", "local-1").Seasons[2];
+        Assert.Equal(300, season.levels[1].score);
+        Assert.Equal(200, season.bonus_levels[1].score);
+    }
+
+    [Fact]
+    public void J25_AnAnswerCutOffByACloseThenANewRequest_ItGetsItsOwnAnswerOnce()
+    {
+        Boot();
+        SocketConnector connector = EngineHost.CreateFromClass(typeof(SocketConnector)).GetComponent<SocketConnector>();
+        connector.Init();
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var answers = new List<string>();
+        try
+        {
+            // Ten bytes announced and two sent, then the connection is closed from outside.
+            Answering(connector, listener, new byte[] { 0, 0, 0, 10, (byte)'{', (byte)'}' });
+            connector.Send("{}", answer => { });
+            EngineHost.RunFor(0.3f, 0.1f);
+            connector.CloseConnection();
+            Answering(connector, listener, new byte[] { 0, 0, 0, 2, (byte)'{', (byte)'}' });
+            connector.Send("{}", answers.Add);
+            EngineHost.RunFor(16f, 0.1f);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+
+        Assert.Equal(new[] { "{}" }, answers);
+    }
+
+    [Fact]
+    public void J25_FriendsScoreBeforeAnySync_NoConnection_ReachesTheCaller()
+    {
+        Boot();
+        SocketWorker worker = EngineHost.CreateFromClass(typeof(SocketWorker)).GetComponent<SocketWorker>();
+        worker.Init();
+
+        string result = null;
+        worker.GetFriendScore("{}", answer => result = answer);
+
+        Assert.Equal(SocketConnector.NO_CONNECTION_RESULT, result);
     }
 
     [Fact]
