@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using JsonObject;
 
 /// <summary>
@@ -87,6 +86,6 @@ public class BaseUserOfferData
 
     protected static DateTime ParseTime(string text)
     {
-        return DateTime.ParseExact(text, OfferData.DATE_FORMAT, CultureInfo.InvariantCulture);
+        return DateTime.ParseExact(text, OfferData.DATE_FORMAT, null);
     }
 }

@@ -21,8 +21,8 @@ public class SpecialSeasonCompleteOfferData
         {
             if (UserData.GetTimerFromStartTime().TotalHours >= OfferData.Duration + OfferData.DisableTimeout)
             {
-                // Uses the same "yyyy.MM.dd HH:mm:ss" format throughout; it is read back with
-                // DateTime.TryParse.
+                // Uses the same "yyyy.MM.dd HH:mm:ss" format throughout; it is read back in that
+                // format and culture.
                 UserData.OfferStartTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
                 return true;
             }

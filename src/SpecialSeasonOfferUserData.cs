@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using JsonObject;
 
@@ -31,7 +32,7 @@ public class SpecialSeasonOfferUserData
     public TimeSpan GetTimerFromStartTime(DateTime now)
     {
         DateTime saved;
-        var outval = DateTime.TryParse(OfferStartTime, out saved);
+        var outval = DateTime.TryParseExact(OfferStartTime, "yyyy.MM.dd HH:mm:ss", null, DateTimeStyles.None, out saved);
         if (outval)
         {
             return now - saved;
@@ -47,7 +48,7 @@ public class SpecialSeasonOfferUserData
     public DateTime GetOfferStartTime()
     {
         DateTime saved;
-        var outval = DateTime.TryParse(OfferStartTime, out saved);
+        var outval = DateTime.TryParseExact(OfferStartTime, "yyyy.MM.dd HH:mm:ss", null, DateTimeStyles.None, out saved);
         if (outval)
         {
             return saved;

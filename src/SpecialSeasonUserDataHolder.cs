@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using JsonObject;
 using UnityEngine;
 
@@ -89,7 +88,7 @@ public static class SpecialSeasonUserDataHolder
         {
             return null;
         }
-        return DateTime.ParseExact(_startTime, Constants.TIME_PATTERN, CultureInfo.InvariantCulture);
+        return DateTime.ParseExact(_startTime, Constants.TIME_PATTERN, null);
     }
 
     /// <summary>
@@ -118,7 +117,7 @@ public static class SpecialSeasonUserDataHolder
         {
             return true;
         }
-        DateTime shown = DateTime.ParseExact(_motivationShowTime, Constants.TIME_PATTERN, CultureInfo.InvariantCulture);
+        DateTime shown = DateTime.ParseExact(_motivationShowTime, Constants.TIME_PATTERN, null);
         return (DateTime.Now - shown).TotalDays >= Constants.SPECIAL_SEASON_MOTIVATION_TIMER;
     }
 

@@ -167,7 +167,7 @@ public class UserDataHolder
 			if (IsLastOfferReady())
 			{
 				DateTime curent   = DateTime.Now;
-				DateTime previous = DateTime.Parse(_userData.PrevOfferStartTime);
+				DateTime previous = DateTime.ParseExact(_userData.PrevOfferStartTime, "yyyy.MM.dd HH:mm:ss", null);
 				TimeSpan span     = curent - previous;
 				// A start time in the future (clock moved back) gives a negative span and changes
 				// nothing.
@@ -302,7 +302,7 @@ public class UserDataHolder
 		else
 		{
 			DateTime curent   = DateTime.Now;
-			DateTime previous = DateTime.Parse(_userData.LastOfferPurchaseTime);
+			DateTime previous = DateTime.ParseExact(_userData.LastOfferPurchaseTime, "yyyy.MM.dd HH:mm:ss", null);
 			TimeSpan span     = curent - previous;
 			if (span.TotalHours > 0)
 			{
@@ -1208,7 +1208,7 @@ public class UserDataHolder
 		if (!string.IsNullOrEmpty(_userData.CrossPromoTime))
 		{
 			DateTime now     = DateTime.Now;
-			DateTime current = DateTime.Parse(_userData.CrossPromoTime);
+			DateTime current = DateTime.ParseExact(_userData.CrossPromoTime, "yyyy.MM.dd HH:mm:ss", null);
 			TimeSpan span    = now - current;
 			if (span.TotalMinutes >= 1 * 24 * 60)
 			{
@@ -1698,7 +1698,7 @@ public class UserDataHolder
 		if (!string.IsNullOrEmpty(_userData.DailyBonusVistTime))
 		{
 			DateTime now     = DateTime.Now;
-			DateTime current = DateTime.Parse(_userData.DailyBonusVistTime);
+			DateTime current = DateTime.ParseExact(_userData.DailyBonusVistTime, "yyyy.MM.dd HH:mm:ss", null);
 			TimeSpan span    = now - current;
 			if (span.TotalMinutes > 24 * 60)
 			{
@@ -1775,7 +1775,7 @@ public class UserDataHolder
 		{
 			return true;
 		}
-		DateTime current = DateTime.Parse(_userData.DailyBonusRemoteTime);
+		DateTime current = DateTime.ParseExact(_userData.DailyBonusRemoteTime, "yyyy.MM.dd HH:mm:ss", null);
 		TimeSpan span    = time - current;
 		if (span.TotalMinutes > 24 * 60)
 		{

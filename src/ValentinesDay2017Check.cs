@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -18,10 +17,9 @@ public static class ValentinesDay2017Check
         if (PlayerPrefs.HasKey(LAST_DAILY_OPEN_DATE))
         {
             string lastDailyDate = PlayerPrefs.GetString(LAST_DAILY_OPEN_DATE);
-            // Read back in the format UpdateLastDailyDate writes, whatever the culture; a day saved
-            // earlier with the dots some cultures put in its time reads too. A malformed value throws.
-            lastDailyOpen = System.DateTime.ParseExact(lastDailyDate, new[] { "yyyy.MM.dd HH:mm:ss", "yyyy.MM.dd HH.mm.ss" },
-                                                       CultureInfo.InvariantCulture, DateTimeStyles.None);
+            // Read back in the format and culture UpdateLastDailyDate writes with; throws on a
+            // malformed value.
+            lastDailyOpen = System.DateTime.ParseExact(lastDailyDate, "yyyy.MM.dd HH:mm:ss", null);
         }
         else
         {
@@ -67,7 +65,7 @@ public static class ValentinesDay2017Check
     private static void UpdateLastDailyDate(System.DateTime newDateTime)
     {
         lastDailyOpen = newDateTime;
-        PlayerPrefs.SetString(LAST_DAILY_OPEN_DATE, lastDailyOpen.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString(LAST_DAILY_OPEN_DATE, lastDailyOpen.ToString("yyyy.MM.dd HH:mm:ss"));
     }
 
     public static bool IsCanShow()

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -41,6 +42,27 @@ public class StartTests
         Assert.Equal(1500, UserDataHolder.GetCoins());
         Assert.Equal(Constants.MAX_LIVES - 1, LivesController.Instance.GetLivesCount());
         Assert.InRange(LivesController.Instance.GetTimer(), Constants.LIVE_RESTORE_TIME - 60, Constants.LIVE_RESTORE_TIME);
+    }
+
+    /// <summary>Some cultures write the saved times with dots in the clock; a restart reads them back.</summary>
+    [Fact]
+    public void Restart_OnAPhoneWhoseCultureWritesDottedTimes()
+    {
+        FreshWorld();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("id-ID");
+            Program.Boot();
+            EngineHost.Reset();
+            Program.Boot();
+
+            Assert.Equal("menu", SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
