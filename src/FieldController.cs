@@ -3804,8 +3804,8 @@ public class FieldController : MonoBehaviour
 			var echinuses = new List<Fish>();
 
 			Fish echinusToExplode = null;
-			// With several echinus fish, the last one scanned explodes, and the placeholder (3,3)
-			// is never used when none tick down.
+			// With several echinus fish reaching zero, the last one scanned explodes, and the
+			// placeholder (3,3) is never used when none tick down.
 			ItemCoords explodeCoords = new ItemCoords(3,3);
 
 			for (int i = 0; i < 8; ++i)
@@ -3819,9 +3819,12 @@ public class FieldController : MonoBehaviour
 						{
 							// Every echinus counts down each turn, and any one reaching zero sets
 							// off the purchase prompt.
-							isEchinusExplodes |= fish.DecreaseEchinus();
-							explodeCoords		= fish.Coords;
-							echinusToExplode	=	fish;
+							if (fish.DecreaseEchinus())
+							{
+								isEchinusExplodes	= true;
+								explodeCoords		= fish.Coords;
+								echinusToExplode	=	fish;
+							}
 							echinuses.Add(fish);
 						}
 					}

@@ -1089,6 +1089,7 @@ public class TaskController : MonoBehaviour
         }
         else
         {
+            _isLoose = true;
             ShowLooseWindow();
         }
     }

@@ -538,7 +538,10 @@ public class FieldTests
         Assert.Equal("seashell_top_empty", Tasks().StarsSprites[1].spriteName);
     }
 
-    /// <summary>An urchin whose countdown ends asks for coins; refusing blows it up and loses the level.</summary>
+    /// <summary>
+    /// An urchin whose countdown ends asks for coins; refusing blows that urchin up, not another
+    /// one still counting, and loses the level.
+    /// </summary>
     [Fact]
     public void Urchin_RefusedExplodesAndLoses()
     {
@@ -547,11 +550,15 @@ public class FieldTests
         Paint(Plain);
         Paint(new[] { ".", ".", ".", "rr.r...." });
         At(0, 6).SetEchinusState(1);
+        At(7, 7).SetEchinusState(5);
 
         Swap(3, 3, 2, 3);
         RunUntil(() => Window<EchinusWindow>() != null);
         EngineHost.Click(Get<tk2dUIItem>(Window<EchinusWindow>(), "_closeButton").gameObject);
         RunUntil(() => Window<LooseWindow>() != null);
+        Assert.False(At(0, 6).MainSprite.gameObject.activeSelf);
+        Assert.True(At(7, 7).MainSprite.gameObject.activeSelf);
+        Assert.True(Tasks().GetIsLooseState());
     }
 
     /// <summary>A jar behind a fish breaks with the fish above it and counts for the jar goal.</summary>
