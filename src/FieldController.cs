@@ -2451,6 +2451,7 @@ public class FieldController : MonoBehaviour
 			{
 				if (!alreadyAddedH.Contains(list))
 				{
+					crossQueue.Clear();
 					bool hasCross = false;
 					BaseItem center = null;
 					foreach (var item in list)

@@ -456,6 +456,21 @@ public class FieldTests
         }, 2f);
     }
 
+    /// <summary>Two corners found in one look at the board make two crosses, each of its own five fish.</summary>
+    [Fact]
+    public void TwoCorners_MakeTwoCrosses()
+    {
+        Play(1);
+        Paint(Plain);
+        Paint(new[] { "rrr.....", "r.......", "r.......", ".", ".", ".......g", ".......g", ".....ggg" });
+
+        ComboInfoContainer combos = (ComboInfoContainer)typeof(FieldController).GetMethod("CalculateField", Private).Invoke(Field(), null);
+
+        Assert.Equal(2, combos.Crosses.Count);
+        Assert.All(combos.Crosses, cross => Assert.Equal(4, cross.Items.Count));
+        Assert.Empty(combos.SuperLong);
+    }
+
     /// <summary>Two run fish swapped together clear the board.</summary>
     [Fact]
     public void TwoRunFish_ClearTheBoard()
