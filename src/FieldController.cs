@@ -2031,13 +2031,17 @@ public class FieldController : MonoBehaviour
                         if (_mainField[i, j] != null && CheckCanMove(i, j))
                         {
                             int possCoordinate = j;
-                            // The last null cell at or below j is taken as the target, so an item
-                            // drops to the lowest gap even when a fixed item sits between them.
-                            for (int k = j; k < 8; k++)
+                            // The last null cell of the gap right below j is taken as the target, so
+                            // an item rests on the first item under it.
+                            for (int k = j + 1; k < 8; k++)
                             {
                                 if (_mainField[i, k] == null)
                                 {
                                     possCoordinate = k;
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             if (possCoordinate != j)

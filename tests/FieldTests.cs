@@ -576,6 +576,22 @@ public class FieldTests
         Assert.True(Tasks().GetIsLooseState());
     }
 
+    /// <summary>A fish above a coral rests on it when the fish under the coral go.</summary>
+    [Fact]
+    public void Coral_HoldsTheFishAboveIt()
+    {
+        Play(7);
+        Assert.IsType<Coral>(Grid()[0, 3]);
+        Paint(Plain);
+        // a move left elsewhere, so the board is not shuffled
+        Paint(new[] { ".", ".", ".", ".", "gg.g....", ".", ".", "....yy.y" });
+        Fish above = At(0, 2);
+
+        Swap(3, 4, 2, 4);
+
+        Assert.Same(above, At(0, 2));
+    }
+
     /// <summary>A jar behind a fish breaks with the fish above it and counts for the jar goal.</summary>
     [Fact]
     public void Jar_BreaksUnderAMatch()
