@@ -14,8 +14,8 @@ public class Tornado : MonoBehaviour {
 
 	public void Activate (Action callback) {
 		gameObject.SetActive (true);
-		// Set true already here, so only the 2-second rotation timer gates the callback.
-		_isFieldMixed = true;
+		// Cleared here, so the callback waits for both the 2-second rotation and the shuffle report.
+		_isFieldMixed = false;
 		_callback = callback;
 		_isRotationDone = false;
 	}
