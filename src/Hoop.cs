@@ -22,7 +22,7 @@ public class Hoop : MonoBehaviour {
 	bool _isUsePointPassed;
 
 	/// <summary>
-	/// Unlike Dolphin, the finish flags are not reset here; _isTileDestroyed is reset in RunHoop.
+	/// Unlike Dolphin, the finish flags are not reset here; RunHoop resets them.
 	/// </summary>
 	public void Use(Action onEndUse, Action onStartUse) {
 		FieldController.PrepareSelectionMode(selectedItem => RunHoop(selectedItem, onEndUse, onStartUse));
@@ -50,6 +50,7 @@ public class Hoop : MonoBehaviour {
 		_target = new Vector3(vec.x, vec.y, _transform.localPosition.z);
 		_itemToDestroy = item;
 		_isTileDestroyed = false;
+		_isUsePointPassed = false;
 		StartMove (StartAnimation);
 	}
 
