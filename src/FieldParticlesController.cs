@@ -78,12 +78,17 @@ public class FieldParticlesController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts the shake and emits two explosion and fifty bubble particles at the cell. The
-	/// callback is stored last, but Update cannot run before this method returns.
+	/// Starts the shake and emits two explosion and fifty bubble particles at the cell. A second
+	/// effect during the shake joins it, and each callback runs when it ends. The callback is added
+	/// last, but Update cannot run before this method returns.
 	/// </summary>
 	public void ShowEchinusEffect (ItemCoords coords, Action callback)
 	{
-		PrepareTransforms ();
+		if (!_isShake)
+		{
+			PrepareTransforms ();
+			_callback = null;
+		}
 		_isShake = true;
 		var pos = GetPostitionByItemCoords(coords);
 		// Pulled 50 units toward the camera along z so the burst draws in front of the cell.
@@ -118,7 +123,7 @@ public class FieldParticlesController : MonoBehaviour
 			};
 			Bubbles.Emit(bem, 1);
 		}
-		_callback = callback;
+		_callback += callback;
 	}
 
 	public void EmitBubbles(ItemCoords coords)
