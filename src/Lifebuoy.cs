@@ -137,8 +137,8 @@ public class Lifebuoy : SelectableItem {
 	}
 
     /// <summary>
-    /// After destruction, further hits are reported as non-destroying through the destroyer saved
-    /// by the destroying hit.
+    /// After destruction, further hits are reported as non-destroying to the destroyer that made
+    /// them.
     /// </summary>
     override public void Damage(TilesDestroyer destroyer) {
         if (!_destroyed)
@@ -146,7 +146,7 @@ public class Lifebuoy : SelectableItem {
             StartCoroutine(PerformDamage(destroyer));
         } else
         {
-            _currentDestroyer.OnSingleTileDamaged(this, false);
+            destroyer.OnSingleTileDamaged(this, false);
         }
 
     }
@@ -158,7 +158,7 @@ public class Lifebuoy : SelectableItem {
         }
         else
         {
-            _currentDestroyer.OnSingleTileDamaged(this, false);
+            destroyer.OnSingleTileDamaged(this, false);
         }
 
     }

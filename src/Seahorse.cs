@@ -150,12 +150,12 @@ public class Seahorse : BaseItem
 
     /// <summary>
     /// Only a hit landing while the counter is exactly zero destroys the seahorse, and it is
-    /// reported once. Later hits report non-destroying through the saved destroyer.
+    /// reported once. Later hits report non-destroying to the destroyer that made them.
     /// </summary>
     override public void Damage(TilesDestroyer destroyer) {
         if (_destroyed)
         {
-            _currentDestroyer.OnSingleTileDamaged(this, false);
+            destroyer.OnSingleTileDamaged(this, false);
             return;
         }
 
