@@ -1076,7 +1076,7 @@ public class TilesDestroyer
             }
             else if (backItem is Lifebuoy)
             {
-                canDamage = (backItem as Fish).IsCanDamageBackField(alreadyHittedCount);
+                canDamage = (backItem as Lifebuoy).IsCanDamageBackField(alreadyHittedCount);
             }
             else
             {
