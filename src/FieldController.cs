@@ -988,7 +988,10 @@ public class FieldController : MonoBehaviour
 
 	public void PrepareToDestroyEel(Eel locust)
 	{
-		(_mainField[locust.Coords.I, locust.Coords.J] as Fish).SetEelState(false);
+		if (_mainField[locust.Coords.I, locust.Coords.J] is Fish)
+		{
+			(_mainField[locust.Coords.I, locust.Coords.J] as Fish).SetEelState(false);
+		}
 
 		_eels.Remove(locust);
 	}
