@@ -114,8 +114,7 @@ public class ComboInfoContainer
 			output += "SuperLong: \n";
 			foreach (CombinationInfo item in SuperLong)
             {
-				// This guard tests Items, not Center, so a null Center here throws.
-				if (item.Items != null)
+				if (item.Center != null)
 					output += "center: " + item.Center.Coords + "\n";
 				
 				if (item.Items.Count > 0)
@@ -134,7 +133,7 @@ public class ComboInfoContainer
 			output += "SameColor: \n";
 			foreach (CombinationInfo item in SameColor)
             {
-				if (item.Items != null)
+				if (item.Center != null)
 					output += "center: " + item.Center.Coords + "\n";
 				
 				if (item.Items.Count > 0)
