@@ -134,7 +134,7 @@ public class FieldParticlesController : MonoBehaviour
 			position = pos,
 			startSize = Explode.main.startSize.constant,
 			startColor = Explode.main.startColor.color,
-			rotation = UnityEngine.Random.Range(0f, 369f),
+			rotation = UnityEngine.Random.Range(0f, 359f),
 			startLifetime = Explode.main.startLifetime.constant
 		};
 		Explode.Emit(em, 1);
@@ -199,9 +199,9 @@ public class FieldParticlesController : MonoBehaviour
 			var em = new ParticleSystem.EmitParams()
 			{
 				position = pos,
-				startSize = Jar2[0].main.startSize.constant,
-				startColor = Jar2[0].main.startColor.color,
-				startLifetime = Jar2[0].main.startLifetime.constant,
+				startSize = Jar2[i].main.startSize.constant,
+				startColor = Jar2[i].main.startColor.color,
+				startLifetime = Jar2[i].main.startLifetime.constant,
 				velocity = velocities[i]
 			};
 			Jar2[i].Emit(em, 1);
