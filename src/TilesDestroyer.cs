@@ -1006,13 +1006,13 @@ public class TilesDestroyer
                         GetDiagonalsAndRun(item.Coords, diagonalItem, true, true, invokedRunFishes);
                         foreach (BaseItem item2 in diagonalItem)
                         {
-                            AddToDamageList(item2, listToDamage, centers, nearItems, false, false);
+                            AddToDamageList(item2, listToDamage, centers, nearItems, false, false, invokedRunFishes);
                         }
 
                         GetVerticalAndRun(item.Coords, longVItems, true, true, true, false, invokedRunFishes);
                         foreach (BaseItem item2 in longVItems)
                         {
-                            AddToDamageList(item2, listToDamage, centers, nearItems, false, false);
+                            AddToDamageList(item2, listToDamage, centers, nearItems, false, false, invokedRunFishes);
                         }
                     }
                     break;
