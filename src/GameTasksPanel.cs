@@ -48,7 +48,7 @@ public class GameTasksPanel : BaseWindow
 		float offsetX = (taskPanels[index].transform.localPosition.x - taskPanels[0].transform.localPosition.x) / index;
 		// Shifts the row so the shown panels are centred. Example: 4 slots and 2 tasks give a
 		// shift of (4 - 2) * offsetX / 2 = one slot.
-		x += (index + 1 - tasks.Tasks.Count) * offsetX / 2;
+		x += (index + 1 - Mathf.Min(tasks.Tasks.Count, 4)) * offsetX / 2;
 		foreach (TaskPanelNode taskPanel in taskPanels)
 		{
 			taskPanel.transform.localPosition = new Vector3(x, y, -1);
