@@ -109,8 +109,8 @@ public class Petard : BaseItem
     }
 
     /// <summary>
-    /// Flies to y = 400 in the parent's space, converted into the graphic's local space. The
-    /// duration is distance / 1125. Example: 450 units takes 0.4 s.
+    /// Flies to y = 400 in the parent's space, converted into the space of the graphic's local
+    /// position. The duration is distance / 1125. Example: 450 units takes 0.4 s.
     /// </summary>
     private void AnimatedMovingPetard(System.Action callback = null)
     {
@@ -120,7 +120,7 @@ public class Petard : BaseItem
 
         Vector3 targetPosition = _transform.parent.TransformPoint(new Vector3(0, TARGET_MOVING_Y, 0));
 
-        targetPosition = MainGraphicsTransform.InverseTransformPoint(targetPosition);
+        targetPosition = MainGraphicsTransform.parent.InverseTransformPoint(targetPosition);
         float value = targetPosition.y;
 
         float duration = (value - MainGraphicsTransform.localPosition.y) / speed;
