@@ -988,7 +988,10 @@ public class FieldController : MonoBehaviour
 
 	public void PrepareToDestroyEel(Eel locust)
 	{
-		(_mainField[locust.Coords.I, locust.Coords.J] as Fish).SetEelState(false);
+		if (_mainField[locust.Coords.I, locust.Coords.J] is Fish)
+		{
+			(_mainField[locust.Coords.I, locust.Coords.J] as Fish).SetEelState(false);
+		}
 
 		_eels.Remove(locust);
 	}
@@ -2031,13 +2034,17 @@ public class FieldController : MonoBehaviour
                         if (_mainField[i, j] != null && CheckCanMove(i, j))
                         {
                             int possCoordinate = j;
-                            // The last null cell at or below j is taken as the target, so an item
-                            // drops to the lowest gap even when a fixed item sits between them.
-                            for (int k = j; k < 8; k++)
+                            // The last null cell of the gap right below j is taken as the target, so
+                            // an item rests on the first item under it.
+                            for (int k = j + 1; k < 8; k++)
                             {
                                 if (_mainField[i, k] == null)
                                 {
                                     possCoordinate = k;
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             if (possCoordinate != j)
@@ -2451,6 +2458,7 @@ public class FieldController : MonoBehaviour
 			{
 				if (!alreadyAddedH.Contains(list))
 				{
+					crossQueue.Clear();
 					bool hasCross = false;
 					BaseItem center = null;
 					foreach (var item in list)
@@ -3804,8 +3812,8 @@ public class FieldController : MonoBehaviour
 			var echinuses = new List<Fish>();
 
 			Fish echinusToExplode = null;
-			// With several echinus fish, the last one scanned explodes, and the placeholder (3,3)
-			// is never used when none tick down.
+			// With several echinus fish reaching zero, the last one scanned explodes, and the
+			// placeholder (3,3) is never used when none tick down.
 			ItemCoords explodeCoords = new ItemCoords(3,3);
 
 			for (int i = 0; i < 8; ++i)
@@ -3819,9 +3827,12 @@ public class FieldController : MonoBehaviour
 						{
 							// Every echinus counts down each turn, and any one reaching zero sets
 							// off the purchase prompt.
-							isEchinusExplodes |= fish.DecreaseEchinus();
-							explodeCoords		= fish.Coords;
-							echinusToExplode	=	fish;
+							if (fish.DecreaseEchinus())
+							{
+								isEchinusExplodes	= true;
+								explodeCoords		= fish.Coords;
+								echinusToExplode	=	fish;
+							}
 							echinuses.Add(fish);
 						}
 					}

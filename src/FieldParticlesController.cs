@@ -78,12 +78,17 @@ public class FieldParticlesController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts the shake and emits two explosion and fifty bubble particles at the cell. The
-	/// callback is stored last, but Update cannot run before this method returns.
+	/// Starts the shake and emits two explosion and fifty bubble particles at the cell. A second
+	/// effect during the shake joins it, and each callback runs when it ends. The callback is added
+	/// last, but Update cannot run before this method returns.
 	/// </summary>
 	public void ShowEchinusEffect (ItemCoords coords, Action callback)
 	{
-		PrepareTransforms ();
+		if (!_isShake)
+		{
+			PrepareTransforms ();
+			_callback = null;
+		}
 		_isShake = true;
 		var pos = GetPostitionByItemCoords(coords);
 		// Pulled 50 units toward the camera along z so the burst draws in front of the cell.
@@ -118,7 +123,7 @@ public class FieldParticlesController : MonoBehaviour
 			};
 			Bubbles.Emit(bem, 1);
 		}
-		_callback = callback;
+		_callback += callback;
 	}
 
 	public void EmitBubbles(ItemCoords coords)
@@ -129,7 +134,7 @@ public class FieldParticlesController : MonoBehaviour
 			position = pos,
 			startSize = Explode.main.startSize.constant,
 			startColor = Explode.main.startColor.color,
-			rotation = UnityEngine.Random.Range(0f, 369f),
+			rotation = UnityEngine.Random.Range(0f, 359f),
 			startLifetime = Explode.main.startLifetime.constant
 		};
 		Explode.Emit(em, 1);
@@ -194,9 +199,9 @@ public class FieldParticlesController : MonoBehaviour
 			var em = new ParticleSystem.EmitParams()
 			{
 				position = pos,
-				startSize = Jar2[0].main.startSize.constant,
-				startColor = Jar2[0].main.startColor.color,
-				startLifetime = Jar2[0].main.startLifetime.constant,
+				startSize = Jar2[i].main.startSize.constant,
+				startColor = Jar2[i].main.startColor.color,
+				startLifetime = Jar2[i].main.startLifetime.constant,
 				velocity = velocities[i]
 			};
 			Jar2[i].Emit(em, 1);

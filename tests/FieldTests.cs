@@ -456,6 +456,21 @@ public class FieldTests
         }, 2f);
     }
 
+    /// <summary>Two corners found in one look at the board make two crosses, each of its own five fish.</summary>
+    [Fact]
+    public void TwoCorners_MakeTwoCrosses()
+    {
+        Play(1);
+        Paint(Plain);
+        Paint(new[] { "rrr.....", "r.......", "r.......", ".", ".", ".......g", ".......g", ".....ggg" });
+
+        ComboInfoContainer combos = (ComboInfoContainer)typeof(FieldController).GetMethod("CalculateField", Private).Invoke(Field(), null);
+
+        Assert.Equal(2, combos.Crosses.Count);
+        Assert.All(combos.Crosses, cross => Assert.Equal(4, cross.Items.Count));
+        Assert.Empty(combos.SuperLong);
+    }
+
     /// <summary>Two run fish swapped together clear the board.</summary>
     [Fact]
     public void TwoRunFish_ClearTheBoard()
@@ -538,7 +553,10 @@ public class FieldTests
         Assert.Equal("seashell_top_empty", Tasks().StarsSprites[1].spriteName);
     }
 
-    /// <summary>An urchin whose countdown ends asks for coins; refusing blows it up and loses the level.</summary>
+    /// <summary>
+    /// An urchin whose countdown ends asks for coins; refusing blows that urchin up, not another
+    /// one still counting, and loses the level.
+    /// </summary>
     [Fact]
     public void Urchin_RefusedExplodesAndLoses()
     {
@@ -547,11 +565,31 @@ public class FieldTests
         Paint(Plain);
         Paint(new[] { ".", ".", ".", "rr.r...." });
         At(0, 6).SetEchinusState(1);
+        At(7, 7).SetEchinusState(5);
 
         Swap(3, 3, 2, 3);
         RunUntil(() => Window<EchinusWindow>() != null);
         EngineHost.Click(Get<tk2dUIItem>(Window<EchinusWindow>(), "_closeButton").gameObject);
         RunUntil(() => Window<LooseWindow>() != null);
+        Assert.False(At(0, 6).MainSprite.gameObject.activeSelf);
+        Assert.True(At(7, 7).MainSprite.gameObject.activeSelf);
+        Assert.True(Tasks().GetIsLooseState());
+    }
+
+    /// <summary>A fish above a coral rests on it when the fish under the coral go.</summary>
+    [Fact]
+    public void Coral_HoldsTheFishAboveIt()
+    {
+        Play(7);
+        Assert.IsType<Coral>(Grid()[0, 3]);
+        Paint(Plain);
+        // a move left elsewhere, so the board is not shuffled
+        Paint(new[] { ".", ".", ".", ".", "gg.g....", ".", ".", "....yy.y" });
+        Fish above = At(0, 2);
+
+        Swap(3, 4, 2, 4);
+
+        Assert.Same(above, At(0, 2));
     }
 
     /// <summary>A jar behind a fish breaks with the fish above it and counts for the jar goal.</summary>
