@@ -69,8 +69,8 @@ public class PetardController
     {
         List<Petard> shootedPetards = new List<Petard>();
         List<Petard> petards = _allPetards.FindAll(x => x.Color == color);
-        // Each petard of this colour adds one pending callback; petards that fire add a second,
-        // which the fire callback removes again.
+        // Each petard of this colour adds one pending callback: a hit one's hit animation removes
+        // it, and a petard that fires reports no hit, so its fire callback removes it.
         _activatedPetardsCount += petards.Count;
         foreach (var petard in petards)
         {
