@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -489,21 +488,14 @@ public class ShopTests : IDisposable
     public void J13_ChestStartTime_SurvivesAChangeOfTheDevicesCulture()
     {
         Boot();
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        try
+        TestWorld.InCulture("en-US", () =>
         {
-            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             ChestsDataHolder holder = new ChestsDataHolder();
             holder.Data.StartTime = new DateTime(2017, 2, 5, 13, 0, 0);
             holder.WriteData();
-            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+        });
 
-            Assert.Equal(new DateTime(2017, 2, 5, 13, 0, 0), new ChestsDataHolder().Data.StartTime);
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
+        TestWorld.InCulture("en-GB", () => Assert.Equal(new DateTime(2017, 2, 5, 13, 0, 0), new ChestsDataHolder().Data.StartTime));
     }
 
     [Fact]

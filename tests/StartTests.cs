@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -49,20 +48,14 @@ public class StartTests
     public void Restart_OnAPhoneWhoseCultureWritesDottedTimes()
     {
         FreshWorld();
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        try
+        TestWorld.InCulture("id-ID", () =>
         {
-            CultureInfo.CurrentCulture = new CultureInfo("id-ID");
             Program.Boot();
             EngineHost.Reset();
             Program.Boot();
 
             Assert.Equal("menu", SceneManager.GetActiveScene().name);
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
+        });
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -22,6 +23,21 @@ public static class TestWorld
         foreach (System.Type single in new[] { typeof(ChestsController), typeof(FreeLivesController), typeof(Assets.MyScripts.Controllers.AppUpdateWindow.AppUpdateController), typeof(Assets.MyScripts.Controllers.CrossPromo) })
         {
             single.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+    }
+
+    /// <summary>Runs the action on a device set to the named culture.</summary>
+    public static void InCulture(string name, System.Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo(name);
+            action();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 }
